@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Category文件夹
+/// </summary>
+public class Category : MonoBehaviour {
+
+}

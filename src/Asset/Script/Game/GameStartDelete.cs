@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GameStartDelete : MonoBehaviour
+{
+    private void Delete() { Destroy(gameObject); }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using XModule;
+using System;
+using Object = UnityEngine.Object;
+using ArabicSupport;
+
+public class TriggerFunction
+{
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UIFunction : FunctionRoot_Action
+{
+
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using Newtonsoft.Json;
+
+public class UnitAttribute
+{
+	public double hp;
+}

@@ -1,0 +1,8 @@
+using Newtonsoft.Json;
+
+public class ClassifyData:ObjectData
+{
+    public ClassifyData()
+    {
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[DisallowMultipleComponent]
+class SteamManager : MonoBehaviour {
+
+}

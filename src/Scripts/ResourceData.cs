@@ -1,0 +1,9 @@
+public class ResourceData
+{
+    public SpriteData[] sdArray;
+
+    public void Save()
+    {
+        sdArray = SpriteManager.GetAllSpriteData();
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class CharacterAttribute 
+{
+    public float hp;
+
+    public float moveSpeed;
+}
