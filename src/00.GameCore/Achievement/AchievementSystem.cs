@@ -1,5 +1,5 @@
 using UnityEngine;
-using GlobalArchive;
+using static GlobalArchive;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Info = SkillInfoAttribute;
 
 /// <summary>
 /// 传送带

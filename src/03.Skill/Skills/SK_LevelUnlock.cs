@@ -1,6 +1,4 @@
 using UnityEngine;
-using GlobalArchive;
-using Info = SkillInfoAttribute;
 
 /// <summary>
 /// 关卡解锁

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Info = SkillInfoAttribute;
 
 public class TradeSkill : InteractiveSkill {
 

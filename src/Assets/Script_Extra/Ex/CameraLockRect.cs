@@ -92,7 +92,7 @@ public class CameraLockRect : MonoBehaviour
 
         ExtendedSetInfoData.GetInstance().rectShowMode = ExtendedSetInfoData.RectShowMode.Frame;
 
-        if (Data.GamePlatform == GameData.EGamePlatform.PC2 && ExtendedSetInfoData.GetInstance().rectShowMode == ExtendedSetInfoData.RectShowMode.Frame)
+        if (Data.GamePlatform == GamePlatform.PC && ExtendedSetInfoData.GetInstance().rectShowMode == ExtendedSetInfoData.RectShowMode.Frame)
         {
             Vector2 worldSize = new Vector2(rd.width * 0.01f, rd.height * 0.01f);
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using XEditor;
 
 public class UI_Win : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Data;
 
 public class UI_MiniMap : MonoBehaviour , IPointerDownHandler , IDragHandler
 {

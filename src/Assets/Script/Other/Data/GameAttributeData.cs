@@ -1,4 +1,3 @@
-using MyTools;
 using UnityEngine;
 using Newtonsoft.Json;
 

@@ -1,5 +1,4 @@
 using System;
-using MyTools;
 using System.Collections.Generic;
 using UnityEngine;
 using Newtonsoft.Json;

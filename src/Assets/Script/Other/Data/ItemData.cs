@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using MyTools;
 using Newtonsoft.Json;
 
 [FunctionClassInfo(Name = "物品")]

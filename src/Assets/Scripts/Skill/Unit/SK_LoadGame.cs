@@ -1,5 +1,4 @@
 using UnityEngine;
-using Data;
 using UnityEngine.Events;
 
 public class SK_LoadGame : InteractiveSkill, IPointing

@@ -1,4 +1,3 @@
-using Data;
 using UnityEngine;
 
 [SkillInfo(Name = "禁止跳跃", AffectTargetType = "Player")]

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Data;
 
 [SkillInfo(Name = "通行检测")]
 public class SK_PassInspection : Skill, IPointing

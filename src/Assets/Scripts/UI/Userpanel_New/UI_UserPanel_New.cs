@@ -3,7 +3,6 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using XEditor;
 
 public class UI_UserPanel_New : MonoBehaviour
 { 

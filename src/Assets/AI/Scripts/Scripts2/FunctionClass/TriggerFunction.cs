@@ -1,5 +1,4 @@
 using UnityEngine;
-using XModule;
 using System;
 using Object = UnityEngine.Object;
 using ArabicSupport;

@@ -1,13 +1,12 @@
 using UnityEngine;
 using System;
-using XTween;
 using Object = UnityEngine.Object;
 using Random = System.Random;
 
 [Info(Name = "单位")]
 public class UnitFunction : FunctionRoot_Action
 {
-    private static XTween.XTween.D_OnRunEnd dr;
+    private static XTween.D_OnRunEnd dr;
 
     #region 单位的基本操作
     [FunctionInfo(Name = "创建单位", Text = "创建一个·在·", Explain = "在场景中创建出一个物体")]
@@ -128,7 +127,7 @@ public class UnitFunction : FunctionRoot_Action
             SetRotate_Z(unit, Tool.VectorToAngle(unit.Pos2D, pos));
 
         //用pathfind的方式的话，移动路线会有点不正常，就取消掉，直接让单位移动过去
-        XTween.XTween xt = XTween.XTween.Create(unit.gameObject);
+        XTween xt = XTween.Create(unit.gameObject);
         xt.MoveTo(pos, time);
         xt.isFixed = true;
         xt.E_OnRunEnd += EventManager.GetInstance().OnUnitMoveEnd;
@@ -136,7 +135,7 @@ public class UnitFunction : FunctionRoot_Action
             xt.E_OnRunEnd += Unit_MoveEndDelete;
     }
 
-    private static void Unit_MoveEndDelete(XTween.XTween xt)
+    private static void Unit_MoveEndDelete(XTween xt)
     {
         Unit_Delete(xt.GetComponent<Unit>());
     }

@@ -3,7 +3,7 @@
 /// </summary>
 using System;
 using UnityEngine;
-using Data;
+using static Data;
 using System.Collections.Generic;
 
 public class PlayerInput

@@ -1,0 +1,50 @@
+// Stand-in for Unity: WWW (reads file:// URLs and plain paths from disk at once; other URLs end with an error).
+using System;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        readonly byte[] data;
+        Texture2D tex;
+
+        public string url { get; }
+        public string error { get; }
+        public bool isDone => true;
+        public float progress => 1f;
+        public override bool keepWaiting => false;
+        public byte[] bytes => data ?? new byte[0];
+        public string text => data == null ? "" : Encoding.UTF8.GetString(data);
+
+        public WWW(string url)
+        {
+            this.url = url;
+            string path = url;
+            if (path.StartsWith("file://")) path = path.Substring(7);
+            else if (path.Contains("://")) { error = "Cannot connect to destination host"; return; }
+            if (Path.DirectorySeparatorChar == '/') path = path.Replace('\\', '/');
+            try { data = File.ReadAllBytes(path); }
+            catch (Exception e) { error = e is FileNotFoundException || e is DirectoryNotFoundException ? "404 Not Found" : e.Message; }
+        }
+
+        public Texture2D texture
+        {
+            get
+            {
+                if (tex == null)
+                {
+                    tex = new Texture2D(2, 2) { name = Path.GetFileNameWithoutExtension(url) };
+                    if (data != null) tex.LoadImage(data);
+                }
+                return tex;
+            }
+        }
+
+        public AudioClip GetAudioClip() => GetAudioClip(false);
+        public AudioClip GetAudioClip(bool threeD) => data == null ? null : new AudioClip { name = Path.GetFileNameWithoutExtension(url), fileBytes = data };
+
+        public void Dispose() { }
+    }
+}
