@@ -96,7 +96,7 @@ public class UI_WinPanel : MonoBehaviour
     private void SetEvaluateButton()
     {
         evaluateButton.gameObject.SetActive(false);
-        if (GameData.GetInstance().gid.IsAikesiPath == false && User.GetUserInfo() != null)
+        if (GameData.GetInstance().gid.IsBelvanexPath == false && User.GetUserInfo() != null)
         {
             ServerGameInfo sgi = GameData.GetInstance().GetServerGameInfo();
             if (sgi != null)

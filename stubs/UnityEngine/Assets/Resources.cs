@@ -41,7 +41,6 @@ namespace UnityEngine
             if (obj != null) cache[(path, type)] = obj;
             return obj;
         }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
         internal static void ClearCache() => cache.Clear();
 
         static string FullPath(string path, params string[] exts)
@@ -63,7 +62,7 @@ namespace UnityEngine
                 sprite.name = name;
                 return sprite;
             }
-            if (type == typeof(AudioClip)) return new AudioClip { name = name, fileBytes = sound != null ? File.ReadAllBytes(sound) : null };
+            if (type == typeof(AudioClip)) return AudioClip.FromFile(name, sound != null ? File.ReadAllBytes(sound) : null);
             return null;
         }
 

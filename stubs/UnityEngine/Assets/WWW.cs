@@ -43,7 +43,7 @@ namespace UnityEngine
         }
 
         public AudioClip GetAudioClip() => GetAudioClip(false);
-        public AudioClip GetAudioClip(bool threeD) => data == null ? null : new AudioClip { name = Path.GetFileNameWithoutExtension(url), fileBytes = data };
+        public AudioClip GetAudioClip(bool threeD) => data == null ? null : AudioClip.FromFile(Path.GetFileNameWithoutExtension(url), data);
 
         public void Dispose() { }
     }

@@ -50,9 +50,17 @@ namespace UnityEngine
 
         public static void OpenURL(string url) { }
 
-        // Stand-in's own: set by Quit, read by the host.
-        public static bool quitRequested { get; private set; }
-        public static void Quit() => quitRequested = true;
+        // Stand-in's own: set by Quit (after OnApplicationQuit has gone to every active script), read by the host.
+        public static bool quitRequested { get; internal set; }
+        public static void Quit()
+        {
+            if (quitRequested) return;
+            quitRequested = true;
+            foreach (var go in GameObject.All)
+                if (go.activeInHierarchy)
+                    foreach (var c in go.components.ToArray())
+                        if (c is MonoBehaviour && !c.destroyed) Life.CallMessage(c, "OnApplicationQuit", null);
+        }
 
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;

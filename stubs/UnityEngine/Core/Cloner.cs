@@ -115,7 +115,7 @@ namespace UnityEngine
                 foreach (var item in (IList)v) { var e = CopyValue(item, map, depth + 1, own); if (e != Skip) nl.Add(e); }
                 return nl;
             }
-            if (IsSerializable(type) && !(v is IEnumerable) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            if ((IsSerializable(type) || type.Assembly == engine) && !(v is IEnumerable) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
             {
                 var n = Activator.CreateInstance(type, true);
                 CopyFields(v, n, map, depth + 1);

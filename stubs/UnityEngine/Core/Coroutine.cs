@@ -55,10 +55,7 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
-        internal void Complete() { isDone = true; completed?.Invoke(this); }
+        internal void Complete() => isDone = true;
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -117,7 +114,7 @@ namespace UnityEngine
                     if (p != Phase.Update || frame >= Time.frameCount) return false;
                     switch (wait)
                     {
-                        case WaitForSeconds _: return Time.time >= until;
+                        case WaitForSeconds _: return Time.time >= until - 1e-5f;
                         case Coroutine c: return c.done;
                         case AsyncOperation op: return op.isDone;
                         default: return true;

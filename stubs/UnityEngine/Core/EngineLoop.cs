@@ -62,6 +62,7 @@ namespace UnityEngine
             MonoBehaviour.ClearTimers();
             Time.Reset();
             Input.ResetAll();
+            Application.quitRequested = false;
             SceneManagement.SceneManager.ResetState();
         }
 

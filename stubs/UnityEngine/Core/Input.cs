@@ -11,9 +11,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -28,19 +25,12 @@ namespace UnityEngine
         static Touch[] touchList = new Touch[0];
 
         public static Vector3 mousePosition => mousePos;
-        public static Vector2 mouseScrollDelta { get; set; }
         public static string inputString { get; private set; } = "";
         public static bool anyKey => held.Count > 0;
         public static bool anyKeyDown => downNow.Count > 0;
         public static int touchCount => touchList.Length;
         public static Touch[] touches => (Touch[])touchList.Clone();
         public static Touch GetTouch(int index) => touchList[index];
-        public static bool touchSupported => false;
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool mousePresent => true;
-        public static string compositionString => "";
-        public static Vector2 compositionCursorPos { get; set; }
-        public static IMECompositionMode imeCompositionMode { get; set; }
 
         // Host side: the state that the next frame sees.
         public static void SetKey(KeyCode key, bool down)
@@ -77,9 +67,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool GetButton(string buttonName) => ButtonKeys(buttonName).Any(GetKey);
-        public static bool GetButtonDown(string buttonName) => ButtonKeys(buttonName).Any(GetKeyDown);
-        public static bool GetButtonUp(string buttonName) => ButtonKeys(buttonName).Any(GetKeyUp);
 
         // Unity's default axes, with no smoothing; a value set by the host wins.
         public static float GetAxis(string axisName) => GetAxisRaw(axisName);
@@ -92,26 +79,10 @@ namespace UnityEngine
                 case "Vertical": return Pair(KeyCode.UpArrow, KeyCode.W) - Pair(KeyCode.DownArrow, KeyCode.S);
                 case "Mouse X": return mouseDelta.x * 0.1f;
                 case "Mouse Y": return mouseDelta.y * 0.1f;
-                case "Mouse ScrollWheel": return mouseScrollDelta.y * 0.1f;
                 default: return 0f;
             }
         }
         static float Pair(KeyCode a, KeyCode b) => GetKey(a) || GetKey(b) ? 1f : 0f;
-        public static void ResetInputAxes() { axes.Clear(); }
-
-        static IEnumerable<KeyCode> ButtonKeys(string buttonName)
-        {
-            switch (buttonName)
-            {
-                case "Fire1": return new[] { KeyCode.LeftControl, KeyCode.Mouse0 };
-                case "Fire2": return new[] { KeyCode.LeftAlt, KeyCode.Mouse1 };
-                case "Fire3": return new[] { KeyCode.LeftShift, KeyCode.Mouse2 };
-                case "Jump": return new[] { KeyCode.Space };
-                case "Submit": return new[] { KeyCode.Return, KeyCode.KeypadEnter, KeyCode.Space };
-                case "Cancel": return new[] { KeyCode.Escape };
-                default: return new KeyCode[0];
-            }
-        }
 
         // Unity's key names ("a", "space", "left shift", "up", "[1]", "mouse 0", …).
         static KeyCode KeyFromName(string name)
@@ -145,5 +116,4 @@ namespace UnityEngine
         }
     }
 
-    public enum IMECompositionMode { Auto = 0, On = 1, Off = 2 }
 }

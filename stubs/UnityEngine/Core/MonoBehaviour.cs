@@ -12,7 +12,6 @@ namespace UnityEngine
         sealed class Timer { public MonoBehaviour owner; public string method; public float at, rate; }
         static readonly List<Timer> timers = new List<Timer>();
 
-        public bool useGUILayout { get; set; } = true;
 
         public static void print(object message) => Debug.Log(message);
 
@@ -51,7 +50,7 @@ namespace UnityEngine
         {
             foreach (var t in timers.ToArray())
             {
-                if (!timers.Contains(t) || Time.time < t.at) continue;
+                if (!timers.Contains(t) || Time.time < t.at - 1e-5f) continue;
                 if (t.rate > 0) t.at += t.rate; else timers.Remove(t);
                 if (t.owner.destroyed) { timers.Remove(t); continue; }
                 var m = Life.Find(t.owner.GetType(), t.method);

@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         sealed class Store
         {
-            public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
             public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
@@ -27,17 +26,15 @@ namespace UnityEngine
         }
         internal static void Unload() => store = null;
 
-        public static void SetInt(string key, int value) { DeleteQuiet(key); S.ints[key] = value; Save(); }
         public static void SetFloat(string key, float value) { DeleteQuiet(key); S.floats[key] = value; Save(); }
         public static void SetString(string key, string value) { DeleteQuiet(key); S.strings[key] = value; Save(); }
-        public static int GetInt(string key, int defaultValue = 0) => S.ints.TryGetValue(key, out var v) ? v : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => S.floats.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
-        public static bool HasKey(string key) => S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
+        public static bool HasKey(string key) => S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
         public static void DeleteKey(string key) { DeleteQuiet(key); Save(); }
         public static void DeleteAll() { store = new Store(); Save(); }
         public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(S, new JsonSerializerOptions { WriteIndented = true }));
 
-        static void DeleteQuiet(string key) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); }
+        static void DeleteQuiet(string key) { S.floats.Remove(key); S.strings.Remove(key); }
     }
 }

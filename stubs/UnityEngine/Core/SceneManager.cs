@@ -11,9 +11,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool isLoaded => name != null;
-        public bool IsValid() => name != null;
-        public GameObject[] GetRootGameObjects() => GameObject.all.Where(g => g.transform.parentT == null).ToArray();
     }
 
     public static class SceneManager
@@ -33,10 +30,8 @@ namespace UnityEngine.SceneManagement
         }
 
         public static Scene GetActiveScene() => active;
-        public static int sceneCount => active.name == null ? 0 : 1;
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(order[sceneBuildIndex], LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             if (EngineLoop.inFrame) pending.Add((sceneName, mode, null));
@@ -72,7 +67,7 @@ namespace UnityEngine.SceneManagement
                 foreach (var go in GameObject.all.ToArray())
                     if (go.transform.parentT == null && !go.dontDestroy) Life.DestroyNow(go);
             var scene = new Scene { name = sceneName, buildIndex = order.IndexOf(sceneName) };
-            if (mode == LoadSceneMode.Single) { active = scene; Time.levelLoadTime = Time.time; }
+            if (mode == LoadSceneMode.Single) active = scene;
             build();
             sceneLoaded?.Invoke(scene, mode);
             op?.Complete();

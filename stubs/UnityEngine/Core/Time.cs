@@ -9,14 +9,10 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time - levelLoadTime;
-        internal static float levelLoadTime;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : dt;
         public static float unscaledDeltaTime => udt;
-        public static float smoothDeltaTime => dt;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime { get; internal set; }
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
@@ -32,7 +28,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            dt = udt = time = unscaledTime = fixedTime = levelLoadTime = 0;
+            dt = udt = time = unscaledTime = fixedTime = 0;
             frameCount = 0;
             timeScale = 1;
             fixedDeltaTime = 0.02f;

@@ -9,7 +9,6 @@ namespace UnityEngine
         readonly List<float> values = new List<float>();
         readonly List<float> tangents = new List<float>();
 
-        public int length => times.Count;
 
         public int AddKey(float time, float value)
         {

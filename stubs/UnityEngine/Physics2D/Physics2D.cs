@@ -227,8 +227,7 @@ namespace UnityEngine
 
         static ContactPoint2D MakeContact(Collider2D self, Collider2D other, Vector2 n, Touch t) => new ContactPoint2D
         {
-            point = t.point, normal = n, separation = -t.depth, collider = other, otherCollider = self,
-            rigidbody = other.attachedRigidbody, otherRigidbody = self.attachedRigidbody
+            point = t.point, normal = n, collider = other, otherCollider = self, rigidbody = other.attachedRigidbody
         };
 
         static void AddContact(Collider2D self, Collider2D other, Vector2 n, Touch t)
@@ -280,12 +279,9 @@ namespace UnityEngine
 
         static Collision2D MakeCollision(Collider2D self, Collider2D other, Vector2 n, Touch t, string phase)
         {
-            var rs = self.gameObject != null ? self.attachedRigidbody : null;
-            var ro = other.gameObject != null ? other.attachedRigidbody : null;
             return new Collision2D
             {
-                collider = other, otherCollider = self, rigidbody = ro, otherRigidbody = rs,
-                relativeVelocity = (ro != null ? ro.velocity : Vector2.zero) - (rs != null ? rs.velocity : Vector2.zero),
+                collider = other, otherCollider = self, rigidbody = other.gameObject != null ? other.attachedRigidbody : null,
                 contacts = phase == "Exit" ? new ContactPoint2D[0] : new[] { MakeContact(self, other, n, t) }
             };
         }

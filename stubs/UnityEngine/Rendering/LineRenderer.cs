@@ -8,9 +8,7 @@ namespace UnityEngine
         public float endWidth { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
-        public int positionCount { get => points.Length; set => System.Array.Resize(ref points, value); }
         public void SetPositions(Vector3[] positions) { points = (Vector3[])positions.Clone(); }
-        public Vector3 GetPosition(int index) => points[index];
     }
 
     public sealed class TextMesh : Component

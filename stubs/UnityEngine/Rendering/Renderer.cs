@@ -1,4 +1,4 @@
-// Stand-in for Unity: Renderer and SpriteRenderer (what would be drawn: sprite, colour, flips, sorting; bounds).
+// Stand-in for Unity: Renderer, SpriteRenderer, MeshRenderer, Material and Shader (what would be drawn: sprite, colour, flips, sorting; bounds).
 namespace UnityEngine
 {
     public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
@@ -6,10 +6,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
         public Material material { get; set; }
         public Material sharedMaterial { get => material; set => material = value; }
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
@@ -39,9 +36,12 @@ namespace UnityEngine
         }
     }
 
+    public sealed class MeshRenderer : Renderer { }
+
     public class Material : Object
     {
         public Shader shader { get; set; }
+        public Vector2 mainTextureScale { get; set; } = Vector2.one;
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
     }
 

@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect => rect;
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
 
@@ -29,14 +28,6 @@ namespace UnityEngine
                 pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
                 name = texture != null ? texture.name : ""
             };
-        }
-
-        // Placeholder for art that is not here: a blank texture of the given size.
-        internal static Sprite Blank(string name, int width = 100, int height = 100)
-        {
-            var s = Create(new Texture2D(width, height) { name = name }, new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f));
-            s.name = name;
-            return s;
         }
     }
 }

@@ -7,14 +7,12 @@ namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
         public TextureWrapMode wrapMode { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
     }
 
     public sealed class Texture2D : Texture
@@ -68,12 +66,8 @@ namespace UnityEngine
             return false;
         }
 
-        public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-        public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; fileBytes = null; }
         public Color[] GetPixels() => (Color[])pixels.Clone();
         public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); fileBytes = null; }
-        public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
         public void ReadPixels(Rect source, int destX, int destY) { fileBytes = null; }
 
         // The loaded file as it was, or the stored pixels written as an RGBA PNG.

@@ -128,7 +128,7 @@ public class CameraLockRect : MonoBehaviour
                 size.x = size.y * aspect;
             }
 
-            Data.SetResolution((int)(size.x * 100), (int)(size.y * 100));
+            Data.SetResolution((int)(size.x * 100), (int)(size.y * 100), Screen.fullScreen);
 
             size = rect.size;
 

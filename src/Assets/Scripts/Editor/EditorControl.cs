@@ -5,6 +5,7 @@ using System;
 
 //编辑器控制
 public class EditorControl : MonoBehaviour {
+	public enum CameraState { Scale = 0, Move = -2 }//触碰摄像机控制: 缩放(touchID >= 0), 移动(touchID < -1)
 	public UI_PlaceUnit pu;
 	public UI_SelectPlaceUnit spu;
 	public UI_SelectPlaceUnit_New spun;

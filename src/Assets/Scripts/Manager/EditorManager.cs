@@ -49,7 +49,7 @@ public class EditorManager
 		//可用数据字典缓存
 		Dictionary<string,AvailableData[]> availableDataDic_=new Dictionary<string, AvailableData[]>();
 
-		public void OnLoadScene(Scene scene,LoadSceneMode lsm){
+		public void OnLoadScene(UnityEngine.SceneManagement.Scene scene,LoadSceneMode lsm){
 			ClearAvailableDataArray();
 		}
 

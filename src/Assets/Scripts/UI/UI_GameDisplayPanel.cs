@@ -135,11 +135,11 @@ public class UI_GameDisplayPanel : MonoBehaviour
         }
         gameSearchButton.onClick.AddListener(OnClickGameSearchButton);
         gameSP.E_OnSelect += OnSelectGameFile;
-        nameEF = UI_EditFrame.CreateInputField(topRt, "关卡名", null);
+        nameEF = UI_EditFrame.CreateInputField(topRt, "关卡名");
         nameEF.GetComponent<RectTransform>().anchoredPosition = new Vector2(180, 0);
         nameEF.text.color = Color.white;
         nameEF.text.rectTransform.anchoredPosition = new Vector2(-10, 0);
-        authorEF = UI_EditFrame.CreateInputField(nameEF.transform, "作者名", null);
+        authorEF = UI_EditFrame.CreateInputField(nameEF.transform, "作者名");
         authorEF.SetOffset(new Vector2(10, 0));
         authorEF.text.color = Color.white;
         authorEF.text.rectTransform.anchoredPosition = new Vector2(-10, 0);

@@ -53,7 +53,7 @@ public class SK_FalseUnit : Skill
 	{
 		unit.SetColor(new Color(1f,1f,1f,alpha),true);
 		if (Game.IsOfficialLevel()) {
-			AchievementSystem.GetInstance ().AddValue ("Hide");
+			AchievementSystem.GetInstance ().AddValue ("Hide", 1);
 		}
 	}
 

@@ -409,6 +409,6 @@ public class GameData
         {
             return Gatd.deathReload;
         }
-        return  ( (Level.GetCurrentLevel().ld.lm == LevelData.LoadMode.Default && Gatd.deathReload) || Level.GetCurrentLevel().ld.lm ==  LevelData.LoadMode.DeathReload);
+        return  ( (Level.GetCurrentLevel().ld.lm == LevelData.LoadMode.None && Gatd.deathReload) || Level.GetCurrentLevel().ld.lm ==  LevelData.LoadMode.DeathReload);
     }
 }

@@ -72,7 +72,7 @@ public class SK_ResetJumpTimes : Skill
 
             if (timer == null)
             {
-                timer = Timer.Create(SetJumpCount);
+                timer = Timer.Create(SetJumpCount, 0);
             }
             else
             {
