@@ -17,7 +17,8 @@ public class PhysicsMaterial2DManager
         if (instance == null)
         {
             instance = new PhysicsMaterial2DManager();
-            instance.roleUnit = new PhysicsMaterial2D("RoleUnit");
+            instance.roleUnit = new PhysicsMaterial2D();
+            instance.roleUnit.name = "RoleUnit";
             instance.roleUnit.friction = 0;
             instance.roleUnit.bounciness = 0;
         }

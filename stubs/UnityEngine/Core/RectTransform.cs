@@ -5,9 +5,6 @@ namespace UnityEngine
 {
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
-
         Vector2 anchorMinV = new Vector2(0.5f, 0.5f), anchorMaxV = new Vector2(0.5f, 0.5f), pivotV = new Vector2(0.5f, 0.5f);
         Vector2 anchoredPos, sizeDeltaV = new Vector2(100, 100);
         float z;
@@ -30,7 +27,6 @@ namespace UnityEngine
         public Vector2 pivot { get => pivotV; set => pivotV = value; }
         public Vector2 sizeDelta { get => sizeDeltaV; set => sizeDeltaV = value; }
         public Vector2 anchoredPosition { get => anchoredPos; set => anchoredPos = value; }
-        public Vector3 anchoredPosition3D { get => new Vector3(anchoredPos.x, anchoredPos.y, z); set { anchoredPos = new Vector2(value.x, value.y); z = value.z; } }
 
         // A root canvas takes the screen's size; otherwise the size is sizeDelta plus the anchored share of the parent.
         Vector2 ParentSize
@@ -91,37 +87,5 @@ namespace UnityEngine
                 anchoredPos += d * pivotV;
             }
         }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            int i = (int)axis;
-            var s = sizeDeltaV;
-            s[i] = size - ParentSize[i] * (anchorMaxV[i] - anchorMinV[i]);
-            sizeDeltaV = s;
-        }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            var amin = anchorMinV; var amax = anchorMaxV; var s = sizeDeltaV; var ap = anchoredPos;
-            amin[axis] = amax[axis] = end ? 1 : 0;
-            s[axis] = size;
-            ap[axis] = end ? -inset - size * (1 - pivotV[axis]) : inset + size * pivotV[axis];
-            anchorMinV = amin; anchorMaxV = amax; sizeDeltaV = s; anchoredPos = ap;
-        }
-
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
-            corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
-        }
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            GetLocalCorners(corners);
-            for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
-        }
-        public void ForceUpdateRectTransforms() { }
     }
 }

@@ -34,15 +34,24 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
+            if (!Known(sceneName)) return;
             if (EngineLoop.inFrame) pending.Add((sceneName, mode, null));
             else Load(sceneName, mode, null);
         }
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
+            if (!Known(sceneName)) return null;
             var op = new AsyncOperation();
             pending.Add((sceneName, mode, op));
             return op;
+        }
+
+        static bool Known(string sceneName)
+        {
+            if (sceneName != null && builders.ContainsKey(sceneName)) return true;
+            Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
+            return false;
         }
 
         internal static void RunPending()
@@ -58,11 +67,7 @@ namespace UnityEngine.SceneManagement
 
         static void Load(string sceneName, LoadSceneMode mode, AsyncOperation op)
         {
-            if (!builders.TryGetValue(sceneName, out var build))
-            {
-                Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
-                return;
-            }
+            var build = builders[sceneName];
             if (mode == LoadSceneMode.Single)
                 foreach (var go in GameObject.all.ToArray())
                     if (go.transform.parentT == null && !go.dontDestroy) Life.DestroyNow(go);

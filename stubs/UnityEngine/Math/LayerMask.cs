@@ -13,16 +13,6 @@ namespace UnityEngine
             layerNames[4] = "Water"; layerNames[5] = "UI";
         }
 
-        public int value;
-
-        public static implicit operator int(LayerMask m) => m.value;
-
         public static int NameToLayer(string layerName) => layerName == null ? -1 : Array.IndexOf(layerNames, layerName);
-        public static int GetMask(params string[] names)
-        {
-            int mask = 0;
-            foreach (var n in names) { int l = NameToLayer(n); if (l != -1) mask |= 1 << l; }
-            return mask;
-        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity: Random (Range with Unity's bounds: int max exclusive, float max inclusive; value; InitState).
+// Stand-in for Unity: Random (Range with Unity's bounds: int max exclusive, float max inclusive; InitState for a fixed seed).
 namespace UnityEngine
 {
     public static class Random

@@ -49,7 +49,6 @@ namespace UnityEngine
             {
                 if (n >= results.Length) break;
                 if (o == this || (o.isTrigger && !contactFilter.useTriggers)) continue;
-                if (contactFilter.useLayerMask && (contactFilter.layerMask.value & (1 << o.gameObject.layer)) == 0) continue;
                 if (Physics2D.Contact(me, o.WorldShape(), out _) > 0f) results[n++] = o;
             }
             return n;

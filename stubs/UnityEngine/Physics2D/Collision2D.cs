@@ -8,7 +8,6 @@ namespace UnityEngine
         public Rigidbody2D rigidbody { get; internal set; }
         public ContactPoint2D[] contacts { get; internal set; }
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => rigidbody != null ? rigidbody.transform : collider.transform;
     }
 
     public struct ContactPoint2D
@@ -23,8 +22,6 @@ namespace UnityEngine
     public struct ContactFilter2D
     {
         public bool useTriggers;
-        public bool useLayerMask;
-        public LayerMask layerMask;
     }
 
     public struct RaycastHit2D

@@ -19,14 +19,13 @@ namespace UnityEngine
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
         public static Vector2 gravity = new Vector2(0f, -9.81f);
         public static bool queriesHitTriggers = true;
 
         // Solid colliders closer than this still count as touching (Unity's default contact offset).
         const float contactOffset = 0.01f;
 
-        sealed class Touch { public bool trigger; public Vector2 normal, point; public float depth; }
+        sealed class Touch { public bool trigger; public Vector2 normal, point; }
 
         // Touching pairs of the last step (key ordered by instance id; normal points from Item2 to Item1).
         static Dictionary<(Collider2D, Collider2D), Touch> touching = new Dictionary<(Collider2D, Collider2D), Touch>();
@@ -203,17 +202,17 @@ namespace UnityEngine
                     if (i == j || ra == rb || (rb != null && a.GetInstanceID() > b.GetInstanceID())) continue;
                     float depth = Contact(shapes[i], shapes[j], out var n);
                     var key = Key(a, b);
-                    if (depth > 0f && passing.Contains(key)) stillPassing.Add(key);
                     if (a.isTrigger || b.isTrigger)
                     {
                         if (depth > 0f) now[key] = new Touch { trigger = true };
                         continue;
                     }
-                    if (depth <= -contactOffset || !CollisionAllowed(ra, rb)) continue;
-                    if (passing.Contains(key) || !Blocks(a, b, n) || !Blocks(b, a, -n)) continue;
+                    bool blocked = depth > -contactOffset && CollisionAllowed(ra, rb) && !passing.Contains(key) && Blocks(a, b, n) && Blocks(b, a, -n);
+                    if (depth > 0f && passing.Contains(key)) stillPassing.Add(key);
+                    if (!blocked) continue;
                     var p = ContactPointOf(shapes[i], shapes[j], n);
                     if (key.Item1 != a) n = -n;
-                    now[key] = new Touch { normal = n, point = p, depth = depth };
+                    now[key] = new Touch { normal = n, point = p };
                 }
             }
             passing = stillPassing;

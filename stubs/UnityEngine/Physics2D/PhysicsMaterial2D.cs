@@ -7,6 +7,5 @@ namespace UnityEngine
         public float bounciness;
 
         public PhysicsMaterial2D() { }
-        public PhysicsMaterial2D(string name) { this.name = name; }
     }
 }

@@ -96,7 +96,7 @@ public class Unit : MonoBehaviour
     /// </summary>
     public Skill lockKeySkill;
 
-    public List<Skill> skillList = new List<Skill>();
+    protected List<Skill> skillList = new List<Skill>();
     List<UnitState> stateList = new List<UnitState>();
     Dictionary<UnitEvent, Data.D_Void> unitEventDic = new Dictionary<UnitEvent, Data.D_Void>();
 
@@ -290,8 +290,10 @@ public class Unit : MonoBehaviour
     public void SetUnitData(UnitData ud)
     {
         Vector2 size = us.GetSpriteWorldSize();
-        this.ud = (UnitData)Tool.CopyOjbect(ud);
-        us.SetUnitData(this.ud);
+        SpriteDrawMode sdm = us.GetSpriteDrawMode();
+        this.ud = ud;
+        us.SetUnitData(ud);
+        us.sr.drawMode = sdm;
         us.SetSpriteWorldSize(size);
         if (this.ud.animationPath != null)
         {
@@ -299,9 +301,9 @@ public class Unit : MonoBehaviour
         }
         else if (ua != null)
         {
+            ua.enabled = false;
             Destroy(ua);
             ua = null;
-            us.sr.sprite = this.ud.GetSprite();
         }
     }
     #endregion
@@ -959,7 +961,6 @@ public class Unit : MonoBehaviour
     /// </summary>
     public void Delete_Re()
     {
-        isReviveKill = true;
         Delete();
     }
 

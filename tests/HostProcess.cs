@@ -1,0 +1,34 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Runs the program from its start (the host, in a process of its own) with a fresh data folder, feeding it commands.
+public static class HostProcess
+{
+    public static string NewDataFolder()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    public static (int exitCode, string output) Run(string dataFolder, params string[] commands)
+    {
+        var psi = new ProcessStartInfo("dotnet", "\"" + typeof(Host).Assembly.Location + "\" --data \"" + dataFolder + "\" --server 127.0.0.1:1")
+        {
+            RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+            StandardOutputEncoding = System.Text.Encoding.UTF8,
+        };
+        using Process p = Process.Start(psi);
+        p.ErrorDataReceived += (s, e) => { };
+        p.BeginErrorReadLine();
+        foreach (string c in commands) p.StandardInput.WriteLine(c);
+        p.StandardInput.Close();
+        string output = p.StandardOutput.ReadToEnd();
+        Assert.True(p.WaitForExit(120000), "the program did not end");
+        return (p.ExitCode, output);
+    }
+}
