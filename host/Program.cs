@@ -38,6 +38,8 @@ public static class Host
     public static void Start(string dataFolder, string server)
     {
         Application.SetDataFolder(dataFolder);
+        Application.version = "1.241"; // the build's version: the newest the code knows (the editor's save marks files 1.241)
+        InstallStreamingAssets();
         LayerMask.layerNames[8] = "Unit";// the project's own layers (Unity's tag manager)
         LayerMask.layerNames[9] = "Player";
         string[] hostPort = server.Split(':');
@@ -49,7 +51,35 @@ public static class Host
         EngineLoop.Run(30, FrameTime);
     }
 
-    // One command: step [n] | click <path or label> | key down|up <KeyCode> | type <path> <text> | show | quit
+    // The player ships StreamingAssets with the program: the files beside the program go to Application.streamingAssetsPath.
+    static void InstallStreamingAssets()
+    {
+        string from = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        if (!Directory.Exists(from)) return;
+        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(Application.streamingAssetsPath, Path.GetRelativePath(from, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(file, to, true);
+        }
+    }
+
+    // Runs n frames. While the game is connecting to or connected with its server, each frame takes its real time (as in
+    // the player), so that the server's replies arrive between frames.
+    static readonly System.Reflection.FieldInfo[] online = new[] { "isConnectState", "isRunSuccessfully" }
+        .Select(f => typeof(ClientControl).GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)).ToArray();
+    static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            EngineLoop.Step(FrameTime);
+            if (online.Any(f => (bool)f.GetValue(null)))
+                System.Threading.Thread.Sleep(Math.Max(0, (int)(FrameTime * 1000 - clock.ElapsedMilliseconds)));
+        }
+    }
+
+    // One command: step [n] | click <path or label> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> (screen pixels) | show | quit
     public static string Run(string line)
     {
         string[] w = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
@@ -58,18 +88,18 @@ public static class Host
         switch (w[0])
         {
             case "step":
-                EngineLoop.Run(rest == "" ? 1 : int.Parse(rest), FrameTime);
+                Frames(rest == "" ? 1 : int.Parse(rest));
                 return "";
             case "click":
-                Button b = Find<Button>(rest);
+                IPointerClickHandler b = (IPointerClickHandler)Find<Button>(rest) ?? Find<Toggle>(rest);
                 if (b == null) return "no button: " + rest + "\n";
                 b.OnPointerClick(new PointerEventData(EventSystem.current));
-                EngineLoop.Run(10, FrameTime);
+                Frames(10);
                 return "";
             case "key":
                 string[] k = rest.Split(' ');
                 Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), k[1]), k[0] == "down");
-                EngineLoop.Run(2, FrameTime);
+                Frames(2);
                 return "";
             case "type":
                 string[] t = rest.Split(' ', 2);
@@ -77,6 +107,11 @@ public static class Host
                 if (f == null) return "no input field: " + t[0] + "\n";
                 f.text = t.Length > 1 ? t[1] : "";
                 f.onEndEdit.Invoke(f.text);
+                Frames(2);
+                return "";
+            case "pointer":
+                string[] xy = rest.Split(' ');
+                Input.SetMousePosition(new Vector3(float.Parse(xy[0]), float.Parse(xy[1]), 0));
                 EngineLoop.Run(2, FrameTime);
                 return "";
             case "show":
@@ -85,7 +120,7 @@ public static class Host
                 Application.Quit();
                 return "";
         }
-        return "commands: step [n] | click <path or label> | key down|up <KeyCode> | type <path> <text> | show | quit\n";
+        return "commands: step [n] | click <path or label> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> | show | quit\n";
     }
 
     static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
@@ -106,6 +141,11 @@ public static class Host
             sb.Append(PathOf(x.transform)).Append(": ").Append(x.text.Replace("\n", " / ")).Append('\n');
         foreach (InputField x in UnityEngine.Object.FindObjectsOfType<InputField>())
             sb.Append(PathOf(x.transform)).Append(" [input]: ").Append(x.text).Append('\n');
+        foreach (SpriteRenderer x in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(x => x.enabled && x.sprite != null))
+            sb.Append(PathOf(x.transform)).Append(" [sprite]: ").Append(x.sprite.name).Append(" at ")
+              .Append(x.transform.position.x.ToString("0.##")).Append(", ").Append(x.transform.position.y.ToString("0.##")).Append('\n');
+        foreach (Toggle x in UnityEngine.Object.FindObjectsOfType<Toggle>())
+            sb.Append(PathOf(x.transform)).Append(" [toggle]: ").Append(x.isOn ? "on" : "off").Append('\n');
         return sb.ToString();
     }
 }

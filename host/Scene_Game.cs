@@ -7,7 +7,28 @@ public static partial class Scenes
     static void Game_()
     {
         Transform canvas = Common();
-        new GameObject("Game", typeof(Game));
+        Camera cam = Camera.main;
+        cam.transform.position = new Vector3(0f, 0f, -10f);
+        cam.gameObject.AddComponent<GameCamera>();
+
+        GameObject g = new GameObject("Game", typeof(Game));
+        g.GetComponent<Game>().gameTime = g.AddComponent<GameTime>();
+
+        UI_Game ui = Add<UI_Game>(canvas, "UI_Game");
+        Transform u = ui.transform;
+        Add<UI_GameResourcePanel>(u, "Resources");
+        ui.gameTimeText = Label(u, "GameTimeText", "");
+        ui.deathNumberText = Label(u, "DeathNumberText", "");
+        ui.iwGOImage = Add<Image>(u, "IWGameOver");
+        ui.iwGOImage.enabled = false;
+        ui.hpPanel = Add<UI_HP>(u, "HP");
+        ui.hpPanel.panel = Add<Image>(ui.hpPanel.transform, "Panel").gameObject;
+        ui.hpPanel.hpSlider = Add<Slider>(ui.hpPanel.panel.transform, "HPSlider");
+        ui.hpPanel.hpText = Label(ui.hpPanel.panel.transform, "HPText", "");
+        ui.hpPanel.panel.SetActive(false);
+        ui.vkm = Add<UI_VirtualKeyManager>(u, "VirtualKeys");
+        ui.vkm.gameObject.SetActive(false);
+
         canvas.gameObject.SetActive(true);
     }
 }

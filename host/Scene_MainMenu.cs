@@ -55,6 +55,43 @@ public static partial class Scenes
         net.sp.grid = Add<GridLayoutGroup>(net.sp.transform, "Grid");
         net.infoText = Label(net.transform, "InfoText", "");
 
+        // 皮肤: the current skin's widget on the menu, and the skin panel it opens (the widget moves into the panel)
+        UI_Widget sw = Add<UI_Widget>(m, "SkinWidget");
+        sw.images = new[] { Add<Image>(sw.transform, "Image") };
+        UI_SkinPanel skp = Add<UI_SkinPanel>(canvas, "SkinPanel");
+        skp.gameObject.SetActive(false);
+        skp.widget = sw;
+        skp.grid = Add<GridLayoutGroup>(skp.transform, "Grid");
+        skp.leftButton = Btn(skp.transform, "Left", "<");
+        skp.rightButton = Btn(skp.transform, "Right", ">");
+        Btn(skp.transform, "Close", "关闭", skp.OpenOrClose);
+        Btn(m, "Skin", "皮肤", skp.OpenOrClose);
+
+        // 用户: the login button with the user's icon and name (logs in at start); its old info panel stays closed
+        UI_UserPanel up = Add<UI_UserPanel>(m, "User");
+        up.gameHall = gh;
+        up.userButton = Btn(up.transform, "UserButton", "");
+        up.iconImage = Add<Image>(up.userButton.transform, "Icon");
+        up.nameText = up.userButton.transform.Find("Text").GetComponent<Text>();
+        up.nameText.gameObject.name = "NameText";
+        up.genuineText = Label(up.transform, "GenuineText", "正版");
+        GameObject info = Add<Image>(up.transform, "InfoPanel").gameObject;
+        info.SetActive(false);
+        up.infoPanel = info;
+        up.iconImage_I = Add<Image>(info.transform, "Icon");
+        up.iconButton_I = up.iconImage_I.gameObject.AddComponent<Button>();
+        up.nameIF = Add<InputField>(info.transform, "NameInput");
+        up.returnButton = Btn(info.transform, "Return", "返回");
+        up.saveButton = Btn(info.transform, "Save", "保存");
+        up.quitButton = Btn(info.transform, "Quit", "退出登入");
+        up.gameSelectButton = Btn(info.transform, "SelectGame", "选择我的游戏");
+        up.openGameButton = Btn(info.transform, "OpenGame", "打开");
+        up.deleteGameButton = Btn(info.transform, "DeleteGame", "删除");
+        up.reGameDataButton = Btn(info.transform, "ReGameData", "重置数据");
+        up.editGameButton = Btn(info.transform, "EditGame", "编辑");
+        up.gameIconImage = Add<Image>(info.transform, "GameIcon");
+        up.gameNameText = Label(info.transform, "GameName", "");
+
         canvas.gameObject.SetActive(true);
     }
 }

@@ -33,7 +33,7 @@ public static partial class Scenes
 
     static Button Btn(Transform parent, string name, string label, UnityAction onClick = null)
     {
-        Add<Image>(parent, name);
+        Add<Image>(parent, name).sprite = Resources.Load<Sprite>("UI/Button");
         Button b = parent.Find(name).gameObject.AddComponent<Button>();
         Label(b.transform, "Text", label);
         if (onClick != null) b.onClick.AddListener(onClick);

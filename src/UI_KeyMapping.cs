@@ -36,8 +36,8 @@ public class UI_KeyMapping : MonoBehaviour
         for (int i = 0; i < allKeys.Length; i++)
         {
             KeyCode kc = allKeys[i];
-            // 鼠标按键用来点击面板，不记录
-            if (kc == KeyCode.None || (kc >= KeyCode.Mouse0 && kc <= KeyCode.Mouse6))
+            // 鼠标按键用来点击面板，AnyKey不是具体的按键，不记录
+            if (kc == KeyCode.None || kc == KeyCode.AnyKey || (kc >= KeyCode.Mouse0 && kc <= KeyCode.Mouse6))
             {
                 continue;
             }

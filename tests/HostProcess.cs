@@ -17,7 +17,13 @@ public static class HostProcess
 
     public static (int exitCode, string output) Run(string dataFolder, params string[] commands)
     {
-        var psi = new ProcessStartInfo("dotnet", "\"" + typeof(Host).Assembly.Location + "\" --data \"" + dataFolder + "\" --server 127.0.0.1:1")
+        return RunOnline(dataFolder, "127.0.0.1:1", commands);
+    }
+
+    // The same, with the game's server at the given address (HOST:PORT).
+    public static (int exitCode, string output) RunOnline(string dataFolder, string server, params string[] commands)
+    {
+        var psi = new ProcessStartInfo("dotnet", "\"" + typeof(Host).Assembly.Location + "\" --data \"" + dataFolder + "\" --server " + server)
         {
             RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
             StandardOutputEncoding = System.Text.Encoding.UTF8,

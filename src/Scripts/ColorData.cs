@@ -10,6 +10,8 @@ public class ColorData
     public int b;
     public int a;
 
+    public ColorData() { }
+
     public ColorData(int r, int g, int b, int a)
     {
         this.r = r;

@@ -415,7 +415,6 @@ public class ClientControl : MonoBehaviour
             {
                 ClientControl.reConnectMainServerTime = 5f;
             }
-            socket.Shutdown(SocketShutdown.Both);
             socket.Close();
 
             return;
@@ -478,7 +477,7 @@ public class ClientControl : MonoBehaviour
                 int receivedDataNum = readSocket.Receive(readByteArray);
                 if (receivedDataNum <= 0)
                 {
-                    Close(true);
+                    if (readSocket == clientSocket) Close(true);
                     break;
                 }
                 readTime_ = 0;
@@ -502,7 +501,7 @@ public class ClientControl : MonoBehaviour
         readThreadCount--;
         sriList.Clear();
         Debug.Log("停止接收信息！" + readThreadCount);
-        if (isRunSuccessfully)
+        if (isRunSuccessfully && readSocket == clientSocket)
         {
             ClientControl.Close(true);
         }
@@ -933,12 +932,13 @@ public class ClientControl : MonoBehaviour
         {
             if (clientSocket != null)
             {
-                if (clientSocket.Connected)
+                Socket closing = clientSocket;
+                clientSocket = null;//先置空: 读取线程据此判断是否为当前连接
+                if (closing.Connected)
                 {
-                    GetInstance().sr.DeleteSocketReceiveInfo(clientSocket);
-                    clientSocket.Shutdown(SocketShutdown.Both);
-                    clientSocket.Close();
-                    clientSocket = null;
+                    GetInstance().sr.DeleteSocketReceiveInfo(closing);
+                    closing.Shutdown(SocketShutdown.Both);
+                    closing.Close();
                 }
             }
             isRun = false;

@@ -14,6 +14,8 @@
 //   "fields": a field or settable property of that name (public or not). Values for GameObject / Component members
 //   (and arrays / lists of them) are object paths: "." this object, "a/b" a path below it, ".." its parent,
 //   "@" the view's root, "@a/b" a path below the root; a component member gets GetComponent of its type there.
+//   A UnityEvent member (e.g. a Button's "onClick") takes a list of persistent calls "path:Component.Method"
+//   (e.g. "@:UI_InfoBox.Close"), run on click before the runtime listeners.
 //   Sprite / Texture2D / AudioClip members take a resource path. Vector2/3/4, Color and Rect take arrays of numbers,
 //   enums a name or a number; anything else is read with System.Text.Json (fields included).
 using System;
@@ -138,6 +140,18 @@ namespace UnityEngine
             }
             if (type == typeof(Sprite) || type == typeof(Texture2D) || type == typeof(Texture) || type == typeof(AudioClip))
                 return Load(v.GetString(), type);
+            if (type == typeof(Events.UnityEvent))
+            {
+                var ev = new Events.UnityEvent();
+                foreach (var call in v.EnumerateArray().Select(x => x.GetString()))
+                {
+                    int colon = call.IndexOf(':'), dot = call.LastIndexOf('.');
+                    var go = Resolve(call.Substring(0, colon), self, root) ?? throw new InvalidDataException("View path not found: " + call + " from " + self.name);
+                    var target = go.GetComponent(FindType(call.Substring(colon + 1, dot - colon - 1))) ?? throw new InvalidDataException("View: no target for " + call);
+                    ev.AddPersistentCall(target, call.Substring(dot + 1));
+                }
+                return ev;
+            }
             if (type.IsArray && v.ValueKind == JsonValueKind.Array && IsLink(type.GetElementType()))
             {
                 var items = v.EnumerateArray().Select(x => Convert(x, type.GetElementType(), self, root)).ToArray();

@@ -104,17 +104,20 @@ namespace UnityEngine
             foreach (var c in own) { var s = shapes[c]; minHalf = Math.Min(minHalf, Math.Min(s.h.x, s.h.y)); }
             minHalf = Math.Max(minHalf, 0.01f);
             int n = Mathf.Clamp((int)Math.Ceiling((rb.velocity * step).magnitude / minHalf), 1, 20);
+            // x then y, each resolved along its own axis, so that a body sliding over a row of boxes does not catch on their seams
             for (int i = 0; i < n; i++)
             {
                 var d = rb.velocity * (step / n);
-                if (d != Vector2.zero) rb.transform.position += (Vector3)d;
-                if (own.Count > 0) Resolve(rb, own, others, bodyOf, shapes);
+                if (d.x != 0f) rb.transform.position += new Vector3(d.x, 0f, 0f);
+                if (own.Count > 0) Resolve(rb, own, others, bodyOf, shapes, 0, d);
+                if (d.y != 0f) rb.transform.position += new Vector3(0f, d.y, 0f);
+                if (own.Count > 0) Resolve(rb, own, others, bodyOf, shapes, 1, d);
             }
             foreach (var c in own) shapes[c] = c.WorldShape();
         }
 
         // Push the body out of the solid colliders it went into, deepest first, and take away the speed into them.
-        static void Resolve(Rigidbody2D rb, List<Collider2D> own, List<Collider2D> others, Dictionary<Collider2D, Rigidbody2D> bodyOf, Dictionary<Collider2D, Shape2D> shapes)
+        static void Resolve(Rigidbody2D rb, List<Collider2D> own, List<Collider2D> others, Dictionary<Collider2D, Rigidbody2D> bodyOf, Dictionary<Collider2D, Shape2D> shapes, int axis, Vector2 moved)
         {
             for (int iter = 0; iter < 8; iter++)
             {
@@ -126,7 +129,7 @@ namespace UnityEngine
                     var sa = a.WorldShape();
                     foreach (var b in others)
                     {
-                        float depth = Contact(sa, shapes[b], out var nrm);
+                        float depth = ContactOnAxis(sa, shapes[b], axis, moved, out var nrm);
                         if (depth <= best || !Blocks(a, b, nrm)) continue;
                         best = depth; ba = a; bb = b; bn = nrm;
                     }
@@ -154,6 +157,29 @@ namespace UnityEngine
                     rb.velocity = v;
                 }
             }
+        }
+
+        // Two boxes that meet only at a corner (no side overlaps the other's by more than a hair) do not touch.
+        static bool CornerOnly(in Shape2D a, in Shape2D b)
+        {
+            if (a.circle || b.circle) return false;
+            var d = a.c - b.c;
+            return Math.Max(a.h.x + b.h.x - Math.Abs(d.x), a.h.y + b.h.y - Math.Abs(d.y)) <= 1e-4f;
+        }
+
+        // Two boxes: the penetration along the axis just moved, if that move made it (the other axis overlapping by more than a hair);
+        // on the x pass other overlaps wait for the y pass, which pushes them out the shortest way. Circles: as Contact.
+        static float ContactOnAxis(in Shape2D a, in Shape2D b, int axis, Vector2 moved, out Vector2 n)
+        {
+            if (a.circle || b.circle) return Contact(a, b, out n);
+            const float hair = 1e-4f;
+            var d = a.c - b.c;
+            float ox = a.h.x + b.h.x - Math.Abs(d.x), oy = a.h.y + b.h.y - Math.Abs(d.y);
+            n = Vector2.zero;
+            if (ox <= hair || oy <= hair) return 0f;
+            if (axis == 0 && ox <= Math.Abs(moved.x) + hair) { n = new Vector2(d.x >= 0f ? 1f : -1f, 0f); return ox; }
+            if (axis == 1 && oy <= Math.Abs(moved.y) + hair) { n = new Vector2(0f, d.y >= 0f ? 1f : -1f); return oy; }
+            return axis == 0 ? 0f : Contact(a, b, out n);
         }
 
         static PlatformEffector2D OneWay(Collider2D c)
@@ -207,7 +233,7 @@ namespace UnityEngine
                         if (depth > 0f) now[key] = new Touch { trigger = true };
                         continue;
                     }
-                    bool blocked = depth > -contactOffset && CollisionAllowed(ra, rb) && !passing.Contains(key) && Blocks(a, b, n) && Blocks(b, a, -n);
+                    bool blocked = depth > -contactOffset && !CornerOnly(shapes[i], shapes[j]) && CollisionAllowed(ra, rb) && !passing.Contains(key) && Blocks(a, b, n) && Blocks(b, a, -n);
                     if (depth > 0f && passing.Contains(key)) stillPassing.Add(key);
                     if (!blocked) continue;
                     var p = ContactPointOf(shapes[i], shapes[j], n);

@@ -59,6 +59,14 @@ public class GameSkinManager
         return instance;
     }
 
+    //需要成就等级才能使用的内置皮肤(未列出的皮肤不需要等级)
+    private static readonly Dictionary<string, int> skinLevelDic = new Dictionary<string, int>
+    {
+        { "Player_Kid", 1 },
+        { "Player_LKid", 2 },
+        { "Player_Robot", 3 },
+    };
+
     private List<GameSkin> gsList = new List<GameSkin>();
     private GameSkin current;
 
@@ -83,6 +91,7 @@ public class GameSkinManager
             gs.name = ads[i].name;
             gs.text = string.Empty;
             gs.ad = ads[i];
+            skinLevelDic.TryGetValue(gs.name, out gs.al);
             GameSkinData data = InternalData.Load<GameSkinData>("[GSD_" + gs.name + "]");
             if (data != null && data.color != null)
                 gs.SetColor(data.color.ToColor());

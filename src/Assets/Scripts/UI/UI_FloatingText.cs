@@ -108,7 +108,7 @@ public class UI_FloatingText : MonoBehaviour
     [FunctionInfoAttribute(Name = "设置内容", Text = "设置·的内容为·")]
     public void SetText(string content)
     {
-        text.text = content;
+        text.text = TextData.GetText(content);
     }
 
     [FunctionInfoAttribute(Name = "内容", Text = "·的内容", Type = "R")]

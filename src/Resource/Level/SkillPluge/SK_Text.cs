@@ -22,7 +22,7 @@ public class SK_Text : Skill
 	public override void OnEnter_Unit(Unit unit)
 	{
 		if(collideUnit) return;
-		if(text.Equals(string.Empty)) return;
+		if(string.IsNullOrEmpty(text)) return;
 
 		if(!describe)
 		{
@@ -33,7 +33,7 @@ public class SK_Text : Skill
 		describe.SetSize(new Vector2(450, 250));
 		describe.SetLabelFontSize(labelFontSize);
 		describe.SetTextFontSize(textFontSize);
-		if(!labelText.Equals("@Name")) describe.SetText(labelText, text);
+		if(labelText != null && !labelText.Equals("@Name")) describe.SetText(labelText, text);
 		collideUnit = unit;
 	}
 

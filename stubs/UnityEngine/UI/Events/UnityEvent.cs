@@ -1,5 +1,6 @@
 // Stand-in for Unity: UnityEngine.Events (UnityAction delegates, UnityEvent and UnityEvent<T0>): runtime listeners invoked in order.
 // Instantiate copies an event without its listeners (the listener list is readonly, so the copy keeps its own empty one), as Unity does.
+// Calls set in a view (Unity's persistent calls: a component and a method name) are copied with it and run before the listeners.
 using System;
 using System.Collections.Generic;
 
@@ -12,10 +13,27 @@ namespace UnityEngine.Events
     public class UnityEvent
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
+        List<PersistentCall> persistentCalls = new List<PersistentCall>();
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
         public void RemoveListener(UnityAction call) { listeners.RemoveAll(l => l == call); }
-        public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
+        public void Invoke()
+        {
+            foreach (var p in persistentCalls.ToArray()) p.Invoke();
+            foreach (var l in listeners.ToArray()) l();
+        }
+        internal void AddPersistentCall(Object target, string method) { persistentCalls.Add(new PersistentCall { target = target, method = method }); }
+    }
+
+    [Serializable]
+    internal class PersistentCall
+    {
+        public Object target;
+        public string method;
+        internal void Invoke()
+        {
+            target.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(target, null);
+        }
     }
 
     [Serializable]

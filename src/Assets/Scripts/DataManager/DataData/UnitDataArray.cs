@@ -37,13 +37,21 @@ public class UnitDataArray : DataArray
         ud.maxPlaceNumber = 0;
         AddInternalData(ud);
 
+        ud = Create("Origin", "起点", "系统", "Unit", "Origin", null, 64, 64, null);
+        ud.colliderData.collisionMode = ColliderData.CollisionMode.Trigger;
+        ud.maxPlaceNumber = 1;
+        AddInternalData(ud);
+
+        ud = Create("Brick", "砖块", "地形", "Unit", "Brick", null, 64, 64, Data.TT_OBSTACLE);
+        AddInternalData(ud);
+
         ud = Create("Brick_Danger", "危险砖块", "地形", "Unit", string.Empty, "Brick_Danger", 64, 64, Data.TT_OBSTACLE, "SK_CollisionFall");
         AddInternalData(ud);
 
         ud = Create("Brick_Hide", "隐藏砖块", "地形", "Unit", "Brick", null, 64, 64, Data.TT_OBSTACLE, "SK_InitialHiding", "SK_CollisionShow");
         AddInternalData(ud);
 
-        ud = Create("Spikes", "尖刺", "陷阱", "Unit", "Spikes", null, 64, 64, Data.TT_OBSTACLE, "SK_CollisionDeath");
+        ud = Create("Spikes", "尖刺", "陷阱", "Unit", "Spikes", null, 64, 64, Data.TT_OBSTACLE, "SK_CollisionDamage");
         AddInternalData(ud);
 
         ud = Create("Spring", "弹簧", "机关", "Unit", "Spring", null, 64, 64, Data.TT_OBSTACLE, "SK_Spring");
@@ -60,6 +68,10 @@ public class UnitDataArray : DataArray
         AddInternalData(ud);
 
         ud = Create("GameLoader", "游戏入口", "机关", "Unit", "GameLoader", null, 64, 64, null, "SK_LoadGame");
+        ud.colliderData.collisionMode = ColliderData.CollisionMode.Trigger;
+        AddInternalData(ud);
+
+        ud = Create("Exit", "出口", "机关", "Unit", "Exit", null, 64, 64, null, "SK_Win");
         ud.colliderData.collisionMode = ColliderData.CollisionMode.Trigger;
         AddInternalData(ud);
 

@@ -79,6 +79,7 @@ public class UI_GameEditor : MonoBehaviour
 
     private void Start()
     {
+        ge = GameEditor.GetInstance();
         autoBackupTime = ExtendedSetInfoData.GetInstance().autoBackupTime;
         sgp.E_OnClose += OnCloseSGP;
         if (GameData.GetInstance().Gatd.IsEditorLevel())

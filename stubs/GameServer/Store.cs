@@ -1,0 +1,67 @@
+// Stand-in for the game's online server (not in the project): what it keeps, in its store folder.
+//   store.json  users, device keys, follows, favourites, games' server records, rankings, likes, messages, tags, saves
+//   Games/AG_<id>/...  the uploaded game files, as the editor sent them
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+public class Store
+{
+    public class User
+    {
+        public JObject info;                                    // UserInfo as the client sent it
+        public List<string> follows = new List<string>();       // users this user follows
+        public Dictionary<string, List<string>> favourites = new Dictionary<string, List<string>>(); // folder -> game ids ("PR": played)
+        public Dictionary<string, string> saves = new Dictionary<string, string>(); // cloud save: key -> json
+    }
+
+    public class Game
+    {
+        public string id, user, createTime, updateTime, gidJson, egidJson, gadJson;
+        public int downloads, clearances;
+        public long fileSize;
+        public List<string> likes = new List<string>(), disLikes = new List<string>(), tags = new List<string>();
+        public List<JObject> ranking = new List<JObject>();     // ClearanceInfo: u, n, t, d, v, cc, ct (best per user)
+    }
+
+    public Dictionary<string, User> users = new Dictionary<string, User>();
+    public Dictionary<string, string> deviceKeys = new Dictionary<string, string>();   // device key -> user id
+    public Dictionary<string, string> loginCodes = new Dictionary<string, string>();   // login code -> user id
+    public Dictionary<string, Game> games = new Dictionary<string, Game>();
+    public Dictionary<string, List<JObject>> messages = new Dictionary<string, List<JObject>>(); // "game/level" -> PMInfo
+
+    [JsonIgnore] public string folder;
+    [JsonIgnore] public string GamesFolder => Path.Combine(folder, "Games");
+
+    public Store() { }
+
+    public Store(string folder)
+    {
+        this.folder = folder;
+        Directory.CreateDirectory(GamesFolder);
+        string file = Path.Combine(folder, "store.json");
+        if (File.Exists(file)) JsonConvert.PopulateObject(File.ReadAllText(file), this);
+    }
+
+    public void Save()
+    {
+        File.WriteAllText(Path.Combine(folder, "store.json"), JsonConvert.SerializeObject(this, Formatting.Indented));
+    }
+
+    public User GetUser(string id)
+    {
+        return id != null && users.TryGetValue(id, out User u) ? u : null;
+    }
+
+    public Game GetGame(string id)
+    {
+        return id != null && games.TryGetValue(id, out Game g) ? g : null;
+    }
+
+    public static string Now()
+    {
+        return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+    }
+}

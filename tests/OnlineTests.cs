@@ -1,0 +1,152 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+// Online: the server stand-in (stubs/GameServer) on a free loopback port, and the program talking to it.
+public class OnlineTests
+{
+    static GameServer StartServer(string store = null)
+    {
+        var server = new GameServer(store ?? HostProcess.NewDataFolder());
+        server.Start(0);
+        return server;
+    }
+
+    // The client's frame: "[L]" + length + "[T]{}[T]" + JsonTI; the reply is one frame of JsonTI.
+    class Client : IDisposable
+    {
+        readonly Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        public Client(int port) { s.Connect("127.0.0.1", port); }
+        public JObject Ask(object request)
+        {
+            s.Send(SocketReceive.GetSendBytes("[T]{}[T]" + JObject.FromObject(request)));
+            byte[] head = Read(7);
+            return JObject.Parse(Encoding.UTF8.GetString(Read(BitConverter.ToInt32(head, 3))));
+        }
+        byte[] Read(int n)
+        {
+            byte[] b = new byte[n];
+            for (int got = 0; got < n;) got += s.Receive(b, got, n - got, SocketFlags.None);
+            return b;
+        }
+        public void Dispose() { s.Close(); }
+    }
+
+    static JObject Ask(GameServer server, object request)
+    {
+        using var c = new Client(server.Port);
+        return c.Ask(request);
+    }
+
+    static string LogIn(GameServer server, string deviceKey)
+    {
+        return (string)Ask(server, new { type = "[UI]", content = deviceKey })["userInfo"]["id"];
+    }
+
+    // Uploads a game folder the way FileTransfer does: the folder, then each file, the last one marked isEnd.
+    static JObject Upload(GameServer server, string id, string user, string name)
+    {
+        var gid = new GameInfoData { id = id, user = user, name = name, author = "A" };
+        string gidLine = XJson.XEncrypt(XJson.ToJson(new JsonData { type = "GameInfoData", id = id, json = XJson.ToJson(gid) }));
+        using var c = new Client(server.Port);
+        c.Ask(new { type = "<GFT>", fti = new { isDirectory = true, name = "AG_" + id } });
+        c.Ask(new { type = "<GFT>", fti = new { path = "AG_" + id, name = "GameInfoData.gid", data = Encoding.UTF8.GetBytes(gidLine) } });
+        return c.Ask(new { type = "<GFT>", fti = new { path = "AG_" + id + "/Sprite", name = "a.png", data = new byte[] { 1, 2, 3 }, isEnd = true } });
+    }
+
+    [Fact]
+    public void LogIn_EditProfile_LogOut_FromTheMainMenu()
+    {
+        GameServer server = StartServer();
+        var (code, output) = HostProcess.RunOnline(HostProcess.NewDataFolder(), "127.0.0.1:" + server.Port,
+            "step 180", "click 取消", "show",
+            "click Canvas/MainMenu/User/UserButton", "step 60", "type NameInput 甲", "click 保存", "step 120", "show",
+            "click 退出登入", "show", "quit");
+        server.Stop();
+        Assert.Equal(0, code);
+        string[] screens = output.Split("scene: ");
+        Assert.Contains("User/UserButton/NameText: 玩家1", screens[1]);
+        Assert.Contains("User/UserButton/NameText: 甲", screens[2]);
+        Assert.Contains("信息保存结束", screens[2]);
+        Assert.Contains("User/UserButton/NameText: 未登入", screens[3]);
+    }
+
+    [Fact]
+    public void ServerDown_TheLoginShowsTheCodesOwnErrorText()
+    {
+        var (code, output) = HostProcess.Run(HostProcess.NewDataFolder(), "step 500", "show", "quit");
+        Assert.Equal(0, code);
+        Assert.Contains("UI_InfoBox(Clone)/Label: 连接服务器失败！", output);
+        Assert.Contains("服务器可能处于维护状态或者炸了,请稍后再试...", output);
+    }
+
+    [Fact]
+    public void UploadedGame_IsFound_Downloaded_Ranked_Liked_AndMessaged()
+    {
+        string store = HostProcess.NewDataFolder();
+        GameServer server = StartServer(store);
+        string a = LogIn(server, "device-A"), b = LogIn(server, "device-B");
+        Assert.NotEqual(a, b);
+        Assert.Equal(a, LogIn(server, "device-A"));
+        Assert.False(Upload(server, "g1", a, "跳跳乐").ContainsKey("error"));
+
+        JObject found = Ask(server, new { type = "[FAGF]", gffi = new { name = "跳跳" } });
+        Assert.Single(found["gfia"]["gfis"]);
+        GameFileInfo gfi = found["gfia"]["gfis"][0].ToObject<GameFileInfo>();
+        Assert.Equal("跳跳乐", gfi.GetData<GameInfoData>(gfi.gidJson).name);
+        Assert.Empty(Ask(server, new { type = "[FAGF]", gffi = new { name = "没有" } })["gfia"]["gfis"]);
+
+        using (var c = new Client(server.Port))
+        {
+            var got = new[] { c.Ask(new { type = "[GFT_DATA]", content = "g1", url = "Games/AG_g1" }) }.ToList();
+            while (got.Last()["fti"] != null) got.Add(c.Ask(new { type = "[GFT_DATA]" }));
+            FileTransferInfo png = got.Select(r => r["fti"]?.ToObject<FileTransferInfo>()).First(f => f?.name == "a.png");
+            Assert.Equal("AG_g1/Sprite", png.path);
+            Assert.Equal(new byte[] { 1, 2, 3 }, png.data);
+        }
+
+        Ask(server, new { type = "<SGI_C>", content = "g1", userInfo = new { id = a }, ci = new { time = 20f } });
+        JObject win = Ask(server, new { type = "<SGI_C>", content = "g1", userInfo = new { id = b }, ci = new { time = 12.5f } });
+        Assert.Equal("UREC", (string)win["content"]);
+        RankingList rl = win["rl"].ToObject<RankingList>();
+        Assert.Equal(new[] { "玩家2", "玩家1" }, rl.cis.Select(ci => ci.n));
+        Assert.Equal(1, rl.playerRanking);
+
+        Assert.Equal("Y", (string)Ask(server, new { type = "<Like>", label = "g1", content = b })["content"]);
+        Ask(server, new { type = "<PM>", content = "e1&L1&" + JObject.FromObject(new { content = "好玩", userID = b, x = 1f, y = 2f }) });
+        server.Stop();
+
+        server = StartServer(store);   // what it was sent is kept in its folder
+        ServerGameInfo sgi = Ask(server, new { type = "[SGI]", content = "g1", userID = a })["sgi"].ToObject<ServerGameInfo>();
+        Assert.Equal(1, sgi.like);
+        Assert.Equal("玩家2", sgi.wri.worldRecordName);
+        JObject pm = Ask(server, new { type = "[PM]", content = "e1/L1", label = "L1" });
+        Assert.Equal("好玩", XJson.ToObject<PlayerMessage.PMInfo>((string)pm["contents"][0]).content);
+        server.Stop();
+    }
+
+    [Fact]
+    public void ServerRules_RejectBadPaths_UnknownGames_AndKeepCloudSaves()
+    {
+        GameServer server = StartServer();
+        string a = LogIn(server, "device-A");
+        using (var c = new Client(server.Port))
+        {
+            c.Ask(new { type = "<GFT>", fti = new { isDirectory = true, name = "AG_g2" } });
+            Assert.Equal("文件路径无效", (string)c.Ask(new { type = "<GFT>", fti = new { path = "AG_g2/../..", name = "x", value = "x" } })["error"]);
+        }
+        Assert.Equal("N", (string)Ask(server, new { type = "[GFT_DATA]", content = "none" })["content"]);
+        Upload(server, "g3", a, "x");
+        Assert.Equal("不能覆盖其他用户的游戏", (string)Upload(server, "g3", LogIn(server, "device-B"), "y")["error"]);
+
+        Assert.False(Ask(server, new { type = "<SAVE>", userID = a, ssd = new { key = "k", json = "{\"time\":700}" } }).ContainsKey("error"));
+        JObject save = Ask(server, new { type = "[SAVE]", userID = a });
+        Assert.Equal("{\"time\":700}", (string)save["ssda"]["ssds"][0]["json"]);
+        Assert.Empty(Ask(server, new { type = "[NOPE]" }));
+        server.Stop();
+    }
+}
