@@ -79,7 +79,7 @@ public static class Host
         }
     }
 
-    // One command: step [n] | click <path or label> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> (screen pixels) | show | quit
+    // One command: step [n] | click <path or label> | rclick <path or label> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> (screen pixels) | show | quit
     public static string Run(string line)
     {
         string[] w = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
@@ -91,9 +91,18 @@ public static class Host
                 Frames(rest == "" ? 1 : int.Parse(rest));
                 return "";
             case "click":
-                IPointerClickHandler b = (IPointerClickHandler)Find<Button>(rest) ?? Find<Toggle>(rest);
+                PointerEventData click = new PointerEventData(EventSystem.current);
+                IPointerClickHandler b = (IPointerClickHandler)Find<Button>(rest) ?? Find<Toggle>(rest) ?? (IPointerClickHandler)Find<Dropdown>(rest) ?? FindLink(rest, click);
                 if (b == null) return "no button: " + rest + "\n";
-                b.OnPointerClick(new PointerEventData(EventSystem.current));
+                b.OnPointerClick(click);
+                Frames(10);
+                return "";
+            case "rclick":// the right mouse button (pointer id -2) pressed and released on an object
+                Component r = (Component)Find<Button>(rest) ?? Find<Text>(rest);
+                if (r == null) return "no object: " + rest + "\n";
+                PointerEventData right = new PointerEventData(EventSystem.current) { pointerId = -2 };
+                foreach (IPointerDownHandler h in r.GetComponents<IPointerDownHandler>()) h.OnPointerDown(right);
+                foreach (IPointerUpHandler h in r.GetComponents<IPointerUpHandler>()) h.OnPointerUp(right);
                 Frames(10);
                 return "";
             case "key":
@@ -120,7 +129,7 @@ public static class Host
                 Application.Quit();
                 return "";
         }
-        return "commands: step [n] | click <path or label> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> | show | quit\n";
+        return "commands: step [n] | click <path or label> | rclick <path or label> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> | show | quit\n";
     }
 
     static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
@@ -131,6 +140,26 @@ public static class Host
         T[] all = UnityEngine.Object.FindObjectsOfType<T>();
         return all.FirstOrDefault(c => PathOf(c.transform) == key || PathOf(c.transform).EndsWith("/" + key))
             ?? all.FirstOrDefault(c => c.GetComponentsInChildren<Text>().Any(x => x.text == key));
+    }
+
+    // A link "<a href=x>label</a>" in a clickable text, by its label: the pointer goes to the middle of the label, the
+    // text's characters taken as spread evenly over its rect.
+    static IPointerClickHandler FindLink(string label, PointerEventData e)
+    {
+        var link = new System.Text.RegularExpressions.Regex(@"<a href=[^>\s]+>(.*?)</a>");
+        var tag = new System.Text.RegularExpressions.Regex(@"<[^>]*>");
+        foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>().Where(x => x.enabled && x is IPointerClickHandler))
+            foreach (System.Text.RegularExpressions.Match m in link.Matches(t.text))
+            {
+                if (tag.Replace(m.Groups[1].Value, "").Trim() != label) continue;
+                int start = tag.Replace(t.text.Substring(0, m.Index), "").Length, len = tag.Replace(t.text, "").Length;
+                int mid = start + tag.Replace(m.Groups[1].Value, "").Length / 2;
+                Rect rc = t.rectTransform.rect;
+                Vector3 p = t.rectTransform.TransformPoint(new Vector3(rc.x + (mid + 0.5f) / len * rc.width, rc.center.y, 0));
+                e.position = new Vector2(p.x, p.y);
+                return (IPointerClickHandler)t;
+            }
+        return null;
     }
 
     // The screen: each active object with a text, by path.

@@ -152,6 +152,10 @@ public static partial class Scenes
         ui.oe.se.splitButton = Btn(ui.oe.se.splitPanel.transform, "Split", "分割");
         ui.oe.aue = Add<UI_AudioEditor>(oe, "AudioEditor");
         ui.oe.aue.ap = Add<UI_AudioPlayer>(ui.oe.aue.transform, "Player");
+        ui.oe.aue.ap.playTimeText = Label(ui.oe.aue.ap.transform, "PlayTime", "");
+        ui.oe.aue.ap.playMaxTimeText = Label(ui.oe.aue.ap.transform, "PlayMaxTime", "");
+        ui.oe.aue.ap.playButton = Btn(ui.oe.aue.ap.transform, "Play", "播放");
+        ui.oe.aue.ap.playSlider = Add<Slider>(ui.oe.aue.ap.transform, "PlaySlider");
         ui.oe.aue.setButton = Btn(ui.oe.aue.transform, "Set", "设置");
         ui.oe.ae = Add<UI_AnimationEditor>(oe, "AnimationEditor");
         ui.oe.ae.grid = Add<RectTransform>(ui.oe.ae.transform, "Grid");

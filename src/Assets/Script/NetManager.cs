@@ -201,7 +201,7 @@ public class NetManager : MonoBehaviour
 		try
 		{
 			sk = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-			sk.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.ReuseAddress, true);
+			sk.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 			IPAddress ip = IPAddress.Parse(host);//获取服务器端的IP地址  
 			sk.Bind(new IPEndPoint(ip, port));//绑定端口号
 			sk.Listen(20);//设定最多20个排队连接请求  
@@ -230,7 +230,7 @@ public class NetManager : MonoBehaviour
 			try
 			{
 				connection = sk.Accept();
-				sk.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.ReuseAddress, true);
+				sk.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 			}
 			catch (Exception e)
 			{
@@ -505,7 +505,7 @@ public class NetManager : MonoBehaviour
 			IPAddress ip = IPAddress.Parse(host);
 			serverIEP = new IPEndPoint(ip, port);
 			sk.Connect(serverIEP); //配置服务器IP与端口  	
-            sk.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.ReuseAddress, true);
+            sk.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 			connection = sk;
 			Thread receiveThread = new Thread(Read);
 			receiveThread.Start();

@@ -12,11 +12,6 @@ public class UI_PlayerInfoPanel : MonoBehaviour
     private List<PlayerInfo> list = new List<PlayerInfo>();
     private StringBuilder sb = new StringBuilder();
 
-    void Awake()
-    {
-        ipText.gameObject.SetActive(false);
-    }
-
     void OnDisable()
     {
         ipText.gameObject.SetActive(false);

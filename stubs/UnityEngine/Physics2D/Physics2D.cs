@@ -159,7 +159,7 @@ namespace UnityEngine
             }
         }
 
-        // Two boxes that meet only at a corner (no side overlaps the other's by more than a hair) do not touch.
+        // Two boxes that meet only at a corner (no side overlaps the other's by more than a hair): a touch from above or below.
         static bool CornerOnly(in Shape2D a, in Shape2D b)
         {
             if (a.circle || b.circle) return false;
@@ -227,13 +227,14 @@ namespace UnityEngine
                     var rb = bodyOf[b];
                     if (i == j || ra == rb || (rb != null && a.GetInstanceID() > b.GetInstanceID())) continue;
                     float depth = Contact(shapes[i], shapes[j], out var n);
+                    if (CornerOnly(shapes[i], shapes[j])) n = new Vector2(0f, shapes[i].c.y >= shapes[j].c.y ? 1f : -1f);
                     var key = Key(a, b);
                     if (a.isTrigger || b.isTrigger)
                     {
                         if (depth > 0f) now[key] = new Touch { trigger = true };
                         continue;
                     }
-                    bool blocked = depth > -contactOffset && !CornerOnly(shapes[i], shapes[j]) && CollisionAllowed(ra, rb) && !passing.Contains(key) && Blocks(a, b, n) && Blocks(b, a, -n);
+                    bool blocked = depth > -contactOffset && CollisionAllowed(ra, rb) && !passing.Contains(key) && Blocks(a, b, n) && Blocks(b, a, -n);
                     if (depth > 0f && passing.Contains(key)) stillPassing.Add(key);
                     if (!blocked) continue;
                     var p = ContactPointOf(shapes[i], shapes[j], n);
