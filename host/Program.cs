@@ -112,6 +112,8 @@ public static class Host
                 return "";
             case "type":
                 string[] t = rest.Split(' ', 2);
+                for (int sp = rest.IndexOf(' '); Find<InputField>(t[0]) == null && (sp = rest.IndexOf(' ', sp + 1)) > 0;)
+                    t = new[] { rest.Substring(0, sp), rest.Substring(sp + 1) };// a path or label with spaces: the shortest that names a field
                 InputField f = Find<InputField>(t[0]);
                 if (f == null) return "no input field: " + t[0] + "\n";
                 f.text = t.Length > 1 ? t[1] : "";
@@ -139,7 +141,22 @@ public static class Host
     {
         T[] all = UnityEngine.Object.FindObjectsOfType<T>();
         return all.FirstOrDefault(c => PathOf(c.transform) == key || PathOf(c.transform).EndsWith("/" + key))
-            ?? all.FirstOrDefault(c => c.GetComponentsInChildren<Text>().Any(x => x.text == key));
+            ?? all.FirstOrDefault(c => c.GetComponentsInChildren<Text>().Any(x => x.text == key))
+            ?? all.FirstOrDefault(c => BesideLabel(c.transform, key));
+    }
+
+    // "label/name": the object named name beside a text reading label (e.g. "怪物/ShrinkButton", the + of the 怪物 node);
+    // "part/label": the object inside the part of the screen named part whose own text reads label (e.g. "ObjectSelect/史莱姆").
+    static bool BesideLabel(Transform t, string key)
+    {
+        int i = key.LastIndexOf('/');
+        if (i < 0 || t.parent == null) return false;
+        string a = key.Substring(0, i), b = key.Substring(i + 1);
+        foreach (Transform s in t.parent)
+            if (t.name == b && s.GetComponent<Text>() != null && s.GetComponent<Text>().text == a) return true;
+        foreach (Transform s in t)
+            if (PathOf(t).Contains("/" + a + "/") && s.GetComponent<Text>() != null && s.GetComponent<Text>().text == b) return true;
+        return false;
     }
 
     // A link "<a href=x>label</a>" in a clickable text, by its label: the pointer goes to the middle of the label, the
@@ -172,7 +189,12 @@ public static class Host
             sb.Append(PathOf(x.transform)).Append(" [input]: ").Append(x.text).Append('\n');
         foreach (SpriteRenderer x in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(x => x.enabled && x.sprite != null))
             sb.Append(PathOf(x.transform)).Append(" [sprite]: ").Append(x.sprite.name).Append(" at ")
-              .Append(x.transform.position.x.ToString("0.##")).Append(", ").Append(x.transform.position.y.ToString("0.##")).Append('\n');
+              .Append(x.transform.position.x.ToString("0.##")).Append(", ").Append(x.transform.position.y.ToString("0.##"))
+              .Append(Mathf.RoundToInt(x.transform.eulerAngles.z) % 360 != 0 ? " turned " + Mathf.RoundToInt(x.transform.eulerAngles.z) : "")
+              .Append(x.flipX ? " flipped x" : "").Append(x.flipY ? " flipped y" : "").Append('\n');
+        foreach (LineRenderer x in UnityEngine.Object.FindObjectsOfType<LineRenderer>().Where(x => x.enabled && x.positionCount > 1))
+            sb.Append(PathOf(x.transform)).Append(" [line]: ").Append(string.Join(" to ", Enumerable.Range(0, x.positionCount)
+              .Select(i => x.GetPosition(i).x.ToString("0.##") + ", " + x.GetPosition(i).y.ToString("0.##")))).Append('\n');
         foreach (Toggle x in UnityEngine.Object.FindObjectsOfType<Toggle>())
             sb.Append(PathOf(x.transform)).Append(" [toggle]: ").Append(x.isOn ? "on" : "off").Append('\n');
         return sb.ToString();

@@ -29,6 +29,11 @@ public static partial class Scenes
         ui.vkm = Add<UI_VirtualKeyManager>(u, "VirtualKeys");
         ui.vkm.gameObject.SetActive(false);
 
+        // 聊天: Enter opens the input line, Enter again sends it
+        UI_InfoInputBox ib = Add<UI_InfoInputBox>(canvas, "InfoInputBox");
+        ib.inputField = Add<InputField>(ib.transform, "InputField");
+        ib.inputField.gameObject.SetActive(false);
+
         canvas.gameObject.SetActive(true);
     }
 }

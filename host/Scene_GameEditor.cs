@@ -50,6 +50,7 @@ public static partial class Scenes
         Btn(top, "ObjectEditor", "对象库", ui.OpenObjectEditor);
         Btn(top, "LevelEditor", "关卡设置", ui.OpenLevelEditor);
         Btn(top, "GameInfo", "游戏信息", () => ui.tool.Open("游戏信息"));
+        Btn(top, "Upload", "上传游戏", ui.UploadGame);
 
         // Placing: the unit list, the place mode and the edit mode.
         ui.pop = Add<UI_PlaceObjectPanel>(u, "PlaceObjectPanel");
@@ -142,10 +143,12 @@ public static partial class Scenes
         ui.oe.osp = Add<UI_ObjectSelectPanel_New>(oe, "ObjectSelect");
         ui.oe.osp.content = Add<RectTransform>(ui.oe.osp.transform, "Content");
         ui.oe.oae = AttributesEditor(oe, "Attributes");
+        ui.oe.skillArraySetPanel = SkillArray(oe, "Skills");
         ui.oe.le = ui.le;
         ui.oe.se = Add<UI_SpriteEditor>(oe, "SpriteEditor");
         ui.oe.se.image = Add<Image>(ui.oe.se.transform, "Image");
         ui.oe.se.infoText = Label(ui.oe.se.transform, "Info", "");
+        Btn(ui.oe.se.transform, "OpenSplit", "分割图片", ui.oe.se.OpenSpriteSplit);
         ui.oe.se.splitPanel = Add<RectTransform>(ui.oe.se.transform, "Split").gameObject;
         ui.oe.se.columnIF = Add<InputField>(ui.oe.se.splitPanel.transform, "Column");
         ui.oe.se.rowIF = Add<InputField>(ui.oe.se.splitPanel.transform, "Row");
@@ -158,7 +161,7 @@ public static partial class Scenes
         ui.oe.aue.ap.playSlider = Add<Slider>(ui.oe.aue.ap.transform, "PlaySlider");
         ui.oe.aue.setButton = Btn(ui.oe.aue.transform, "Set", "设置");
         ui.oe.ae = Add<UI_AnimationEditor>(oe, "AnimationEditor");
-        ui.oe.ae.grid = Add<RectTransform>(ui.oe.ae.transform, "Grid");
+        ui.oe.ae.grid = Add<GridLayoutGroup>(ui.oe.ae.transform, "Grid").GetComponent<RectTransform>();
         ui.oe.ae.addButton = Btn(ui.oe.ae.transform, "Add", "添加");
         ui.oe.te = Add<UI_TriggerEditor>(oe, "TriggerEditor");
         ui.oe.te.nameIF = Add<InputField>(ui.oe.te.transform, "Name");
@@ -180,6 +183,8 @@ public static partial class Scenes
         ui.gi.authorNameIF = Add<InputField>(gi, "AuthorName");
         ui.gi.gameDescribeIF = Add<InputField>(gi, "GameDescribe");
         ui.gi.maxPlayerNumberIF = Add<InputField>(gi, "MaxPlayerNumber");
+        foreach (InputField f in new[] { ui.gi.gameNameIF, ui.gi.authorNameIF, ui.gi.gameDescribeIF, ui.gi.maxPlayerNumberIF })
+            f.onEndEdit.AddListener(_ => ui.gi.OnInputEnd(f));// the scene's end-edit events
         ui.gi.gameTypeDropdown = Add<Dropdown>(gi, "GameType");
         ui.gi.gameTypeDropdown.captionText = Label(ui.gi.gameTypeDropdown.transform, "Label", "");
         ui.gi.gameDifficultyDropdown = Add<Dropdown>(gi, "GameDifficulty");

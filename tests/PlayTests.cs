@@ -121,6 +121,8 @@ public class PlayTests
         Assert.Equal(ground, p.position.y, 2);
         Host.Run("quit");
         EngineLoop.Reset();
+        // the program has ended; the next one started in this process is not quitting (NetManager.GetInstance works again)
+        typeof(GameManager).GetField("isQuit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 // Stand-in for the game's online server (not in the project): listens on this machine, reads the client's frames
 // ("[L]" + 4-byte little-endian length + UTF-8 "[T]{..}[T]" + JsonTI JSON, as SocketReceive/ClientControl send them),
-// answers each request from its store folder with one frame of JsonTI JSON, one request at a time.
+// answers each request from its store folder with one frame of JsonTI JSON, one request at a time. Game_Online's
+// NetMessage frames (after its "[CI]") go to Ghosts, which relays them to the other players of the same level.
 //   dotnet GameServer.dll [--port 8888] [--store ./ServerData]
 using System;
 using System.Collections.Generic;
@@ -15,6 +16,7 @@ public class GameServer
 {
     static readonly byte[] LengthSymbol = Encoding.UTF8.GetBytes("[L]");
     readonly Requests requests;
+    readonly Ghosts ghosts = new Ghosts();
     TcpListener listener;
 
     public int Port { get; private set; }
@@ -83,14 +85,16 @@ public class GameServer
                 string payload;
                 while ((payload = TakeFrame(buffer)) != null)
                 {
+                    JObject q = Request(payload);
+                    if (ghosts.Takes(s, q)) continue; // OL messages: relayed to the other players, no reply
                     string reply;
-                    lock (requests) reply = requests.Answer(Request(payload), session);
-                    s.Send(Frame(reply));
+                    lock (requests) reply = requests.Answer(q, session);
+                    lock (s) s.Send(Frame(reply));
                 }
             }
         }
         catch (Exception e) when (e is SocketException || e is ObjectDisposedException) { }
-        finally { s.Close(); }
+        finally { ghosts.Leave(s); s.Close(); }
     }
 
     // The payload of one whole frame at the start of the buffer, or null while it is incomplete.

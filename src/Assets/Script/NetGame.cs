@@ -348,7 +348,6 @@ public class NetGame : MonoBehaviour
 	{
 		if (spi == null)
 			return;
-		System.Console.WriteLine("DBG spi " + spi.index + " player " + (player != null) + " local " + (player != null && player.IsLocalPlayer) + " pos " + (spi.ura != null && spi.ura.pos != null ? spi.ura.pos.ToVector2().ToString() : "-"));
 		if (player != null)
 		{
 			if (player.IsLocalPlayer)

@@ -15,7 +15,8 @@
 //   (and arrays / lists of them) are object paths: "." this object, "a/b" a path below it, ".." its parent,
 //   "@" the view's root, "@a/b" a path below the root; a component member gets GetComponent of its type there.
 //   A UnityEvent member (e.g. a Button's "onClick") takes a list of persistent calls "path:Component.Method"
-//   (e.g. "@:UI_InfoBox.Close"), run on click before the runtime listeners.
+//   (e.g. "@:UI_InfoBox.Close"), run on click before the runtime listeners; on a UnityEvent<T> (a Toggle's "onValueChanged")
+//   a method taking the value gets it.
 //   Sprite / Texture2D / AudioClip members take a resource path. Vector2/3/4, Color and Rect take arrays of numbers,
 //   enums a name or a number; anything else is read with System.Text.Json (fields included).
 using System;
@@ -140,15 +141,16 @@ namespace UnityEngine
             }
             if (type == typeof(Sprite) || type == typeof(Texture2D) || type == typeof(Texture) || type == typeof(AudioClip))
                 return Load(v.GetString(), type);
-            if (type == typeof(Events.UnityEvent))
+            if (type == typeof(Events.UnityEvent) || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Events.UnityEvent<>)))
             {
-                var ev = new Events.UnityEvent();
+                var ev = Activator.CreateInstance(type);
+                var add = type.GetMethod("AddPersistentCall", Members);
                 foreach (var call in v.EnumerateArray().Select(x => x.GetString()))
                 {
                     int colon = call.IndexOf(':'), dot = call.LastIndexOf('.');
                     var go = Resolve(call.Substring(0, colon), self, root) ?? throw new InvalidDataException("View path not found: " + call + " from " + self.name);
                     var target = go.GetComponent(FindType(call.Substring(colon + 1, dot - colon - 1))) ?? throw new InvalidDataException("View: no target for " + call);
-                    ev.AddPersistentCall(target, call.Substring(dot + 1));
+                    add.Invoke(ev, new object[] { target, call.Substring(dot + 1) });
                 }
                 return ev;
             }

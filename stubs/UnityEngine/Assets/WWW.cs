@@ -1,4 +1,5 @@
-// Stand-in for Unity: WWW (reads file:// URLs and plain paths from disk at once; other URLs end with an error).
+// Stand-in for Unity: WWW (reads file:// URLs and plain paths from disk; done from the next frame on, as a download is;
+// other URLs end with an error).
 using System;
 using System.IO;
 using System.Text;
@@ -12,9 +13,10 @@ namespace UnityEngine
 
         public string url { get; }
         public string error { get; }
-        public bool isDone => true;
-        public float progress => 1f;
-        public override bool keepWaiting => false;
+        readonly int frame = Time.frameCount;
+        public bool isDone => Time.frameCount > frame;
+        public float progress => isDone ? 1f : 0f;
+        public override bool keepWaiting => !isDone;
         public byte[] bytes => data ?? new byte[0];
         public string text => data == null ? "" : Encoding.UTF8.GetString(data);
 

@@ -9,6 +9,8 @@ namespace UnityEngine
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
         public void SetPositions(Vector3[] positions) { points = (Vector3[])positions.Clone(); }
+        public int positionCount => points.Length;
+        public Vector3 GetPosition(int index) => points[index];
     }
 
     public sealed class TextMesh : Component

@@ -29,6 +29,8 @@ public class UI_ButtonNodeArray : MonoBehaviour
 
     void Update()
     {
+        isControlKeyDown = XInput.IsPressControlKey(1);
+        isShiftKeyDown = XInput.IsPressShiftKey(1);
     }
 
 

@@ -192,13 +192,14 @@ public class UnitSprite : MonoBehaviour
     }
 
     /// <summary>
-    /// 设置大小并移动所在单位
+    /// 设置大小并移动所在单位：offset是不动的一边（单位自身的轴上，-1左/下，1右/上，0居中）
     /// </summary>
     public void SetSpriteWorldSize(Vector2 size, Vector2 offset)
     {
+        Vector2 old = GetWorldSize();
         SetSpriteWorldSize(size);
         Transform t = transform.parent != null ? transform.parent : transform;
-        t.position += (Vector3)offset;
+        t.position += t.TransformDirection(new Vector3(offset.x * (old.x - size.x) * 0.5f, offset.y * (old.y - size.y) * 0.5f, 0));
     }
 
     /// <summary>

@@ -1,0 +1,183 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Issue 13: settings (key bindings, extended settings), skins, achievements and replays.
+public class SettingsTests
+{
+    static string Screen(string output, int i) { return output.Split("scene: ")[i]; }
+
+    [Fact]
+    public void Settings_RebindJumpAndSwitches_StayAfterRestart()
+    {
+        string data = HostProcess.NewDataFolder();
+        var (code, _) = HostProcess.Run(data, "click 设置", "click Keys/Jump", "key down X", "key up X", "click 确定",
+            "click 录像", "type AutoBackup/InputField 120", "click 关闭", "quit");
+        Assert.Equal(0, code);
+        var (_, output) = HostProcess.Run(data, "click 设置", "show", "quit");
+        string screen = Screen(output, 1);
+        Assert.Contains("Keys/Jump/KeyText: X\n", screen);
+        Assert.Contains("Keys/Left/KeyText: LeftArrow\n", screen);
+        Assert.Contains("REC [toggle]: off", screen);
+        Assert.Contains("AutoBackup/InputField [input]: 120", screen);
+    }
+
+    [Fact]
+    public void Settings_ReboundKeyIsWhatThePlayerInputJumpsWith()
+    {
+        EngineLoop.Reset();
+        Application.SetDataFolder(HostProcess.NewDataFolder());
+        new GameObject("Canvas", typeof(RectTransform));
+        UI_SetMenu.Create();
+        EngineLoop.Step(1 / 60f);
+        Object.FindObjectsOfType<Button>().First(b => b.name == "Jump").onClick.Invoke();
+        EngineLoop.Step(1 / 60f);
+        Input.SetKey(KeyCode.X, true);
+        EngineLoop.Step(1 / 60f);
+        Input.SetKey(KeyCode.X, false);
+        Object.FindObjectOfType<UI_KeyMapping>().confirmButton.onClick.Invoke();
+        EngineLoop.Step(1 / 60f);
+        Object.FindObjectOfType<UI_SetMenu>().closeButton.onClick.Invoke();
+        EngineLoop.Step(1 / 60f);
+
+        var got = new List<ControlKey>();
+        PlayerInput pi = PlayerInput.Create(0);
+        pi.E_Input += (ck, state) => { if (state == 0) got.Add(ck); };
+        Input.SetKey(KeyCode.Space, true);
+        EngineLoop.Step(1 / 60f);
+        pi.Update();
+        Assert.Empty(got);
+        Input.SetKey(KeyCode.X, true);
+        EngineLoop.Step(1 / 60f);
+        pi.Update();
+        Assert.Equal(new[] { ControlKey.Jump }, got);
+        Assert.Equal("X", PlayerPrefs.GetString("[Key]Player1").Split('&')[(int)ControlKey.Jump]);
+        Input.SetKey(KeyCode.X, false);
+        Input.SetKey(KeyCode.Space, false);
+        KeyManager.GetInstance().list[0].kcaArray[(int)ControlKey.Jump] = new KeyCodeArray(KeyCode.Space);
+    }
+
+    [Fact]
+    public void Skins_LockedByLevelIsRefused_OpenOneApplies()
+    {
+        string data = HostProcess.NewDataFolder();
+        var (_, output) = HostProcess.Run(data, "click 皮肤", "click Player3", "click >", "show", "click Player_Kid", "quit");
+        Assert.Contains("Grid/UI_SkinBox(Clone)/Button/Text: 成就等级需到达 / Lv 1", Screen(output, 1));
+        Application.SetDataFolder(data);
+        Assert.Equal("Player3", InternalData.Load<string>("[GameSkin]"));
+    }
+
+    [Fact]
+    public void Skins_TheAppliedSkinAndColourAreThePlayersInTheGame()
+    {
+        GameSkinManager.GameSkin gs = GameSkinManager.GetInstance().GSList.First(x => x.name == "Player3");
+        gs.SetColor(Color.red);
+        GameSkinManager.GetInstance().SetCurrentGameSkin(gs);
+        Unit player = StartEmptyGame();
+        AnimationData ad = player.ua.GetAnimationData();
+        GameSkinManager.GetInstance().SetCurrentGameSkin(null);
+        Assert.Equal("Player3", ad.name);
+        Assert.Equal(Color.red, ad.GetColor());
+    }
+
+    [Fact]
+    public void Achievements_DyingInAnOfficialLevel_UnlocksDeathWithPopUp()
+    {
+        Unit player = StartEmptyGame();
+        GameData.GetInstance().gid.SetFilePath(Path.Combine(HostProcess.NewDataFolder(), "官方", "AG_Test"));
+        player.Kill();
+        EngineLoop.Run(5, Host.FrameTime);
+        Assert.Equal(1, GameResourceManager.GetResourceData("Death").value);
+        UI_UnlockFrame_New f = Object.FindObjectOfType<UI_UnlockFrame_New>();
+        Assert.Equal("初见杀", f.text.text);
+        Assert.True(InternalData.Load<GlobalArchive.AchievementData>("[AchievementData]").GetAchievementInfo("Death").isUnlock);
+        EngineLoop.Run(200, Host.FrameTime);
+        Assert.Null(Object.FindObjectOfType<UI_UnlockFrame_New>());
+    }
+
+    [Fact]
+    public void Achievements_UnlockOnlyAtMaxValue_ValueNeverDrops_ExhibitWidget()
+    {
+        EngineLoop.Reset();
+        Application.SetDataFolder(HostProcess.NewDataFolder());
+        new GameObject("Canvas", typeof(RectTransform));
+        AchievementSystem asys = AchievementSystem.GetInstance();
+        asys.SetValue("Money", 9999);
+        asys.SetValue("Money", 5);
+        EngineLoop.Step(1 / 60f);
+        Assert.Null(Object.FindObjectOfType<UI_UnlockFrame_New>());
+        AchievementSystem.AchievementInfo ai = asys.GetLocalAchievement().GetAchievementInfo("Money");
+        Assert.Equal(9999, ai.value);
+        asys.AddValue("Money", 1);
+        EngineLoop.Step(1 / 60f);
+        Assert.Equal("有钱人", Object.FindObjectOfType<UI_UnlockFrame_New>().text.text);
+
+        asys.AddExhibit(ai);
+        EngineLoop.Step(1 / 60f);
+        Assert.Equal("Money", Object.FindObjectOfType<UI_Widget>().name);
+        Assert.True(ai.IsExhibit);
+        asys.RemoveExhibit(ai);
+        EngineLoop.Step(1 / 60f);
+        Assert.Null(Object.FindObjectOfType<UI_Widget>());
+        Assert.DoesNotContain("Money", InternalData.Load<GlobalArchive.AchievementData>("[AchievementData]").eaiList);
+    }
+
+    // A game as the editor makes it (player created by the "游戏初始化" trigger) with one empty level, in the game scene.
+    static Unit StartEmptyGame()
+    {
+        EngineLoop.Reset();
+        Host.Start(HostProcess.NewDataFolder(), "127.0.0.1:1");
+        GameData gd = GameData.Create();
+        GameData.SetInstance(gd);
+        gd.idd = new IDData(); gd.ada = new AnimationDataArray(); gd.gid = new GameInfoData { id = "g1" }; gd.egid = new ExtendedGameInfoData();
+        gd.aada = new AttributeAssociationDataArray(); gd.lda = new LevelDataArray(); gd.uda = new UnitDataArray(); gd.sda = new SkillDataArray();
+        gd.ida = new ItemDataArray(); gd.gbda = new GameBackgroundDataArray(); gd.spda = new SpriteDataArray(); gd.tda = new TriggerDataArray();
+        gd.auda = new AudioDataArray(); gd.gatd = new GameAttributeData();
+        gd.od = new OriginData { originPos = VectorData.Create(new Vector3(2, 1, 0)) };
+        TriggerData td = new TriggerData { name = "游戏初始化", eventData = new EventDataArray(), actionData = new ActionDataArray() };
+        td.eventData.fdArray = new[] { new FunctionData { type = "E", declaringType = typeof(Game).Name, name = "E_GameStart" } };
+        FunctionData a = new FunctionData { type = "A" };
+        a.Set(typeof(SystemFunction).GetMethod("CreatePlayerUnit"));
+        td.actionData.fdArray = new[] { a };
+        gd.tda.AddData(td);
+        gd.LoadData(true);
+        gd.lda.AddData(new LevelData { isInit = true, name = "Level - 1", puda = new PlaceUnitDataArray { pudArray = new PlaceUnitData[0] } });
+        Scene.LoadGameScene();
+        EngineLoop.Run(5, Host.FrameTime);
+        // the game reports the art this bare game lacks in info boxes that pause it; the player closes them
+        for (UI_InfoBox ib; (ib = Object.FindObjectOfType<UI_InfoBox>()) != null; EngineLoop.Run(2, Host.FrameTime))
+            ib.confirmButton.onClick.Invoke();
+        return Unit.GetPlayerUnit();
+    }
+
+    [Fact]
+    public void Replay_RecordedRunPlaysBackAsGhostOnTheSamePath()
+    {
+        Unit player = StartEmptyGame();
+        var path = new List<Vector2>();
+        Input.SetKey(KeyCode.RightArrow, true);
+        for (int i = 0; i < 60; i++) { EngineLoop.Step(Host.FrameTime); path.Add(player.GetPos()); }
+        Input.SetKey(KeyCode.RightArrow, false);
+        for (int i = 0; i < 30; i++) { EngineLoop.Step(Host.FrameTime); path.Add(player.GetPos()); }
+        Assert.True(path[^1].x - path[0].x > 1f);
+        UnitREC urec = UnitRECManager.Get("g1");
+        UnitRECInfo uri = UnitRECInfo.Create(new UserInfo { id = "u1", name = "P1" }, urec.GetURAS(-1));
+
+        UnitPlaybackManager.Create(new[] { uri }, 0);
+        UnitPlayback ghost = Object.FindObjectOfType<UnitPlayback>();
+        var ghostPath = new List<Vector2>();
+        for (int i = 0; i < 300 && ghost != null; i++)
+        {
+            EngineLoop.Step(Host.FrameTime);
+            // (Data.NullVector2 hides a paused ghost; before its first recorded step it stands at the origin)
+            if (ghost != null && ghost.transform.position.x < 1000 && (Vector2)ghost.transform.position != Vector2.zero) ghostPath.Add(ghost.transform.position);
+        }
+        Assert.Null(Object.FindObjectOfType<UnitPlayback>());
+        Assert.True(ghostPath.Count > 30);
+        Assert.All(ghostPath, g => Assert.Contains(path, p => (p - g).magnitude < 0.2f));
+        Assert.True((ghostPath[0] - path[0]).magnitude < 0.2f && (ghostPath[^1] - path[^1]).magnitude < 0.2f);
+    }
+}

@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Skills at play: a level made as the editor makes it (custom units with skills, placed units with skill attributes),
+// run in the game scene built by the host; the player walks into, stands on or interacts with the units.
+public class SkillTests
+{
+    // A new game as the editor makes it (player created by the "游戏初始化" trigger), one level holding the given units.
+    static GameData NewGame(float spawnX = 2, float spawnY = 1)
+    {
+        EngineLoop.Reset();
+        Host.Start(HostProcess.NewDataFolder(), "127.0.0.1:1");
+        GameData gd = GameData.Create();
+        GameData.SetInstance(gd);
+        gd.idd = new IDData();
+        gd.ada = new AnimationDataArray();
+        gd.gid = new GameInfoData { id = Guid.NewGuid().ToString() };
+        gd.egid = new ExtendedGameInfoData();
+        gd.aada = new AttributeAssociationDataArray();
+        gd.lda = new LevelDataArray();
+        gd.uda = new UnitDataArray();
+        gd.sda = new SkillDataArray();
+        gd.ida = new ItemDataArray();
+        gd.gbda = new GameBackgroundDataArray();
+        gd.spda = new SpriteDataArray();
+        gd.tda = new TriggerDataArray();
+        gd.auda = new AudioDataArray();
+        gd.gatd = new GameAttributeData();
+        gd.od = new OriginData { originPos = VectorData.Create(new Vector3(spawnX, spawnY, 0)) };
+        TriggerData td = new TriggerData { name = "游戏初始化", eventData = new EventDataArray(), actionData = new ActionDataArray() };
+        FunctionData e = new FunctionData { type = "E", declaringType = typeof(Game).Name, name = "E_GameStart" };
+        td.eventData.fdArray = new FunctionData[] { e };
+        FunctionData a = new FunctionData { type = "A" };
+        a.Set(typeof(SystemFunction).GetMethod("CreatePlayerUnit"));
+        td.actionData.fdArray = new FunctionData[] { a };
+        gd.tda.AddData(td);
+        gd.LoadData(true);
+        return gd;
+    }
+
+    static LevelData AddLevel(GameData gd, params PlaceUnitData[] puds)
+    {
+        LevelData ld = new LevelData { isInit = gd.lda.ldArray.Length == 0, name = "Level - " + (gd.lda.ldArray.Length + 1), puda = new PlaceUnitDataArray() };
+        ld.puda.pudArray = puds;
+        gd.lda.AddData(ld);
+        return ld;
+    }
+
+    static PlaceUnitData Place(string type, float x, float y, params (Type t, string name, object value)[] attributes)
+    {
+        PlaceUnitData pud = new PlaceUnitData { type = type, ID = Guid.NewGuid().ToString(), pos = VectorData.Create(new Vector3(x, y, 0)), rotate = VectorData.Create(Vector3.zero) };
+        foreach (var at in attributes) pud.Oada.Add(at.t, at.name, at.value);
+        return pud;
+    }
+
+    static Unit Start(GameData gd)
+    {
+        Scene.LoadGameScene();
+        EngineLoop.Run(5, Host.FrameTime);
+        return Unit.GetPlayerUnit();
+    }
+
+    static UnitData Custom(GameData gd, string id, string unitType, ColliderData.CollisionMode cm, params string[] skills)
+    {
+        UnitData ud = new UnitData { id = id, name = id, unitType = unitType, iconPath = "Brick", skill = skills, targetType = Data.TT_OBSTACLE };
+        ud.colliderData.collisionMode = cm;
+        gd.uda.AddData(ud);
+        return ud;
+    }
+
+    static void Run(float seconds, KeyCode hold = KeyCode.None)
+    {
+        if (hold != KeyCode.None) Input.SetKey(hold, true);
+        EngineLoop.Run((int)(seconds * 60), Host.FrameTime);
+        if (hold != KeyCode.None) Input.SetKey(hold, false);
+        EngineLoop.Run(1, Host.FrameTime);
+    }
+
+    static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true); EngineLoop.Run(2, Host.FrameTime);
+        Input.SetKey(key, false); EngineLoop.Run(2, Host.FrameTime);
+    }
+
+    static Unit Find(string name)
+    {
+        foreach (Unit u in UnityEngine.Object.FindObjectsOfType<Unit>()) if (u.UD.name == name) return u;
+        return null;
+    }
+
+    static (Type, string, object) A<T>(string name, object value) => (typeof(T), name, value);
+
+    const ColliderData.CollisionMode Solid = ColliderData.CollisionMode.Entity, Trigger = ColliderData.CollisionMode.Trigger;
+
+    [Fact]
+    public void Hazards_DamageLowersHpAndKillsAtZero_MonsterIsStomped()
+    {
+        GameData gd = NewGame(2.5f, 1);
+        UnitData role = (UnitData)Tool.CopyOjbect(gd.uda.GetUnitData("Player"));
+        role.skill = new List<string>(role.skill) { "SK_UnitAttribute" }.ToArray();
+        gd.uda.AddData(role);
+        gd.Gatd.playerRole = role.id;
+        AddLevel(gd, Place(Custom(gd, "Hot", "Unit", Solid, "SK_HotTrap").id, 2, 0.32f, A<SK_HotTrap>("burningTime", 0.25f)),
+            Place(Custom(gd, "Thorn", "Unit", Solid, "SK_CollisionDamage").id, 3, 0.32f, A<SK_CollisionDamage>("damage", 3f)));
+        Unit player = Start(gd);
+        SK_UnitAttribute hp = (SK_UnitAttribute)player.GetSkill(typeof(SK_UnitAttribute));
+        Run(0.5f);
+        Assert.InRange(hp.GetHP(), 1f, 7f);
+        Assert.False(player.IsDeath());
+        Run(2f);
+        Assert.True(player.IsDeath());
+
+        gd = NewGame();
+        AddLevel(gd, Place("Slime", 2, 0.24f), Place(Custom(gd, "Saw", "Unit", Solid, "SK_CollisionDeath").id, 4, 0.32f, A<SK_CollisionDeath>("targetType", "Player")));
+        player = Start(gd);
+        Unit slime = Find("史莱姆"), saw = Find("Saw");
+        Run(0.5f);
+        Assert.True(slime.IsDeath());
+        Assert.False(player.IsDeath());
+        Run(1f, KeyCode.RightArrow);
+        Assert.True(saw.IsDeath());
+    }
+
+    [Fact]
+    public void ShootersAndSensors_DropOnThePlayerBelow_LaunchBullets()
+    {
+        GameData gd = NewGame();
+        UnitData bullet = Custom(gd, "Bullet", "Unit", Trigger, "SK_CollisionDamage");
+        AddLevel(gd, Place(Custom(gd, "Rock", "Unit", Solid, "SK_InductiveDrop").id, 2, 4f, A<SK_InductiveDrop>("angle", 180f), A<SK_InductiveDrop>("closeRe", true)),
+            Place(Custom(gd, "Cannon", "Unit", Solid, "SK_LaunchUnit").id, 8, 0.32f, A<SK_LaunchUnit>("unitData", bullet.id), A<SK_LaunchUnit>("launchInterval", 0.5f)));
+        Unit player = Start(gd);
+        Unit rock = Find("Rock"), cannon = Find("Cannon");
+        Run(1f);
+        Assert.True(rock.GetPos().y < 2f);
+        Unit shot = Find("Bullet");
+        Assert.NotNull(shot);
+        Assert.True(Vector2.Distance(shot.GetPos(), cannon.GetPos()) > 0.3f);
+    }
+
+    [Fact]
+    public void PlatformsAndMotion_PlatformFallsUnderThePlayer_BeltCarries_SpringThrowsUp()
+    {
+        GameData gd = NewGame(2, 3);
+        AddLevel(gd, Place(Custom(gd, "Fall", "MU", Solid, "SK_CollisionFall").id, 2, 2f));
+        Unit player = Start(gd);
+        Unit fall = Find("Fall");
+        Run(0.5f);
+        Assert.True(fall.GetPos().y < 1.5f);
+
+        gd = NewGame(2, 1);
+        AddLevel(gd, Place(Custom(gd, "Belt", "Unit", Solid, "SK_ConveyerBelt").id, 2, 0.32f, A<SK_ConveyerBelt>("moveSpeed", 3f)),
+            Place(Custom(gd, "Spring", "Unit", Solid, "SK_Spring").id, 5f, 0.32f));
+        player = Start(gd);
+        Run(1f);
+        Assert.True(player.GetPos().x > 2.3f);
+        float top = 0;
+        for (int i = 0; i < 60; i++) { Run(1 / 30f, KeyCode.RightArrow); top = Math.Max(top, player.GetPos().y); }
+        Assert.True(top > 2f);
+    }
+
+    [Fact]
+    public void Visibility_HiddenBrickShowsWhenTouched()
+    {
+        GameData gd = NewGame();
+        AddLevel(gd, Place(Custom(gd, "Hidden", "Unit", Solid, "SK_CollisionShow").id, 3, 0.32f));
+        Start(gd);
+        Unit brick = Find("Hidden");
+        Assert.Equal(0f, brick.GetAlpha());
+        Run(1f, KeyCode.RightArrow);
+        Assert.Equal(1f, brick.GetAlpha());
+    }
+
+    [Fact]
+    public void Pickups_CoinAddsGoldAndGoes()
+    {
+        GameData gd = NewGame();
+        AddLevel(gd, Place(Custom(gd, "Coin", "Unit", Trigger, "SK_AddResource").id, 3, 0.32f, A<SK_AddResource>("number", 5)));
+        Start(gd);
+        float gold = GameResourceManager.GetResourceData("Gold").value;
+        Run(1f, KeyCode.RightArrow);
+        Assert.Equal(gold + 5, GameResourceManager.GetResourceData("Gold").value);
+        Assert.Null(Find("Coin"));
+    }
+
+    [Fact]
+    public void LevelFlow_CheckpointBecomesSpawnPoint_PortalMovesThePlayer()
+    {
+        GameData gd = NewGame();
+        AddLevel(gd, Place(Custom(gd, "Portal", "Unit", Solid, "SK_Portal").id, 2, 0.32f, A<SK_Portal>("targetPos", new Vector2(12, 1))),
+            Place(Custom(gd, "Save", "Unit", Trigger, "SK_SaveSpawnPoint").id, 13, 0.32f));
+        Unit player = Start(gd);
+        Assert.Equal(12f, player.GetPos().x, 1);
+        Run(0.4f, KeyCode.RightArrow);
+        Press(KeyCode.E);
+        Assert.Equal(13f, gd.Gad.SpawnPoint.x, 1);
+    }
+
+    [Fact]
+    public void Messages_SignAndTextShowWhenTouched()
+    {
+        GameData gd = NewGame();
+        AddLevel(gd, Place("Sign", 3, 0.32f, A<SK_DialogBox>("content", "小心前方")),
+            Place(Custom(gd, "Note", "Unit", Trigger, "SK_Text").id, 5, 0.32f, A<SK_Text>("text", "终点在右边")));
+        Start(gd);
+        Run(0.35f, KeyCode.RightArrow);
+        Assert.Contains("小心前方", Host.Show());
+        Run(0.6f, KeyCode.RightArrow);
+        Assert.Contains("终点在右边", Host.Show());
+    }
+}
