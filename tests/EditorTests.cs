@@ -82,4 +82,123 @@ public class EditorTests
         Assert.Contains("/Slime/Sprite [sprite]: Slime at", shown);
         Assert.Contains("/Player/Sprite [sprite]:", shown);
     }
+
+    // The editor after placing the row and the slime, then the given commands and a last look at the screen.
+    static string Last(params string[] commands)
+    {
+        var (_, output) = HostProcess.Run(NewFolder(), PlaceRowAndMonster.Concat(commands).Concat(new[] { "show", "quit" }).ToArray());
+        return output.Substring(output.LastIndexOf("scene:"));
+    }
+
+    static readonly string[] SelectSlime = { "pointer 640 256", "key down Mouse0", "key up Mouse0" };
+    static readonly string[] SelectLastBrick = { "pointer 732 216", "key down Mouse0", "key up Mouse0" };
+
+    [Fact]
+    public void MoveAndCopy_FollowThePointerOnTheGrid()
+    {
+        string shown = Last(SelectSlime.Concat(new[] { "click PlaceUnitArrayControl/Move", "pointer 732 334", "key down Mouse0", "key up Mouse0",
+            "click PlaceUnitArrayControl/Copy", "pointer 824 334", "key down Mouse0", "key up Mouse0" }).ToArray());
+        Assert.Contains("[sprite]: Slime at 1.28, -0.72", shown);
+        Assert.Contains("[sprite]: Slime at 2.56, -0.72", shown);
+        Assert.DoesNotContain("[sprite]: Slime at 0, -1.36", shown);
+    }
+
+    [Fact]
+    public void Resize_DraggingTheRightHandleKeepsTheLeftEdge()
+    {
+        string shown = Last(SelectLastBrick.Concat(new[] { "pointer 758 216", "key down Mouse0", "pointer 780 216", "pointer 801 216", "key up Mouse0" }).ToArray());
+        Assert.Contains("[sprite]: Brick at 1.6, -1.92", shown);
+    }
+
+    [Fact]
+    public void RotateAndFlip_TheSelectedUnit()
+    {
+        string shown = Last(SelectLastBrick.Concat(new[] { "click PlaceUnitArrayControl/Rotate", "type UI_TextInputBox(Clone)/InputField 90",
+            "click UI_TextInputBox(Clone)/Confirm", "click PlaceUnitArrayControl/FlipX" }).ToArray());
+        Assert.Contains("[sprite]: Brick at 1.28, -1.92 turned 90 flipped x", shown);
+        Assert.Contains("[sprite]: Brick at 0.64, -1.92\n", shown);
+    }
+
+    [Fact]
+    public void DeleteThenUndoF1AndRedoF2()
+    {
+        var (_, output) = HostProcess.Run(NewFolder(), PlaceRowAndMonster.Concat(new[] { "pointer 570 190", "key down Mouse0", "pointer 760 240", "key up Mouse0",
+            "click PlaceUnitArrayControl/Delete", "show", "key down F1", "key up F1", "show", "key down F2", "key up F2", "show", "quit" }).ToArray());
+        string[] screens = output.Split("scene: ");
+        Assert.Equal(new[] { 0, 4, 0 }, screens.Skip(1).Select(x => Count(x, "[sprite]: Brick at")).ToArray());
+        Assert.All(screens.Skip(1), x => Assert.Contains("[sprite]: Slime at", x));
+    }
+
+    [Fact]
+    public void AltClick_PointsTheSelectedUnitAtAnother()
+    {
+        string shown = Last(SelectSlime.Concat(new[] { "key down LeftAlt" }).Concat(SelectLastBrick).Concat(new[] { "key up LeftAlt" }).ToArray());
+        Assert.Contains("[line]: 0, -1.36 to 1.28, -1.92", shown);
+    }
+
+    [Fact]
+    public void ObjectLibrary_AddRenameCloneDeleteAndCategory()
+    {
+        var (_, output) = HostProcess.Run(NewFolder(), "click 游戏编辑器", "step 30", "click 取消", "click Top/ObjectEditor", "click 怪物/ShrinkButton",
+            "click 怪物", "rclick 怪物", "click UI_MiniSelectPanel(Clone)/Grid/添加", "type 自定义单位/InputField 哥布林",
+            "rclick ObjectSelect/哥布林", "click UI_MiniSelectPanel(Clone)/Grid/克隆",
+            "rclick ObjectSelect/史莱姆", "show",
+            "rclick ObjectSelect/哥布林", "click UI_MiniSelectPanel(Clone)/Grid/<color=red>删除</color>", "click 确定",
+            "rclick ObjectSelect/单位", "click UI_MiniSelectPanel(Clone)/Grid/添加类别", "show", "quit");
+        string[] screens = output.Split("scene: ");
+        Assert.DoesNotContain("删除", screens[^2].Split('\n').Where(l => l.Contains("UI_MiniSelectPanel")));// a built-in unit can't be deleted
+        Assert.Contains("Button/Text: 哥布林(Clone)", screens[^1]);
+        Assert.DoesNotContain("Button/Text: 哥布林\n", screens[^1]);
+        Assert.Contains("Button/Text: 史莱姆", screens[^1]);
+        Assert.Contains("Button/Text: 新类别", screens[^1]);
+    }
+
+    [Fact]
+    public void Levels_AddSetInitialSettingsAndDeleteButNeverTheLast()
+    {
+        var (_, output) = HostProcess.Run(NewFolder(), "click 游戏编辑器", "step 30", "click 取消",
+            "rclick LevelPanel/关卡", "click UI_MiniSelectPanel(Clone)/Grid/添加", "type New Level/InputField Boss",
+            "rclick LevelPanel/Boss", "click UI_MiniSelectPanel(Clone)/Grid/设为初始关卡",
+            "rclick LevelPanel/Level - 1", "show", "click UI_MiniSelectPanel(Clone)/Grid/设置关卡",
+            "type LevelAttributePanel/Right 40", "type LevelAttributePanel/Name 第一关", "click LevelAttributePanel/Yes",
+            "rclick LevelPanel/第一关", "click UI_MiniSelectPanel(Clone)/Grid/设置关卡", "show", "click LevelAttributePanel/No",
+            "rclick LevelPanel/第一关", "click UI_MiniSelectPanel(Clone)/Grid/<color=red>删除</color>", "click 确定",
+            "rclick LevelPanel/Boss", "click UI_MiniSelectPanel(Clone)/Grid/<color=red>删除</color>", "click 确定", "show", "quit");
+        string[] screens = output.Split("scene: ");
+        Assert.Contains("Grid/设为初始关卡/Text", screens[^3]);// Level - 1 is no longer the first level
+        Assert.Contains("LevelAttributePanel/Right [input]: 40", screens[^2]);
+        Assert.Contains("Button/Text: 第一关", screens[^2]);
+        Assert.Contains("Button/Text: Boss", screens[^1]);
+        Assert.DoesNotContain("第一关", screens[^1]);
+        Assert.DoesNotContain("[sprite]: Origin", screens[^1]);
+    }
+
+    [Fact]
+    public void Attributes_DoubleClickOpensTheValuePanelAndSetsTheValue()
+    {
+        var (_, output) = HostProcess.Run(NewFolder(), "click 游戏编辑器", "step 30", "click 取消", "click Top/ObjectEditor", "click 怪物/ShrinkButton",
+            "click ObjectSelect/史莱姆", "click ObjectEditor/Attributes/宽度", "click ObjectEditor/Attributes/宽度", "show",
+            "type UI_TextInputBox/InputField 80", "click UI_TextInputBox/Confirm", "click UI_VarSetPanel(Clone)/Confirm",
+            "key down F11", "key up F11", "click ObjectAttributesEditor/时间限制", "click ObjectAttributesEditor/时间限制",
+            "type UI_TextInputBox/InputField 30", "click UI_TextInputBox/Confirm", "click UI_VarSetPanel(Clone)/Confirm", "show", "quit");
+        string[] screens = output.Split("scene: ");
+        Assert.Contains("UI_VarSetPanel(Clone)/Label: 实数", screens[^2]);
+        string[] lines = screens[^1].Split('\n');
+        Assert.Contains("ValueText: 80", lines[Array.FindIndex(lines, l => l.StartsWith("Canvas/UI_GameEditor/ObjectEditor/") && l.EndsWith("Text: 宽度")) + 1]);
+        Assert.Contains("ValueText: 30", lines[Array.FindIndex(lines, l => l.EndsWith("Text: 时间限制")) + 1]);
+    }
+
+    [Fact]
+    public void GameInfo_EditedFieldsAreSavedWithTheGame()
+    {
+        var (_, output) = HostProcess.Run(NewFolder(), new[] { "click 游戏编辑器", "step 30", "click 取消", "click Top/GameInfo",
+            "type 游戏信息/GameDescribe 一个测试", "type 游戏信息/MaxPlayerNumber 4", "type StarGrid/UI_StarFrame(Clone)/Time 120", "show" }
+            .Concat(SaveAsTest).Concat(new[] { "click Top/Create", "step 10", "show",
+            "click Top/Load", "step 10", "click test", "click Right/Confirm", "step 20", "show", "quit" }).ToArray());
+        string[] screens = output.Split("scene: ");
+        Assert.Contains("UI_StarFrame(Clone)/Time [input]: 120", screens[^3]);
+        Assert.Contains("游戏信息/GameDescribe [input]: 无描述信息", screens[^2]);
+        Assert.Contains("游戏信息/GameDescribe [input]: 一个测试", screens[^1]);
+        Assert.Contains("游戏信息/MaxPlayerNumber [input]: 4", screens[^1]);
+    }
 }

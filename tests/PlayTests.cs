@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -157,5 +158,48 @@ public class PlayTests
         Assert.StartsWith("MainMenu", s[2]);
         Assert.StartsWith("Game", s[3]);
         Assert.Contains("Resources/Death/Text: 1", s[3]);
+    }
+
+    static string PlayerAt(string screen) => screen.Split('\n').First(l => l.Contains("/Player/Sprite [sprite]:")).Split(" at ")[1];
+
+    [Fact]
+    public void Jump_FromTheHost_ThePlayerRisesAndLands()
+    {
+        string data = HostProcess.NewDataFolder();
+        MakeGame(data);
+        var (_, output) = HostProcess.Run(data, Screens(ChooseGame, new[] { "show", "key down Space", "step 10", "show", "step 30", "key up Space", "step 60", "show" }));
+        string[] s = output.Split("scene: ");
+        Assert.Equal("1.28, 1.26", PlayerAt(s[1]));
+        Assert.True(float.Parse(PlayerAt(s[2]).Split(", ")[1]) > 2f, PlayerAt(s[2]));
+        Assert.Equal("1.28, 1.26", PlayerAt(s[3]));
+    }
+
+    [Fact]
+    public void EscMenu_PausesTheGame_ContinueResumes_AndRestartPutsThePlayerBackAtTheOrigin()
+    {
+        string data = HostProcess.NewDataFolder();
+        MakeGame(data);
+        var (_, output) = HostProcess.Run(data, Screens(ChooseGame, new[] { "key down RightArrow", "step 10", "key up RightArrow", "key down Escape", "key up Escape", "show",
+            "key down RightArrow", "step 60", "key up RightArrow", "show", "click 继续", "key down RightArrow", "step 10", "key up RightArrow", "show",
+            "key down Escape", "key up Escape", "click 重新开始", "step 30", "show" }));
+        string[] s = output.Split("scene: ");
+        Assert.Contains("UI_Menu(Clone)/RestartButton/Text: 重新开始", s[1]);
+        Assert.Equal(PlayerAt(s[1]), PlayerAt(s[2]));// paused: the held key moves nothing, the clock stands
+        Assert.Contains("Resources/Time/Text: 1\n", s[2]);
+        Assert.DoesNotContain("UI_Menu", s[3]);
+        Assert.True(float.Parse(PlayerAt(s[3]).Split(", ")[0]) > float.Parse(PlayerAt(s[2]).Split(", ")[0]) + 0.3f, PlayerAt(s[3]));
+        Assert.StartsWith("Game", s[4]);
+        Assert.Equal("1.28, 1.26", PlayerAt(s[4]));
+    }
+}
+public class Play2Scratch
+{
+    [Fact]
+    public void Dump()
+    {
+        string data = HostProcess.NewDataFolder();
+        PlayTests.MakeGame(data);
+        var (code, output) = HostProcess.Run(data, PlayTests.Screens(PlayTests.ChooseGame, System.IO.File.ReadAllLines("/tmp/p2/cmds.txt")));
+        System.IO.File.WriteAllText("/tmp/p2/out.txt", output);
     }
 }

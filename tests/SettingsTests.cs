@@ -61,6 +61,26 @@ public class SettingsTests
     }
 
     [Fact]
+    public void Settings_ReboundJumpKey_JumpsInAChosenGame()
+    {
+        string data = HostProcess.NewDataFolder();
+        PlayTests.MakeGame(data);
+        Host.Start(data, "127.0.0.1:1");
+        foreach (string c in PlayTests.Screens(new[] { "click 设置", "click Keys/Jump", "key down X", "key up X", "click 确定", "click 关闭" }, PlayTests.ChooseGame)[..^1]) Host.Run(c);
+        Transform p = Unit.GetPlayerUnit().transform;
+        float ground = p.position.y;
+        Host.Run("key down Space");
+        Host.Run("step 10");
+        Host.Run("key up Space");
+        Assert.Equal(ground, p.position.y, 2);
+        Host.Run("key down X");
+        Host.Run("step 10");
+        Host.Run("key up X");
+        Assert.True(p.position.y > ground + 1f, "rose: " + p.position.y);
+        KeyManager.GetInstance().list[0].kcaArray[(int)ControlKey.Jump] = new KeyCodeArray(KeyCode.Space);
+    }
+
+    [Fact]
     public void Skins_LockedByLevelIsRefused_OpenOneApplies()
     {
         string data = HostProcess.NewDataFolder();

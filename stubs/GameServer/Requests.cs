@@ -254,6 +254,24 @@ public class Requests
             case "<SGI_C>":
                 r = Clearance(q, userID);
                 break;
+            case "<GFREC>":// the recorded run of a win that set the player's best time
+                {
+                    Store.Game g = store.GetGame(content);
+                    if (g == null || q["uri"] == null || q["uri"].Type == JTokenType.Null) { r["error"] = "游戏不存在"; break; }
+                    g.recs[(string)q["uri"]["playerID"]] = (JObject)q["uri"];
+                    store.Save();
+                    r["content"] = "Y";
+                }
+                break;
+            case "[GFREC]":// the recordings of the players named in contents (none named: of the ranking, best first)
+                {
+                    Store.Game g = store.GetGame(content);
+                    if (g == null) { r["error"] = "游戏不存在"; break; }
+                    IEnumerable<string> users = q["contents"]?.Type == JTokenType.Array ? q["contents"].Select(u => (string)u) : Ranked(g).Select(c => (string)c["u"]);
+                    JArray uris = new JArray(users.Where(u => u != null && g.recs.ContainsKey(u)).Select(u => g.recs[u]));
+                    if (uris.Count > 0) r["uris"] = uris;
+                }
+                break;
             case "<DRLI>":
                 {
                     Store.Game g = store.GetGame(content);
@@ -432,7 +450,7 @@ public class Requests
         if (old != null)
         {
             g.createTime = old.createTime; g.downloads = old.downloads; g.clearances = old.clearances;
-            g.likes = old.likes; g.disLikes = old.disLikes; g.tags = old.tags; g.ranking = old.ranking;
+            g.likes = old.likes; g.disLikes = old.disLikes; g.tags = old.tags; g.ranking = old.ranking; g.recs = old.recs;
         }
         g.createTime ??= Store.Now();
         g.updateTime = Store.Now();

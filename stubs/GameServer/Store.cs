@@ -1,5 +1,5 @@
 // Stand-in for the game's online server (not in the project): what it keeps, in its store folder.
-//   store.json  users, device keys, follows, favourites, games' server records, rankings, likes, messages, tags, saves
+//   store.json  users, device keys, follows, favourites, games' server records, rankings, run recordings, likes, messages, tags, saves
 //   Games/AG_<id>/...  the uploaded game files, as the editor sent them
 using System;
 using System.Collections.Generic;
@@ -24,6 +24,7 @@ public class Store
         public long fileSize;
         public List<string> likes = new List<string>(), disLikes = new List<string>(), tags = new List<string>();
         public List<JObject> ranking = new List<JObject>();     // ClearanceInfo: u, n, t, d, v, cc, ct (best per user)
+        public Dictionary<string, JObject> recs = new Dictionary<string, JObject>(); // user id -> UnitRECInfo of their run (uploaded after a best time)
     }
 
     public Dictionary<string, User> users = new Dictionary<string, User>();

@@ -100,6 +100,7 @@ public class NetManager : MonoBehaviour
     {
 		int count = 0;
 
+		lock (nciList)
         for (int i=0; i < nciList.Count; i++)
 		{
 			if (nciList[i] != null)
@@ -118,7 +119,7 @@ public class NetManager : MonoBehaviour
     {
 		if (nci == null)
 			return;
-		nciList.Add(nci);
+		lock (nciList) nciList.Add(nci);
     }
 
 	public void InitCallback()
