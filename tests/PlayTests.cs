@@ -191,15 +191,42 @@ public class PlayTests
         Assert.StartsWith("Game", s[4]);
         Assert.Equal("1.28, 1.26", PlayerAt(s[4]));
     }
-}
-public class Play2Scratch
-{
+
+    // The official world (installed by the 世界 button) given two level entrances (GameLoader, the second led by the
+    // first) and their level games beside it: win level 1 → 下一关 opens level 2; win it → 返回 goes back to the world,
+    // whose archive now holds both clearances (the grades shown over the entrances).
     [Fact]
-    public void Dump()
+    public void WorldLevel_Won_BanksIntoTheWorldArchive_AndNextOpensTheFollowingLevel()
     {
         string data = HostProcess.NewDataFolder();
-        PlayTests.MakeGame(data);
-        var (code, output) = HostProcess.Run(data, PlayTests.Screens(PlayTests.ChooseGame, System.IO.File.ReadAllLines("/tmp/p2/cmds.txt")));
-        System.IO.File.WriteAllText("/tmp/p2/out.txt", output);
+        HostProcess.Run(data, "click 世界", "step 60", "quit");
+        string world = Path.Combine(data, "GameFile", "官方", "世界关卡");
+        foreach (string l in new[] { "WL_1", "WL_2" }) Directory.Move(MakeGame(data), Path.Combine(world, "AG_" + l));
+        GameData gd = GameEditor.GameFileToGameData(Path.Combine(world, "AG_World"));
+        GameData.SetInstance(gd);
+        PlaceUnitData first = Pud("GameLoader", 2.56f, 1.28f), second = Pud("GameLoader", 3.84f, 1.28f);
+        first.Oada.Add(typeof(SK_LoadGame), "gameName", "WL_1");
+        second.Oada.Add(typeof(SK_LoadGame), "gameName", "WL_2");
+        second.Oada.Add(typeof(SK_LoadGame), "leadLevel", first.ID);
+        var puds = new List<PlaceUnitData> { first, second };
+        for (int i = 0; i < 12; i++) puds.Add(Pud("Brick", i * 0.64f, 0.64f));
+        gd.lda.ldArray[0].puda = new PlaceUnitDataArray { pudArray = puds.ToArray() };
+        gd.od = new OriginData { originPos = VectorData.Create(new Vector3(1.28f, 1.28f, 0f)) };
+        gd.lda.Save();
+        GameEditor.JsonToGameFile(world, "AG_World", GameEditor.GameDataToJson(gd));
+        var (_, output) = HostProcess.Run(data, Screens(new[] { "click 世界", "step 60", "click UI_GameInfoBox(Clone)/Select", "step 60", "show",
+            "key down RightArrow", "step 20", "key up RightArrow", "step 10", "key down E", "key up E", "step 60", "show",
+            "key down RightArrow", "step 80", "key up RightArrow", "key down E", "key up E", "step 10", "show", "click 下一关", "step 60", "show",
+            "key down RightArrow", "step 80", "key up RightArrow", "key down E", "key up E", "step 10", "click 返回", "step 60", "show" }));
+        string[] s = output.Split("scene: ");
+        Assert.Contains("GameLoader/Sprite [sprite]: window at 2.56, 1.28", s[1]);
+        Assert.Contains("GameLoader/Sprite [sprite]: window_close at 3.84, 1.28", s[1]);// led by level 1, not yet won
+        Assert.Contains("Level - 1/Exit/Sprite", s[2]);
+        Assert.Contains("UI_WinPanel(Clone)/NextButton/Text: 下一关", s[3]);
+        Assert.Equal("1.28, 1.26", PlayerAt(s[4]));
+        Assert.Contains("Level - 1/Exit/Sprite", s[4]);
+        Assert.Contains("Resources/Star/Text: 12\n", s[5]);// 6 stars banked from each level
+        Assert.Equal(2, s[5].Split("UI_FloatingText(Clone)/Text: [ S ]").Length - 1);
+        Assert.Contains("GameLoader/Sprite [sprite]: window at 3.84, 1.28", s[5]);
     }
 }

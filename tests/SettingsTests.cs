@@ -173,6 +173,61 @@ public class SettingsTests
         return Unit.GetPlayerUnit();
     }
 
+    // The sprite positions "show" prints for the objects whose path ends so (e.g. "Level - 1/Player/Sprite").
+    static List<Vector2> Positions(string output, string path)
+    {
+        return output.Split('\n').Where(l => l.Contains(path + " [sprite]:")).Select(l => l.Substring(l.LastIndexOf(" at ") + 4).Split(", "))
+            .Select(xy => new Vector2(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture))).ToList();
+    }
+
+    static float DistanceToPath(Vector2 p, List<Vector2> path)
+    {
+        float best = float.MaxValue;
+        for (int i = 1; i < path.Count; i++)
+        {
+            Vector2 a = path[i - 1], ab = path[i] - a;
+            float t = ab.sqrMagnitude == 0 ? 0 : Mathf.Clamp01(Vector2.Dot(p - a, ab) / ab.sqrMagnitude);
+            best = Mathf.Min(best, (a + ab * t - p).magnitude);
+        }
+        return best;
+    }
+
+    [Fact]
+    public void Replay_AWonRunIsUploaded_AndThePlaybackModeReplaysItAsAGhostOnTheSamePath()
+    {
+        string data = HostProcess.NewDataFolder(), storeDir = HostProcess.NewDataFolder();
+        PlayTests.MakeGame(data);
+        GameInfoData gid = GameData.GetInstance().gid;
+        Store store = new Store(storeDir);// the game is on the server (as if its author had uploaded it)
+        store.games[gid.id] = new Store.Game { id = gid.id, gidJson = XJson.ToJson(new JsonData { type = "GameInfoData", id = gid.id, json = XJson.ToJson(gid) }) };
+        store.Save();
+        GameServer server = new GameServer(storeDir);
+        server.Start(0);
+        var play = new List<string> { "step 180", "click 取消" };
+        play.AddRange(PlayTests.ChooseGame);
+        play.AddRange(new[] { "show", "key down RightArrow", "step 5", "show", "key down Space" });
+        for (int i = 0; i < 14; i++) play.AddRange(new[] { "step 5", "show" });
+        play.AddRange(new[] { "key up Space", "key up RightArrow", "step 20", "show", "key down E", "key up E", "step 60", "show", "click 确定", "step 30",
+            "click 返回", "step 60", "click Right/Confirm", "click GameHall/GameInfo/GameMode", "click 录像回放", "click GameHall/GameInfo/StartGame", "step 60",
+            "click UI_RankingList(Clone)/Grid/UI_RankingListInfo(Clone)", "click 选择", "step 60", "show" });
+        for (int i = 0; i < 30; i++) play.AddRange(new[] { "step 5", "show" });
+        play.Add("quit");
+        var (code, output) = HostProcess.RunOnline(data, "127.0.0.1:" + server.Port, play.ToArray());
+        server.Stop();
+        Assert.Equal(0, code);
+        File.WriteAllText("/tmp/s2-host.txt", output);
+        string[] s = output.Split("上传成功！", 2);
+        Assert.Equal(2, s.Length);
+        List<Vector2> path = Positions(s[0], "Level - 1/Player/Sprite");
+        string replay = s[1].Substring(s[1].IndexOf("加载录像回放结束"));
+        List<Vector2> ghost = Positions(replay, "Level - 1/UnitPlayback(Clone)");
+        Assert.True(path.Max(p => p.y) > path[0].y + 1f && path[^1].x > 5f, "jumped and reached the exit");
+        Assert.True(ghost.Count > 20, "ghost seen " + ghost.Count + " times");
+        Assert.All(ghost, g => Assert.True(DistanceToPath(g, path) < 0.15f, g + " off the path"));
+        Assert.True(ghost.Max(g => g.y) > path[0].y + 1f && (ghost[^1] - path[^1]).magnitude < 0.15f, "the ghost jumped and ended where the run ended");
+        Assert.Contains("Level - 1/UnitPlayback(Clone)/Player/Sprite", replay);// the player is carried by the ghost
+    }
+
     [Fact]
     public void Replay_RecordedRunPlaysBackAsGhostOnTheSamePath()
     {

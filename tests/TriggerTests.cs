@@ -12,6 +12,8 @@ public class TriggerTests
         fd.Set(mi);
         for (int i = 0; i < values.Length; i++)
             if (values[i] is FunctionData f) fd.varDataArray[i].fd = f;
+            else if (values[i] is VarData v) fd.varDataArray[i].var = v;
+            else if (values[i] is FunctionDataArray a) fd.varDataArray[i].fda = a;
             else if (values[i] != null) fd.varDataArray[i].ObjectToValue(values[i]);
         return fd;
     }
@@ -32,7 +34,7 @@ public class TriggerTests
         PlayTests.MakeGame(data, gd =>
         {
             gd.tda.AddData(Trigger("条件成立", true,
-                Fd("A", typeof(UI_InfoBox).GetMethod("Create"), "触发器", "条件成立了"),
+                Fd("A", typeof(UI_FloatingText).GetMethod("Create", new[] { typeof(UnityEngine.Vector2), typeof(string) }), "1.28,2.5", "条件成立了"),
                 Fd("A", typeof(GameResourceManager).GetMethod("AddResource"), "Gold", 5f),
                 Fd("A", typeof(ActionFunction).GetMethod("S_Wait"), 1f),
                 Fd("A", typeof(UnitFunction).GetMethod("Unit_Kill"), Fd("R", typeof(Unit).GetMethod("GetPlayerUnit")))));
@@ -40,14 +42,38 @@ public class TriggerTests
                 Fd("A", typeof(GameResourceManager).GetMethod("AddResource"), "Gold", 100f)));
         });
         var (code, output) = HostProcess.Run(data, PlayTests.Screens(PlayTests.ChooseGame.AsSpan(0, PlayTests.ChooseGame.Length - 1).ToArray(),
-            new[] { "step 20", "show", "step 60", "click 确定", "step 120", "show" }));
+            new[] { "step 20", "show", "step 120", "show" }));
         Assert.Equal(0, code);
         string[] s = output.Split("scene: ");
-        Assert.Contains("UI_InfoBox(Clone)/SR/Content: 条件成立了", s[1]);
+        Assert.Contains("UI_FloatingText(Clone)/Text: 条件成立了", s[1]);
         Assert.Contains("Resources/Gold/Text: 5", s[1]);
-        Assert.Contains("Resources/Death/Text: 0", s[1]);// the info box pauses the game; closed, the wait runs on
+        Assert.Contains("Resources/Death/Text: 0", s[1]);// waiting 1 s
         Assert.Contains("Resources/Gold/Text: 5", s[2]);
         Assert.Contains("Resources/Death/Text: 1", s[2]);
         Assert.Contains("死亡了", s[2]);
+    }
+
+    // A global variable set by one trigger's action is read by another's condition and action, and by the loop
+    // variable of the 系统 For action.
+    [Fact]
+    public void Variables_SetByAnAction_AreReadByConditionsAndActions()
+    {
+        string data = HostProcess.NewDataFolder();
+        MethodInfo get = typeof(ReturnFunctionManager).GetMethod("GetVariableValue"), add = typeof(GameResourceManager).GetMethod("AddResource");
+        MethodInfo real = typeof(ReturnFunctionManager).GetMethod("RealComparison");
+        PlayTests.MakeGame(data, gd =>
+        {
+            gd.tda.AddData(Trigger("设置", true, Fd("A", typeof(FunctionRoot_Action).GetMethod("SetVariable"), "实数", "奖励",
+                new VarData { type = typeof(float).ToString(), value = "5" })));
+            TriggerData read = Trigger("读取", true, Fd("A", add, "Gold", Fd("R", get, "奖励")),
+                Fd("A", typeof(ActionFunction).GetMethod("For"), "i", 0, 3, new ActionDataArray { fdArray = new[] { Fd("A", add, "Gold", Fd("R", get, "i")) } }));
+            read.conditionData.fdArray = new[] { Fd("C", real, Fd("R", get, "奖励"), "==", 5f) };
+            gd.tda.AddData(read);
+            TriggerData not = Trigger("不读取", true, Fd("A", add, "Gold", 100f));
+            not.conditionData.fdArray = new[] { Fd("C", real, Fd("R", get, "奖励"), ">", 5f) };
+            gd.tda.AddData(not);
+        });
+        var (_, output) = HostProcess.Run(data, PlayTests.Screens(PlayTests.ChooseGame, new[] { "show" }));
+        Assert.Contains("Resources/Gold/Text: 8\n", output);// 5, then 0 + 1 + 2 by the loop
     }
 }

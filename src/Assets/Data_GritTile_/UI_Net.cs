@@ -21,9 +21,11 @@ public class UI_Net : MonoBehaviour
     private const int HostPort = 6000;
     private const int ReplyPort = 6001;
     private const int SearchTime = 2000;
+    private const string SearchingText = "查找游戏中...";
 
     private List<UI_GameHall.GameHallInfo> foundList = new List<UI_GameHall.GameHallInfo>();
     private HashSet<string> foundIPs = new HashSet<string>();
+    private bool isSearchEnd;
 
     void Awake()
     {
@@ -60,6 +62,12 @@ public class UI_Net : MonoBehaviour
                 sp.Add(foundList[i].name + " - " + foundList[i].ip, foundList[i]);
             }
             foundList.Clear();
+            if (isSearchEnd)
+            {
+                isSearchEnd = false;
+                if (infoText.text == SearchingText)// 没有开始创建或加入游戏时显示查找结果
+                    infoText.text = foundIPs.Count > 0 ? "找到 " + foundIPs.Count + " 个游戏" : "没有找到游戏！";
+            }
         }
     }
 
@@ -93,7 +101,7 @@ public class UI_Net : MonoBehaviour
             foundList.Clear();
             foundIPs.Clear();
         }
-        infoText.text = "查找游戏中...";
+        infoText.text = SearchingText;
         Thread t = new Thread(Search_Thread);
         t.IsBackground = true;
         t.Start();
@@ -134,6 +142,10 @@ public class UI_Net : MonoBehaviour
         catch (SocketException)
         {
             // 查找时间结束
+        }
+        lock (foundList)
+        {
+            isSearchEnd = true;
         }
     }
 

@@ -225,6 +225,7 @@ public class Unit : MonoBehaviour
         Unit unit = (Unit)obj.AddComponent(GetUnitClass(ud.unitType));
         unit.us = us;
         unit.uc = uc;
+        unit.cu = unit as CharacterUnit;// also before Start: a unit made and hidden in one frame (the playback mode's player) is carried by a ghost
         unit.ua = us.GetComponent<UnitAnimation>();
         unit.ud = ud;
         unit.pud = cp.pud;

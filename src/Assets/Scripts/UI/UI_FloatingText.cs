@@ -38,6 +38,12 @@ public class UI_FloatingText : MonoBehaviour
         return ft;
     }
 
+    [FunctionInfoAttribute(Name = "创建", Text = "在·创建一个漂浮文字，内容为·")]
+    public static UI_FloatingText Create(Vector2 pos, string content)
+    {
+        return UI_FloatingTextManager.CreateFloatingText(content, pos);
+    }
+
     void LateUpdate()
     {
         if (hasTarget && target == null)

@@ -5,5 +5,6 @@ using System.Collections.Generic;
 /// </summary>
 public class VarManager
 {
-    public static Dictionary<string, object> varDataDic = new Dictionary<string, object>();
+    // 与EventManager的全局变量是同一个字典：循环变量也能用[从变量中获取]读到
+    public static Dictionary<string, object> varDataDic = EventManager.varDataDic;
 }
