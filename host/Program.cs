@@ -24,6 +24,8 @@ public static class Host
             try { Console.Write(Run(line)); }
             catch (Exception e) { Console.WriteLine("error: " + e.Message); }
         }
+        Console.Out.Flush();
+        Environment.Exit(0);// the player's quit ends the process, with the game's own threads (ClientControl's blocking reads)
         return 0;
     }
 

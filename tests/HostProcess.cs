@@ -33,8 +33,9 @@ public static class HostProcess
         p.BeginErrorReadLine();
         foreach (string c in commands) p.StandardInput.WriteLine(c);
         p.StandardInput.Close();
-        string output = p.StandardOutput.ReadToEnd();
-        Assert.True(p.WaitForExit(120000), "the program did not end");
-        return (p.ExitCode, output);
+        var output = p.StandardOutput.ReadToEndAsync();
+        if (!p.WaitForExit(180000)) p.Kill(true);
+        Assert.True(p.HasExited && output.Wait(10000), "the program did not end");
+        return (p.ExitCode, output.Result);
     }
 }

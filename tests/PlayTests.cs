@@ -9,16 +9,15 @@ using Xunit;
 // spikes and an exit) is chosen in the game hall, run, controlled with the keys, won or lost, quit and continued.
 public class PlayTests
 {
-    // The game: origin at (1.28, 1.28) over a row of bricks, spikes on the left, the exit (SK_Win) at x 5.12.
-    public static string MakeGame(string dataFolder, Action<GameData> edit = null)
+    // A new game's data as GameEditor.CreateGame makes it: empty data arrays and the "游戏初始化" trigger, whose
+    // E_GameStart action creates the player unit.
+    public static GameData NewGameData()
     {
-        EngineLoop.Reset();
-        Application.SetDataFolder(dataFolder);
         GameData gd = GameData.Create();
         GameData.SetInstance(gd);
         gd.idd = new IDData();
         gd.ada = new AnimationDataArray();
-        gd.gid = new GameInfoData();
+        gd.gid = new GameInfoData { id = Guid.NewGuid().ToString() };
         gd.egid = new ExtendedGameInfoData();
         gd.aada = new AttributeAssociationDataArray();
         gd.lda = new LevelDataArray();
@@ -30,7 +29,6 @@ public class PlayTests
         gd.tda = new TriggerDataArray();
         gd.auda = new AudioDataArray();
         gd.gatd = new GameAttributeData();
-        gd.gatd.useGameArchive = true;
         TriggerData td = new TriggerData { name = "游戏初始化", eventData = new EventDataArray(), actionData = new ActionDataArray() };
         td.eventData.fdArray = new[] { new FunctionData { type = "E", declaringType = "Game", name = "E_GameStart" } };
         FunctionData create = new FunctionData { type = "A" };
@@ -38,6 +36,16 @@ public class PlayTests
         td.actionData.fdArray = new[] { create };
         gd.tda.AddData(td);
         gd.LoadData(true);
+        return gd;
+    }
+
+    // The game: origin at (1.28, 1.28) over a row of bricks, spikes on the left, the exit (SK_Win) at x 5.12.
+    public static string MakeGame(string dataFolder, Action<GameData> edit = null)
+    {
+        EngineLoop.Reset();
+        Application.SetDataFolder(dataFolder);
+        GameData gd = NewGameData();
+        gd.gatd.useGameArchive = true;
         LevelData ld = new LevelData { isInit = true, name = "Level - 1" };
         var puds = new List<PlaceUnitData> { Pud("Origin", 1.28f, 1.28f), Pud("Spikes", 0f, 1.28f), Pud("Exit", 5.12f, 1.28f) };
         for (int i = 0; i < 12; i++) puds.Add(Pud("Brick", i * 0.64f, 0.64f));
@@ -214,9 +222,10 @@ public class PlayTests
         gd.od = new OriginData { originPos = VectorData.Create(new Vector3(1.28f, 1.28f, 0f)) };
         gd.lda.Save();
         GameEditor.JsonToGameFile(world, "AG_World", GameEditor.GameDataToJson(gd));
+        // (the win panel's server request fails offline with an info box that pauses the game: 确定 closes it)
         var (_, output) = HostProcess.Run(data, Screens(new[] { "click 世界", "step 60", "click UI_GameInfoBox(Clone)/Select", "step 60", "show",
             "key down RightArrow", "step 20", "key up RightArrow", "step 10", "key down E", "key up E", "step 60", "show",
-            "key down RightArrow", "step 80", "key up RightArrow", "key down E", "key up E", "step 10", "show", "click 下一关", "step 60", "show",
+            "key down RightArrow", "step 80", "key up RightArrow", "key down E", "key up E", "step 10", "show", "click 下一关", "step 120", "click 确定", "show",
             "key down RightArrow", "step 80", "key up RightArrow", "key down E", "key up E", "step 10", "click 返回", "step 60", "show" }));
         string[] s = output.Split("scene: ");
         Assert.Contains("GameLoader/Sprite [sprite]: window at 2.56, 1.28", s[1]);

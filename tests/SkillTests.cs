@@ -12,31 +12,8 @@ public class SkillTests
     {
         EngineLoop.Reset();
         Host.Start(HostProcess.NewDataFolder(), "127.0.0.1:1");
-        GameData gd = GameData.Create();
-        GameData.SetInstance(gd);
-        gd.idd = new IDData();
-        gd.ada = new AnimationDataArray();
-        gd.gid = new GameInfoData { id = Guid.NewGuid().ToString() };
-        gd.egid = new ExtendedGameInfoData();
-        gd.aada = new AttributeAssociationDataArray();
-        gd.lda = new LevelDataArray();
-        gd.uda = new UnitDataArray();
-        gd.sda = new SkillDataArray();
-        gd.ida = new ItemDataArray();
-        gd.gbda = new GameBackgroundDataArray();
-        gd.spda = new SpriteDataArray();
-        gd.tda = new TriggerDataArray();
-        gd.auda = new AudioDataArray();
-        gd.gatd = new GameAttributeData();
+        GameData gd = PlayTests.NewGameData();
         gd.od = new OriginData { originPos = VectorData.Create(new Vector3(spawnX, spawnY, 0)) };
-        TriggerData td = new TriggerData { name = "游戏初始化", eventData = new EventDataArray(), actionData = new ActionDataArray() };
-        FunctionData e = new FunctionData { type = "E", declaringType = typeof(Game).Name, name = "E_GameStart" };
-        td.eventData.fdArray = new FunctionData[] { e };
-        FunctionData a = new FunctionData { type = "A" };
-        a.Set(typeof(SystemFunction).GetMethod("CreatePlayerUnit"));
-        td.actionData.fdArray = new FunctionData[] { a };
-        gd.tda.AddData(td);
-        gd.LoadData(true);
         return gd;
     }
 
