@@ -184,8 +184,6 @@ public static partial class Scenes
         ui.gi.gameDescribeIF = Add<InputField>(gi, "GameDescribe");
         ui.gi.maxPlayerNumberIF = Add<InputField>(gi, "MaxPlayerNumber");
         foreach (InputField f in new[] { ui.gi.gameNameIF, ui.gi.authorNameIF, ui.gi.gameDescribeIF, ui.gi.maxPlayerNumberIF })
-            f.onEndEdit.AddListener(_ => ui.gi.OnInputEnd(f));// the view's persistent call: OnInputEnd(its own field)
-        foreach (InputField f in new[] { ui.gi.gameNameIF, ui.gi.authorNameIF, ui.gi.gameDescribeIF, ui.gi.maxPlayerNumberIF })
             f.onEndEdit.AddListener(_ => ui.gi.OnInputEnd(f));// the scene's end-edit events
         ui.gi.gameTypeDropdown = Add<Dropdown>(gi, "GameType");
         ui.gi.gameTypeDropdown.captionText = Label(ui.gi.gameTypeDropdown.transform, "Label", "");

@@ -149,4 +149,93 @@ public class OnlineTests
         Assert.Empty(Ask(server, new { type = "[NOPE]" }));
         server.Stop();
     }
+
+    // The showcase through the program's own menus, two data folders and one stand-in: A makes a game in the editor
+    // (a row of bricks, the exit two grids to the right), fills its info, saves and uploads it (which first wins a test
+    // play); B finds it by name in the online hall, downloads it, leaves a message, wins it, sees the ranking and likes
+    // it; A opens the hall and the game again. Run once, shared by the three tests below.
+    class Showcase
+    {
+        public string store = HostProcess.NewDataFolder(), a = Folder(), b = Folder(), upload, play, seen;
+        public JObject found;
+    }
+
+    // A data folder without '-' (a game under a path with '-' counts as someone else's: GameInfoData.CanEdit).
+    static string Folder()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "onlinetest" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    static readonly Lazy<Showcase> showcase = new Lazy<Showcase>(() =>
+    {
+        var s = new Showcase();
+        GameServer server = StartServer(s.store);
+        string at = "127.0.0.1:" + server.Port;
+        string Run(string data, params string[] commands) => HostProcess.RunOnline(data, at, commands.Append("quit").ToArray()).output;
+        s.upload = Run(s.a, "step 180", "click 取消", "click 游戏编辑器", "step 30", "click 取消",
+            "click 砖块", "pointer 594 314", "key down Mouse0", "pointer 640 314", "pointer 686 314", "pointer 732 314",
+            "pointer 778 314", "pointer 824 314", "pointer 870 314", "key up Mouse0",
+            "click 出口", "pointer 824 360", "key down Mouse0", "key up Mouse0", "click 取消选择",
+            "click Top/GameInfo", "type GameName 跳跳乐", "type AuthorName 甲", "click GameType", "click 常规",
+            "click GameDifficulty", "click 简单", "click Tool/Close", "click Top/Save", "click 保存游戏", "step 20",
+            "click Top/Upload", "show", "click 确定", "step 60",
+            "key down RightArrow", "step 50", "key up RightArrow", "key down E", "key up E", "step 20", "show",
+            "click 返回", "step 120", "show");
+        s.found = Ask(server, new { type = "[FAGF]", gffi = new { name = "跳跳乐" } });
+        s.play = Run(s.b, "step 180", "click 取消", "click 在线大厅", "step 60",
+            "type Top/UI_EditFrame(Clone)/EditNode/InputField 跳跳", "click 查找", "step 60", "show",
+            "click Right/Download", "step 120", "click Right/Confirm", "step 30", "click GameHall/GameInfo/StartGame", "step 60",
+            "key down Return", "key up Return", "type InfoInputBox/InputField ly 好玩，加油", "key down Return", "key up Return", "step 30",
+            "key down RightArrow", "step 50", "key up RightArrow", "key down E", "key up E", "step 60", "show",
+            "step 300", "click 确定", "click UI_RankingList(Clone)/Close", "click 评价", "click 赞", "step 30");
+        s.seen = Run(s.a, "step 180", "click 取消", "click 在线大厅", "step 60", "show",
+            "click Right/Download", "step 120", "click Right/Confirm", "step 30", "click GameHall/GameInfo/StartGame", "step 60", "show");
+        server.Stop();
+        return s;
+    });
+
+    [Fact]
+    public void Editor_UploadsTheGame_AfterWinningItsTestPlay()
+    {
+        Showcase s = showcase.Value;
+        string[] screens = s.upload.Split("scene: ");
+        Assert.Contains("UI_Confirmed(Clone)/Label: 上传游戏？", screens[1]);
+        Assert.StartsWith("Game\n", screens[2]);
+        Assert.Contains("UI_WinPanel(Clone)/Label: 胜利！", screens[2]);
+        Assert.StartsWith("GameEditor_", screens[3]);
+        Assert.Contains("上传成功！", screens[3]);
+        GameFileInfo gfi = s.found["gfia"]["gfis"].Single().ToObject<GameFileInfo>();
+        GameInfoData gid = gfi.GetData<GameInfoData>(gfi.gidJson);
+        Assert.Equal(("跳跳乐", "甲"), (gid.name, gid.author));
+        Assert.True(File.Exists(Path.Combine(s.store, "Games", "AG_" + gid.id, "LevelDataArray.lda")));
+    }
+
+    [Fact]
+    public void OtherUser_FindsByName_Downloads_Wins_AndTheRankingShowsThem()
+    {
+        Showcase s = showcase.Value;
+        string[] screens = s.play.Split("scene: ");
+        Assert.Contains("/Grid/AG_", screens[1]);
+        Assert.Contains("GameName: 跳跳乐", screens[1]);
+        Assert.Single(Directory.GetDirectories(Path.Combine(s.b, "GameFile", "下载的游戏"), "AG_*"));
+        Assert.StartsWith("Game\n", screens[2]);
+        Assert.Contains("添加留言成功！", screens[2]);
+        Assert.Contains("UI_WinPanel(Clone)/Label: 胜利！", screens[2]);
+        Assert.Contains("UI_RankingList(Clone)/Label: 跳跳乐 - 甲", screens[2]);
+        Assert.Contains("UI_RankingListInfo(Clone)/Name: 玩家2", screens[2]);// B: the second user the stand-in met
+        Assert.Contains("你的排名 - 1/1", screens[2]);
+    }
+
+    [Fact]
+    public void Author_SeesTheOtherUsersLike_Record_AndMessage()
+    {
+        Showcase s = showcase.Value;
+        string[] screens = s.seen.Split("scene: ");
+        Assert.Contains("GameInfo/Like/Count: 1", screens[1]);
+        Assert.Contains("GameInfo/Info/WR: 玩家2", screens[1]);
+        Assert.StartsWith("Game\n", screens[2]);
+        Assert.Contains("[玩家留言] / 好玩，加油", screens[2]);
+    }
 }

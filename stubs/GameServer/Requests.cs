@@ -560,7 +560,7 @@ public class Requests
         }).OrderByDescending(g => g.updateTime);
     }
 
-    // [GS]: rules (name/author/id: "c" contains, "=", "!="; numbers: > >= < <= = !=), sort key ss, paging.
+    // [GS]: rules (name/author/id: "c" or none (the search bar) contains, "=", "!="; numbers: > >= < <= = !=), sort key ss, paging.
     JObject Search(GameSearchInfo gsi)
     {
         if (gsi == null) return GameList(new Store.Game[0], null);
@@ -577,7 +577,7 @@ public class Requests
         if (sr.type == "name" || sr.type == "author" || sr.type == "id" || sr.isText)
         {
             string v = sr.type == "id" ? g.id : (string)gid[sr.type] ?? "";
-            return sr.op == "c" ? v.Contains(sr.value ?? "") : sr.op == "!=" ? v != sr.value : v == sr.value;
+            return sr.op == "c" || sr.op == null ? v.Contains(sr.value ?? "") : sr.op == "!=" ? v != sr.value : v == sr.value;
         }
         if (!double.TryParse(sr.value, out double want)) return true;
         double have = Convert.ToDouble(SortValue(g, sr.type));
