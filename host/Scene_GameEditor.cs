@@ -143,6 +143,7 @@ public static partial class Scenes
         ui.oe.osp = Add<UI_ObjectSelectPanel_New>(oe, "ObjectSelect");
         ui.oe.osp.content = Add<RectTransform>(ui.oe.osp.transform, "Content");
         ui.oe.oae = AttributesEditor(oe, "Attributes");
+        ui.oe.oae.autoSave = true;// the library keeps each value as it is set (the panel has no save button)
         ui.oe.skillArraySetPanel = SkillArray(oe, "Skills");
         ui.oe.le = ui.le;
         ui.oe.se = Add<UI_SpriteEditor>(oe, "SpriteEditor");

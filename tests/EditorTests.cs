@@ -188,6 +188,26 @@ public class EditorTests
         Assert.Contains("ValueText: 30", lines[Array.FindIndex(lines, l => l.EndsWith("Text: 时间限制")) + 1]);
     }
 
+    // The slime gets the unit attribute skill (SK_UnitAttribute) in the object library and its hp (最大血量) is set to 25.
+    [Fact]
+    public void MonsterHp_ChangedInTheLibraryIsSavedAndLoadedBack()
+    {
+        const string A = "UI_VarSetPanel_Array(Clone)";
+        var (_, output) = HostProcess.Run(NewFolder(), PlaceRowAndMonster.Concat(new[] { "click Top/ObjectEditor", "click 怪物/ShrinkButton",
+            "click ObjectSelect/史莱姆", "click ObjectEditor/Attributes/技能", "click ObjectEditor/Attributes/技能",
+            $"click {A}/List/Grid/SK_CollisionDamage_Monster", $"click {A}/Add", $"click {A}/Revise",
+            "type UI_TextInputBox/InputField SK_UnitAttribute", "click UI_TextInputBox/Confirm", "click 字符串/Confirm", "click 数组/Confirm",
+            "click Types/Grid/技能", "click ObjectSelect/单位属性", "click ObjectEditor/Attributes/最大血量", "click ObjectEditor/Attributes/最大血量",
+            "type UI_TextInputBox/InputField 25", "click UI_TextInputBox/Confirm", "click 实数/Confirm" }).Concat(SaveAsTest).Concat(new[] {
+            "click Top/Create", "step 10", "click Top/Load", "step 10", "click test", "click Right/Confirm", "step 20",
+            "click Types/Grid/技能", "click ObjectSelect/单位属性", "show", "click Types/Grid/单位", "click 怪物/ShrinkButton", "click ObjectSelect/史莱姆", "show", "quit" }).ToArray());
+        string[] screens = output.Split("scene: ");
+        string[] lines = screens[^2].Split('\n');
+        Assert.EndsWith("ValueText: 25", lines[Array.FindIndex(lines, l => l.EndsWith("Text: 最大血量")) + 1]);
+        Assert.Contains("ValueText: [SK_CollisionDamage_Monster] , [SK_UnitAttribute]", screens[^1]);
+        Assert.Equal(4, Count(screens[^1], "[sprite]: Brick at"));
+    }
+
     [Fact]
     public void GameInfo_EditedFieldsAreSavedWithTheGame()
     {
