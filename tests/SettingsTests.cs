@@ -150,20 +150,9 @@ public class SettingsTests
     {
         EngineLoop.Reset();
         Host.Start(HostProcess.NewDataFolder(), "127.0.0.1:1");
-        GameData gd = GameData.Create();
-        GameData.SetInstance(gd);
-        gd.idd = new IDData(); gd.ada = new AnimationDataArray(); gd.gid = new GameInfoData { id = "g1" }; gd.egid = new ExtendedGameInfoData();
-        gd.aada = new AttributeAssociationDataArray(); gd.lda = new LevelDataArray(); gd.uda = new UnitDataArray(); gd.sda = new SkillDataArray();
-        gd.ida = new ItemDataArray(); gd.gbda = new GameBackgroundDataArray(); gd.spda = new SpriteDataArray(); gd.tda = new TriggerDataArray();
-        gd.auda = new AudioDataArray(); gd.gatd = new GameAttributeData();
+        GameData gd = PlayTests.NewGameData();
+        gd.gid.id = "g1";
         gd.od = new OriginData { originPos = VectorData.Create(new Vector3(2, 1, 0)) };
-        TriggerData td = new TriggerData { name = "游戏初始化", eventData = new EventDataArray(), actionData = new ActionDataArray() };
-        td.eventData.fdArray = new[] { new FunctionData { type = "E", declaringType = typeof(Game).Name, name = "E_GameStart" } };
-        FunctionData a = new FunctionData { type = "A" };
-        a.Set(typeof(SystemFunction).GetMethod("CreatePlayerUnit"));
-        td.actionData.fdArray = new[] { a };
-        gd.tda.AddData(td);
-        gd.LoadData(true);
         gd.lda.AddData(new LevelData { isInit = true, name = "Level - 1", puda = new PlaceUnitDataArray { pudArray = new PlaceUnitData[0] } });
         Scene.LoadGameScene();
         EngineLoop.Run(5, Host.FrameTime);
