@@ -81,7 +81,7 @@ public static class Host
         }
     }
 
-    // One command: step [n] | click <path or label> | rclick <path or label> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> (screen pixels) | show | quit
+    // One command: step [n] | click <path or label> | rclick <path or label> | drag <from> <to> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> (screen pixels) | show | quit
     public static string Run(string line)
     {
         string[] w = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
@@ -105,6 +105,20 @@ public static class Host
                 PointerEventData right = new PointerEventData(EventSystem.current) { pointerId = -2 };
                 foreach (IPointerDownHandler h in r.GetComponents<IPointerDownHandler>()) h.OnPointerDown(right);
                 foreach (IPointerUpHandler h in r.GetComponents<IPointerUpHandler>()) h.OnPointerUp(right);
+                Frames(10);
+                return "";
+            case "drag":// the left button pressed on one object, moved, and let go over the middle of another
+                string[] d = rest.Split(' ', 2);
+                for (int sp = rest.IndexOf(' '); ((Component)Find<Button>(d[0]) ?? Find<Text>(d[0])) == null && (sp = rest.IndexOf(' ', sp + 1)) > 0;)
+                    d = new[] { rest.Substring(0, sp), rest.Substring(sp + 1) };
+                Component from = (Component)Find<Button>(d[0]) ?? Find<Text>(d[0]), to = d.Length < 2 ? null : (Component)Find<Button>(d[1]) ?? Find<Text>(d[1]);
+                if (from == null || to == null) return "no object: " + rest + "\n";
+                RectTransform over = (RectTransform)to.transform;
+                Vector3 at = over.TransformPoint(over.rect.center);
+                PointerEventData drag = new PointerEventData(EventSystem.current) { position = new Vector2(at.x, at.y) };
+                foreach (IPointerDownHandler h in from.GetComponents<IPointerDownHandler>()) h.OnPointerDown(drag);
+                foreach (IDragHandler h in from.GetComponents<IDragHandler>()) h.OnDrag(drag);
+                foreach (IPointerUpHandler h in from.GetComponents<IPointerUpHandler>()) h.OnPointerUp(drag);
                 Frames(10);
                 return "";
             case "key":
@@ -133,7 +147,7 @@ public static class Host
                 Application.Quit();
                 return "";
         }
-        return "commands: step [n] | click <path or label> | rclick <path or label> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> | show | quit\n";
+        return "commands: step [n] | click <path or label> | rclick <path or label> | drag <from> <to> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> | show | quit\n";
     }
 
     static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }

@@ -113,10 +113,13 @@ public class EditorTests
     [Fact]
     public void RotateAndFlip_TheSelectedUnit()
     {
-        string shown = Last(SelectLastBrick.Concat(new[] { "click PlaceUnitArrayControl/Rotate", "type UI_TextInputBox(Clone)/InputField 90",
-            "click UI_TextInputBox(Clone)/Confirm", "click PlaceUnitArrayControl/FlipX" }).ToArray());
-        Assert.Contains("[sprite]: Brick at 1.28, -1.92 turned 90 flipped x", shown);
-        Assert.Contains("[sprite]: Brick at 0.64, -1.92\n", shown);
+        var (_, output) = HostProcess.Run(NewFolder(), PlaceRowAndMonster.Concat(SelectLastBrick).Concat(new[] { "click PlaceUnitArrayControl/Rotate2", "show",
+            "click PlaceUnitArrayControl/Rotate", "type UI_TextInputBox(Clone)/InputField 90", "click UI_TextInputBox(Clone)/Confirm", "click PlaceUnitArrayControl/FlipX",
+            "show", "quit" }).ToArray());
+        string[] screens = output.Split("scene: ");
+        Assert.Contains("[sprite]: Brick at 1.28, -1.92 turned 270\n", screens[^2]);// 反向旋转: a quarter turn back
+        Assert.Contains("[sprite]: Brick at 1.28, -1.92 turned 90 flipped x", screens[^1]);
+        Assert.Contains("[sprite]: Brick at 0.64, -1.92\n", screens[^1]);
     }
 
     [Fact]
@@ -137,20 +140,25 @@ public class EditorTests
     }
 
     [Fact]
-    public void ObjectLibrary_AddRenameCloneDeleteAndCategory()
+    public void ObjectLibrary_AddRenameCloneDelete_AndDragIntoANewCategoryKeptBySave()
     {
         var (_, output) = HostProcess.Run(NewFolder(), "click 游戏编辑器", "step 30", "click 取消", "click Top/ObjectEditor", "click 怪物/ShrinkButton",
             "click 怪物", "rclick 怪物", "click UI_MiniSelectPanel(Clone)/Grid/添加", "type 自定义单位/InputField 哥布林",
             "rclick ObjectSelect/哥布林", "click UI_MiniSelectPanel(Clone)/Grid/克隆",
             "rclick ObjectSelect/史莱姆", "show",
             "rclick ObjectSelect/哥布林", "click UI_MiniSelectPanel(Clone)/Grid/<color=red>删除</color>", "click 确定",
-            "rclick ObjectSelect/单位", "click UI_MiniSelectPanel(Clone)/Grid/添加类别", "show", "quit");
+            "rclick ObjectSelect/单位", "click UI_MiniSelectPanel(Clone)/Grid/添加类别", "show",
+            "drag ObjectSelect/哥布林(Clone) ObjectSelect/新类别", "click Top/Save", "type SaveGamePanel/Name test", "click 保存游戏", "step 20",
+            "click Top/Create", "step 10", "click Top/Load", "step 10", "click test", "click Right/Confirm", "step 20", "click 新类别/ShrinkButton", "show", "quit");
         string[] screens = output.Split("scene: ");
-        Assert.DoesNotContain("删除", screens[^2].Split('\n').Where(l => l.Contains("UI_MiniSelectPanel")));// a built-in unit can't be deleted
+        Assert.DoesNotContain("删除", screens[^3].Split('\n').Where(l => l.Contains("UI_MiniSelectPanel")));// a built-in unit can't be deleted
+        Assert.Contains("Button/Text: 哥布林(Clone)", screens[^2]);
+        Assert.DoesNotContain("Button/Text: 哥布林\n", screens[^2]);
+        Assert.Contains("Button/Text: 史莱姆", screens[^2]);
+        Assert.Contains("Button/Text: 新类别", screens[^2]);
+        // loaded back with 怪物 folded and 新类别 open: the dragged unit shows, under its new category
         Assert.Contains("Button/Text: 哥布林(Clone)", screens[^1]);
-        Assert.DoesNotContain("Button/Text: 哥布林\n", screens[^1]);
-        Assert.Contains("Button/Text: 史莱姆", screens[^1]);
-        Assert.Contains("Button/Text: 新类别", screens[^1]);
+        Assert.DoesNotContain("Button/Text: 史莱姆", screens[^1]);
     }
 
     [Fact]

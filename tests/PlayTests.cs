@@ -61,7 +61,7 @@ public class PlayTests
         return Data.GameFileSavePath + "/" + gd.gid.GetFileName();
     }
 
-    static PlaceUnitData Pud(string type, float x, float y)
+    public static PlaceUnitData Pud(string type, float x, float y)
     {
         return new PlaceUnitData { type = type, ID = Tool.GetID(typeof(UnitData)), pos = VectorData.Create(new Vector3(x, y, 0f)) };
     }
@@ -222,8 +222,9 @@ public class PlayTests
         gd.od = new OriginData { originPos = VectorData.Create(new Vector3(1.28f, 1.28f, 0f)) };
         gd.lda.Save();
         GameEditor.JsonToGameFile(world, "AG_World", GameEditor.GameDataToJson(gd));
-        // (the win panel's server request fails offline with an info box that pauses the game: 确定 closes it)
-        var (_, output) = HostProcess.Run(data, Screens(new[] { "click 世界", "step 60", "click UI_GameInfoBox(Clone)/Select", "step 60", "show",
+        // (the start-up connection ends first, in the menu: ~6 s of real-time frames; the win panel's server request then
+        // fails offline with an info box that pauses the game: 确定 closes it)
+        var (_, output) = HostProcess.Run(data, Screens(new[] { "step 400", "click 世界", "step 60", "click UI_GameInfoBox(Clone)/Select", "step 60", "show",
             "key down RightArrow", "step 20", "key up RightArrow", "step 10", "key down E", "key up E", "step 60", "show",
             "key down RightArrow", "step 80", "key up RightArrow", "key down E", "key up E", "step 10", "show", "click 下一关", "step 120", "click 确定", "show",
             "key down RightArrow", "step 80", "key up RightArrow", "key down E", "key up E", "step 10", "click 返回", "step 60", "show" }));

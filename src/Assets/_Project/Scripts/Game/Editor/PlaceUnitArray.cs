@@ -174,6 +174,7 @@ public class PlaceUnitArray : MonoBehaviour
         moveButton.onClick.AddListener(MovePlaceUnitStart);
         copyButton.onClick.AddListener(CopyPlaceUnit);
         rotateButton.onClick.AddListener(RotatePlaceUnit_New);
+        rotateButton2.onClick.AddListener(RotatePlaceUnit2);
         switchSDMButton.onClick.AddListener(SwitchSpriteDrawMode);
         editButton.onClick.AddListener(EditPlaceUnit);
         deleteButton.onClick.AddListener(DeletePlaceUnit);
