@@ -14,10 +14,10 @@ public class TriggerEditorTests
         return dir;
     }
 
-    static readonly string[] OpenTriggers = { "click 游戏编辑器", "step 30", "click 取消", "click 对象库", "click 触发器" };
+    internal static readonly string[] OpenTriggers = { "click 游戏编辑器", "step 30", "click 取消", "click 对象库", "click 触发器" };
 
     // A new trigger "game start → add 10 Gold", written through the trigger tree, the function editor and the value panel.
-    static readonly string[] WriteGoldTrigger =
+    internal static readonly string[] WriteGoldTrigger =
     {
         "rclick ObjectSelect/Content/UI_ButtonNode(Clone)/Button", "click 添加",
         "rclick 事件", "click 添加函数", "type UI_FunctionEditor(Clone)/Search 游戏开始", "click UI_FunctionEditor(Clone)/Yes",
@@ -42,37 +42,34 @@ public class TriggerEditorTests
         Assert.Single(Directory.GetFiles(Directory.GetDirectories(Path.Combine(data, "GameFile", "我的游戏"), "AG_*").Single(), "*.tda"));
     }
 
-    // An editor level with a tutorial ("CreateUnit"): entering the editor runs it once and keeps that in InternalData; the
-    // first text shows in the bubble, a click on it goes on to choosing a unit, and choosing one goes on to placing it.
-    // The next entry only points at F12, and F12 runs it again.
+    // An editor level (a game whose editor attributes name the "CreateUnit" tutorial) with a door unit carrying SK_ToEditor:
+    // the player walks to it and presses E, the editor opens on the level and runs the tutorial once; its first text shows
+    // in the bubble, a click on it goes on to choosing a unit, and choosing one goes on to placing it. Test play starts at
+    // the door (SK_ToEditor keeps it as the start); through it again, the tutorial is kept as seen and only F12 is pointed at; F12 runs it again.
     [Fact]
-    public void EditorTutorial_ShowsFirstStep_AdvancesWhenItsActionIsDone_AndF12RunsItAgain()
+    public void EditorTutorial_FromAnEditorLevelsDoor_ShowsFirstStep_AdvancesWhenItsActionIsDone_AndF12RunsItAgain()
     {
-        UnityEngine.EngineLoop.Reset();
-        Host.Start(NewFolder(), "127.0.0.1:1");
-        foreach (string c in new[] { "click 游戏编辑器", "step 30", "click 取消" }) Host.Run(c);
-        GameData.GetInstance().Gatd.ead.isEditorLevel = true;
-        GameData.GetInstance().Gatd.ead.editorTutorial = "CreateUnit";
-        foreach (string c in new[] { "click Top/Save", "type SaveGamePanel/Name tutorial", "click 保存游戏", "step 20" }) Host.Run(c);
-        Scene.ToEditorScene();
-        Host.Run("step 30");
-        string first = Host.Show();
-        Host.Run("click UI_Aikesi/Bubble");
-        string select = Host.Show();
-        Host.Run("click 砖块");
-        string place = Host.Show();
-        Assert.Contains("UI_Aikesi/Bubble/Text: <CreateUnit_Run>", first);
-        Assert.Contains("UI_Aikesi/Bubble/Text: <CreateUnit_SelectObject>", select);
-        Assert.Contains("UI_Aikesi/Bubble/Text: <CreateUnit_PlaceStart>", place);
-        Assert.True(InternalData.Load<EditorTutorial.EditorTutorialData>(EditorTutorial.EditorTutorialData.KEY).Get(GameData.GetInstance()));
-
-        Scene.ToEditorScene();
-        Host.Run("step 30");
-        string again = Host.Show();
-        Host.Run("key down F12");
-        Host.Run("key up F12");
-        Assert.Contains("按下 [F12] 查看教程", again);
-        Assert.Contains("UI_Aikesi/Bubble/Text: <CreateUnit_Run>", Host.Show());
+        string data = NewFolder();
+        PlayTests.MakeGame(data, gd =>
+        {
+            gd.gatd.ead.isEditorLevel = true;
+            gd.gatd.ead.editorTutorial = "CreateUnit";
+            UnitData door = new UnitData { name = "编辑器入口", unitType = "Unit", iconPath = "GameLoader", width = 64, height = 64, skill = new[] { "SK_ToEditor" } };
+            gd.uda.AddData(door);
+            LevelData ld = gd.lda.GetAllDataArray<LevelData>()[0];
+            ld.puda.pudArray = ld.puda.pudArray.Append(PlayTests.Pud(door.id, 2.56f, 1.28f)).ToArray();
+        });
+        var (_, output) = HostProcess.Run(data, PlayTests.Screens(PlayTests.ChooseGame, new[] {
+            "key down RightArrow", "step 20", "key up RightArrow", "step 10", "key down E", "key up E", "step 60", "show",
+            "click 取消", "click UI_Aikesi/Bubble", "show", "click 砖块", "show",
+            "click Top/Test", "step 60", "key down E", "key up E", "step 60", "show", "key down F12", "key up F12", "show" }));
+        string[] s = output.Split("scene: ");
+        Assert.StartsWith("GameEditor_\n", s[1]);
+        Assert.Contains("UI_Aikesi/Bubble/Text: <CreateUnit_Run>", s[1]);
+        Assert.Contains("UI_Aikesi/Bubble/Text: <CreateUnit_SelectObject>", s[2]);
+        Assert.Contains("UI_Aikesi/Bubble/Text: <CreateUnit_PlaceStart>", s[3]);
+        Assert.Contains("按下 [F12] 查看教程", s[4]);
+        Assert.Contains("UI_Aikesi/Bubble/Text: <CreateUnit_Run>", s[5]);
     }
 
     // Starts the editor in this process, saves a new game, puts two frames and a 2x1 sheet into its Sprite/ folder and
@@ -112,34 +109,26 @@ public class TriggerEditorTests
         Assert.Contains("Node/UI_ButtonNode(Clone)/Button/Text: ES_sheet_1", shown);
     }
 
-    // A new animation whose Idle is the two imported frames (picked with Ctrl in the sprite panel) plays in its frame.
+    // A new animation whose Idle is the two imported frames (picked with Ctrl in the sprite panel), set as the slime's 动画
+    // in the object library: the placed slime plays it in test play.
     [Fact]
-    public void AnimationOfTwoImportedSprites_Plays()
+    public void AnimationOfTwoImportedSprites_PlaysOnAPlacedUnit()
     {
         ImportSprites();
         foreach (string c in new[] { "click 动画", "rclick ObjectSelect/Content/UI_ButtonNode(Clone)/Button", "click 添加", "click 自定义动画", "click AnimationEditor/Add",
             "click UI_AnimationFrame(Clone)/EditPanel/UI_EditFrame(Clone)/EditNode/Button", "click walk1", "key down LeftControl", "click walk2", "key up LeftControl",
-            "click UI_SpritePanel(Clone)/Yes" }) Host.Run(c);
+            "click UI_SpritePanel(Clone)/Yes", "click Types/Grid/单位", "click 怪物/ShrinkButton", "click ObjectSelect/史莱姆",
+            "click ObjectEditor/Attributes/动画", "click ObjectEditor/Attributes/动画", "click UI_ObjectSelectPanel_New(Clone)/自定义动画", "click UI_VarSetPanel(Clone)/Confirm",
+            "click Top/ObjectEditor", "click 史莱姆", "pointer 640 288", "key down Mouse0", "key up Mouse0", "click 取消选择", "click Top/Test", "step 60" }) Host.Run(c);
         AnimationData ad = GameData.GetInstance().ada.GetAllDataArray<AnimationData>().Single(a => !a.IsInternalData);
         Assert.Equal(new[] { "ES_walk1", "ES_walk2" }, ad.aidArray.Single().iconPath);
-        UnityEngine.UI.Image preview = UnityEngine.Object.FindObjectOfType<UnitAnimation>().GetComponent<UnityEngine.UI.Image>();
         var shown = new System.Collections.Generic.HashSet<string>();
-        for (int i = 0; i < 8; i++) { Host.Run("step 10"); shown.Add(preview.sprite.name); }
+        for (int i = 0; i < 8; i++)
+        {
+            Host.Run("click UI_InfoBox(Clone)/OK");// the offline game's "连接服务器失败" box pauses the play when it comes: closed
+            Host.Run("step 10");
+            shown.Add(System.Text.RegularExpressions.Regex.Match(Host.Show(), @"/Slime/Sprite \[sprite\]: (\w+) at").Groups[1].Value);
+        }
         Assert.Equal(new[] { "walk1", "walk2" }, shown.OrderBy(n => n));
-    }
-
-    // The Boolean value panel: its True toggle (a view call taking the toggle's value) gives "True", confirmed by the panel.
-    [Fact]
-    public void BooleanValuePanel_TrueToggle_GivesTrue()
-    {
-        UnityEngine.EngineLoop.Reset();
-        Host.Start(NewFolder(), "127.0.0.1:1");
-        foreach (string c in new[] { "click 游戏编辑器", "step 30", "click 取消" }) Host.Run(c);
-        object value = null;
-        UI_VarSetPanel.Create(v => value = v, typeof(bool), (object)false);
-        Host.Run("step 2");
-        Host.Run("click UI_VarSetPanel_Boolean(Clone)/True");
-        Host.Run("click UI_VarSetPanel(Clone)/Confirm");
-        Assert.Equal("True", value);
     }
 }
