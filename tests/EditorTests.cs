@@ -216,6 +216,29 @@ public class EditorTests
         Assert.Equal(4, Count(screens[^1], "[sprite]: Brick at"));
     }
 
+    // Someone else's game whose editor is open to a password (开放编辑 with 编辑器密码): loading it asks for the password;
+    // a wrong one is refused and asked again, the right one opens editing.
+    [Fact]
+    public void SomeoneElsesGame_AsksItsEditorPassword_AWrongOneIsRefused_TheRightOneOpensEditing()
+    {
+        string data = NewFolder();
+        PlayTests.MakeGame(data, gd =>
+        {
+            gd.gid.user = "S_someone";
+            gd.gatd.pep = GameAttributeData.PlayerEditorPermission.Edit;
+            gd.gid.openView = true;// as the editor's save marks a game whose editor is open
+            gd.gatd.ep = "1234";
+        });
+        var (_, output) = HostProcess.Run(data, "click 游戏编辑器", "step 30", "click 取消", "click Top/Load", "step 10", "click AG_Play", "click Right/Confirm", "step 20", "show",
+            "type UI_TextInputBox(Clone)/InputField 9999", "click UI_TextInputBox(Clone)/Confirm", "show", "type UI_TextInputBox(Clone)/InputField 1234", "click UI_TextInputBox(Clone)/Confirm", "show", "quit");
+        string[] screens = output.Split("scene: ");
+        Assert.Contains("UI_TextInputBox(Clone)/Label: 请输入编辑器密码", screens[^3]);
+        Assert.Contains("UI_TextInputBox(Clone)/Label: 密码错误", screens[^2]);
+        Assert.DoesNotContain("开放编辑", screens[^2]);
+        Assert.Contains("UI_InfoBox(Clone)/Label: 开放编辑", screens[^1]);
+        Assert.DoesNotContain("UI_TextInputBox", screens[^1]);
+    }
+
     [Fact]
     public void GameInfo_EditedFieldsAreSavedWithTheGame()
     {
