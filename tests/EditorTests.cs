@@ -72,6 +72,21 @@ public class EditorTests
         Assert.Contains("[sprite]: Slime at 0, -1.36", loaded);
     }
 
+    // 矩形 fills the dragged cells with one unit each; 拉伸 stretches one unit over them (it sits at their middle).
+    [Fact]
+    public void PlaceModes_RectFillsTheDraggedCells_PullStretchesOneUnitOverThem()
+    {
+        var (_, output) = HostProcess.Run(NewFolder(), "click 游戏编辑器", "step 30", "click 取消", "click 砖块",
+            "click 矩形", "pointer 594 216", "key down Mouse0", "pointer 640 262", "pointer 700 320", "key up Mouse0",
+            "click 拉伸", "pointer 870 216", "key down Mouse0", "pointer 916 262", "pointer 970 320", "key up Mouse0", "click 取消选择", "show", "quit");
+        string shown = output.Substring(output.LastIndexOf("scene:"));
+        Assert.Equal(10, Count(shown, "[sprite]: Brick at"));
+        foreach (string x in new[] { "-0.64", "0", "0.64" })
+            foreach (string y in new[] { "-1.92", "-1.28", "-0.64" })
+                Assert.Contains("[sprite]: Brick at " + x + ", " + y + "\n", shown);
+        Assert.Contains("[sprite]: Brick at 3.84, -1.28\n", shown);
+    }
+
     [Fact]
     public void TestPlay_StartsTheGameSceneWithThePlacedUnits()
     {
