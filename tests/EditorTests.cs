@@ -254,6 +254,20 @@ public class EditorTests
         Assert.DoesNotContain("UI_TextInputBox", screens[^1]);
     }
 
+    // The settings' backup time (10 s): 7 s before it the bubble warns, then the saved game is copied into 自动备份.
+    [Fact]
+    public void AutoBackup_WarnsThenCopiesTheSavedGameIntoTheBackupFolder()
+    {
+        string data = NewFolder();
+        var (_, output) = HostProcess.Run(data, new[] { "click 设置", "type AutoBackup/InputField 10", "click 关闭" }.Concat(PlaceRowAndMonster).Concat(SaveAsTest)
+            .Concat(new[] { "step 200", "show", "step 500", "show", "quit" }).ToArray());
+        string[] screens = output.Split("scene: ");
+        Assert.Contains("UI_Aikesi/Bubble/Text: 即将进行自动备份", screens[^2]);
+        Assert.Contains("UI_Aikesi/Bubble/Text: 自动备份结束！", screens[^1]);
+        string game = Path.GetFileName(Directory.GetDirectories(Path.Combine(data, "GameFile", "我的游戏"), "AG_*").Single());
+        Assert.True(File.Exists(Path.Combine(data, "GameFile", "自动备份", game, "LevelDataArray.lda")));
+    }
+
     [Fact]
     public void GameInfo_EditedFieldsAreSavedWithTheGame()
     {
