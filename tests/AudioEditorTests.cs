@@ -23,7 +23,7 @@ public class AudioEditorTests
         UnityEngine.EngineLoop.Reset();
         string data = Path.Combine(Path.GetTempPath(), "audioedit" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);
-        Host.Start(data, "127.0.0.1:1");
+        HostProcess.StartInProcess(data);
         foreach (string c in new[] { "click 游戏编辑器", "step 30", "click 取消", "click Top/Save", "type SaveGamePanel/Name sounds", "click 保存游戏", "step 20", "click 对象库", "click 声音" })
             Host.Run(c);
         string audio = Directory.CreateDirectory(Path.Combine(Directory.GetDirectories(Path.Combine(data, "GameFile", "我的游戏"), "AG_*").Single(), "Audio")).FullName;

@@ -15,6 +15,17 @@ public static class HostProcess
         return dir;
     }
 
+    // Starts the program in this process, offline (for tests that reach into the game's objects). The game's connection
+    // threads are process-wide: those that earlier starts in this process left running (each fails after ~6 s of real
+    // time and then shows an info box that pauses play) are stopped, and a failure one of them already reported is dropped.
+    public static void StartInProcess(string dataFolder)
+    {
+        Host.Start(dataFolder, "127.0.0.1:1");
+        ClientControl.Close(true);
+        System.Threading.Thread.Sleep(150);// a connecting thread sees the stop within 100 ms
+        typeof(ClientControl).GetField("isConnectMainServerError", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+    }
+
     public static (int exitCode, string output) Run(string dataFolder, params string[] commands)
     {
         return RunOnline(dataFolder, "127.0.0.1:1", commands);

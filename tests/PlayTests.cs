@@ -105,7 +105,7 @@ public class PlayTests
     {
         string data = HostProcess.NewDataFolder();
         string path = MakeGame(data);
-        Host.Start(data, "127.0.0.1:1");
+        HostProcess.StartInProcess(data);
         GameInfo gi = GameInfo.Create(path);
         gi.gid.LocalPath = path;
         Game.LoadGame(gi, GameLoadInfo.GameLoadMode.Custom, GameMode.None);

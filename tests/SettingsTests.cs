@@ -65,7 +65,7 @@ public class SettingsTests
     {
         string data = HostProcess.NewDataFolder();
         PlayTests.MakeGame(data);
-        Host.Start(data, "127.0.0.1:1");
+        HostProcess.StartInProcess(data);
         foreach (string c in PlayTests.Screens(new[] { "click 设置", "click Keys/Jump", "key down X", "key up X", "click 确定", "click 关闭" }, PlayTests.ChooseGame)[..^1]) Host.Run(c);
         Transform p = Unit.GetPlayerUnit().transform;
         float ground = p.position.y;
@@ -149,7 +149,7 @@ public class SettingsTests
     static Unit StartEmptyGame()
     {
         EngineLoop.Reset();
-        Host.Start(HostProcess.NewDataFolder(), "127.0.0.1:1");
+        HostProcess.StartInProcess(HostProcess.NewDataFolder());
         GameData gd = PlayTests.NewGameData();
         gd.gid.id = "g1";
         gd.od = new OriginData { originPos = VectorData.Create(new Vector3(2, 1, 0)) };

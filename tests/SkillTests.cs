@@ -11,7 +11,7 @@ public class SkillTests
     static GameData NewGame(float spawnX = 2, float spawnY = 1)
     {
         EngineLoop.Reset();
-        Host.Start(HostProcess.NewDataFolder(), "127.0.0.1:1");
+        HostProcess.StartInProcess(HostProcess.NewDataFolder());
         GameData gd = PlayTests.NewGameData();
         gd.od = new OriginData { originPos = VectorData.Create(new Vector3(spawnX, spawnY, 0)) };
         return gd;

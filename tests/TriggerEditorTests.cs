@@ -78,7 +78,7 @@ public class TriggerEditorTests
     {
         UnityEngine.EngineLoop.Reset();
         string data = NewFolder();
-        Host.Start(data, "127.0.0.1:1");
+        HostProcess.StartInProcess(data);
         foreach (string c in new[] { "click 游戏编辑器", "step 30", "click 取消", "click Top/Save", "type SaveGamePanel/Name sprites", "click 保存游戏", "step 20", "click 对象库", "click 图片" })
             Host.Run(c);
         string sprite = Directory.CreateDirectory(Path.Combine(Directory.GetDirectories(Path.Combine(data, "GameFile", "我的游戏"), "AG_*").Single(), "Sprite")).FullName;
@@ -125,7 +125,6 @@ public class TriggerEditorTests
         var shown = new System.Collections.Generic.HashSet<string>();
         for (int i = 0; i < 8; i++)
         {
-            Host.Run("click UI_InfoBox(Clone)/OK");// the offline game's "连接服务器失败" box pauses the play when it comes: closed
             Host.Run("step 10");
             shown.Add(System.Text.RegularExpressions.Regex.Match(Host.Show(), @"/Slime/Sprite \[sprite\]: (\w+) at").Groups[1].Value);
         }

@@ -49,7 +49,7 @@ public class TriggerTreeTests
     public void FunctionWithANullParameter_IsNotConfirmed()
     {
         UnityEngine.EngineLoop.Reset();
-        Host.Start(NewFolder(), "127.0.0.1:1");
+        HostProcess.StartInProcess(NewFolder());
         foreach (string c in TriggerEditorTests.OpenTriggers.Concat(new[] { "rclick ObjectSelect/Content/UI_ButtonNode(Clone)/Button", "click 添加",
             "rclick 动作", "click 添加函数", "click UI_FunctionEditor(Clone)/Type", "click 系统", "click UI_FunctionEditor(Clone)/Function",
             "click [系统] - 注释", "click UI_FunctionEditor(Clone)/Yes" })) Host.Run(c);

@@ -16,7 +16,7 @@ public class ValuePanelTests
         string dir = Path.Combine(Path.GetTempPath(), "valuepanel" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         EngineLoop.Reset();
-        Host.Start(dir, "127.0.0.1:1");
+        HostProcess.StartInProcess(dir);
         foreach (string c in new[] { "click 游戏编辑器", "step 30", "click 取消" }.Concat(commands)) Host.Run(c);
     }
 
