@@ -100,7 +100,7 @@ public static class Host
                 Frames(10);
                 return "";
             case "rclick":// the right mouse button (pointer id -2) pressed and released on an object
-                Component r = (Component)Find<Button>(rest) ?? Find<Text>(rest);
+                Component r = FindPointable(rest);
                 if (r == null) return "no object: " + rest + "\n";
                 PointerEventData right = new PointerEventData(EventSystem.current) { pointerId = -2 };
                 foreach (IPointerDownHandler h in r.GetComponents<IPointerDownHandler>()) h.OnPointerDown(right);
@@ -108,10 +108,8 @@ public static class Host
                 Frames(10);
                 return "";
             case "drag":// the left button pressed on one object, moved, and let go over the middle of another
-                string[] d = rest.Split(' ', 2);
-                for (int sp = rest.IndexOf(' '); ((Component)Find<Button>(d[0]) ?? Find<Text>(d[0])) == null && (sp = rest.IndexOf(' ', sp + 1)) > 0;)
-                    d = new[] { rest.Substring(0, sp), rest.Substring(sp + 1) };
-                Component from = (Component)Find<Button>(d[0]) ?? Find<Text>(d[0]), to = d.Length < 2 ? null : (Component)Find<Button>(d[1]) ?? Find<Text>(d[1]);
+                string[] d = SplitAfterName(rest, x => FindPointable(x) != null);
+                Component from = FindPointable(d[0]), to = d.Length < 2 ? null : FindPointable(d[1]);
                 if (from == null || to == null) return "no object: " + rest + "\n";
                 RectTransform over = (RectTransform)to.transform;
                 Vector3 at = over.TransformPoint(over.rect.center);
@@ -127,9 +125,7 @@ public static class Host
                 Frames(2);
                 return "";
             case "type":
-                string[] t = rest.Split(' ', 2);
-                for (int sp = rest.IndexOf(' '); Find<InputField>(t[0]) == null && (sp = rest.IndexOf(' ', sp + 1)) > 0;)
-                    t = new[] { rest.Substring(0, sp), rest.Substring(sp + 1) };// a path or label with spaces: the shortest that names a field
+                string[] t = SplitAfterName(rest, x => Find<InputField>(x) != null);
                 InputField f = Find<InputField>(t[0]);
                 if (f == null) return "no input field: " + t[0] + "\n";
                 f.text = t.Length > 1 ? t[1] : "";
@@ -149,6 +145,18 @@ public static class Host
         }
         return "commands: step [n] | click <path or label> | rclick <path or label> | drag <from> <to> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> | show | quit\n";
     }
+
+    // "name rest" split after the shortest leading run of words that names an object (a path or label may hold spaces).
+    static string[] SplitAfterName(string line, Func<string, bool> names)
+    {
+        string[] parts = line.Split(' ', 2);
+        for (int sp = line.IndexOf(' '); !names(parts[0]) && (sp = line.IndexOf(' ', sp + 1)) > 0;)
+            parts = new[] { line.Substring(0, sp), line.Substring(sp + 1) };
+        return parts;
+    }
+
+    // What the pointer can press: a button, else a text, by path or label.
+    static Component FindPointable(string key) { return (Component)Find<Button>(key) ?? Find<Text>(key); }
 
     static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
