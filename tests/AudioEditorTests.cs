@@ -21,8 +21,7 @@ public class AudioEditorTests
     public void AudioInTheGamesAudioFolder_IsImported_AndPlaysInThePreview()
     {
         UnityEngine.EngineLoop.Reset();
-        string data = Path.Combine(Path.GetTempPath(), "audioedit" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(data);
+        string data = HostProcess.NewDataFolder();
         HostProcess.StartInProcess(data);
         foreach (string c in new[] { "click 游戏编辑器", "step 30", "click 取消", "click Top/Save", "type SaveGamePanel/Name sounds", "click 保存游戏", "step 20", "click 对象库", "click 声音" })
             Host.Run(c);

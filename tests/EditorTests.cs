@@ -7,14 +7,6 @@ using Xunit;
 // The editor (issue 9), driven from the program's start: main menu → 游戏编辑器 → place, save, load, test play.
 public class EditorTests
 {
-    // A data folder without '-': a game saved under a path with '-' counts as someone else's (GameInfoData.CanEdit).
-    static string NewFolder()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "editortest" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        return dir;
-    }
-
     // Opens the editor, paints a row of four bricks (one grid = 0.64 units = 46 px) and places a slime above them.
     static readonly string[] PlaceRowAndMonster =
     {
@@ -31,7 +23,7 @@ public class EditorTests
     [Fact]
     public void NewGame_OpensWithFirstLevelAndItsOrigin()
     {
-        var (_, output) = HostProcess.Run(NewFolder(), "click 游戏编辑器", "step 30", "show", "quit");
+        var (_, output) = HostProcess.Run(HostProcess.NewDataFolder(), "click 游戏编辑器", "step 30", "show", "quit");
         Assert.Contains("scene: GameEditor_", output);
         Assert.Contains("Button/Text: Level - 1", output);
         Assert.Contains("[sprite]: Origin at 0, 0", output);
@@ -41,7 +33,7 @@ public class EditorTests
     [Fact]
     public void PlaceAndSave_WritesOneScrambledFilePerGameDataField()
     {
-        string data = NewFolder();
+        string data = HostProcess.NewDataFolder();
         var (_, output) = HostProcess.Run(data, PlaceRowAndMonster.Concat(SaveAsTest).Concat(new[] { "show", "quit" }).ToArray());
         string shown = output.Substring(output.LastIndexOf("scene:"));
         Assert.Equal(4, Count(shown, "[sprite]: Brick at"));
@@ -60,7 +52,7 @@ public class EditorTests
     [Fact]
     public void LoadBack_AfterNewGame_BringsThePlacedUnitsBack()
     {
-        var (_, output) = HostProcess.Run(NewFolder(), PlaceRowAndMonster.Concat(SaveAsTest).Concat(new[]
+        var (_, output) = HostProcess.Run(HostProcess.NewDataFolder(), PlaceRowAndMonster.Concat(SaveAsTest).Concat(new[]
         {
             "click Top/Create", "step 10", "show",
             "click Top/Load", "step 10", "click test", "click Right/Confirm", "step 20", "show", "quit",
@@ -76,7 +68,7 @@ public class EditorTests
     [Fact]
     public void PlaceModes_RectFillsTheDraggedCells_PullStretchesOneUnitOverThem()
     {
-        var (_, output) = HostProcess.Run(NewFolder(), "click 游戏编辑器", "step 30", "click 取消", "click 砖块",
+        var (_, output) = HostProcess.Run(HostProcess.NewDataFolder(), "click 游戏编辑器", "step 30", "click 取消", "click 砖块",
             "click 矩形", "pointer 594 216", "key down Mouse0", "pointer 640 262", "pointer 700 320", "key up Mouse0",
             "click 拉伸", "pointer 870 216", "key down Mouse0", "pointer 916 262", "pointer 970 320", "key up Mouse0", "click 取消选择", "show", "quit");
         string shown = output.Substring(output.LastIndexOf("scene:"));
@@ -90,7 +82,7 @@ public class EditorTests
     [Fact]
     public void TestPlay_StartsTheGameSceneWithThePlacedUnits()
     {
-        var (_, output) = HostProcess.Run(NewFolder(), PlaceRowAndMonster.Concat(new[] { "click Top/Test", "step 60", "show", "quit" }).ToArray());
+        var (_, output) = HostProcess.Run(HostProcess.NewDataFolder(), PlaceRowAndMonster.Concat(new[] { "click Top/Test", "step 60", "show", "quit" }).ToArray());
         string shown = output.Substring(output.LastIndexOf("scene:"));
         Assert.StartsWith("scene: Game\n", shown);
         Assert.Equal(4, Count(shown, "/Brick/Sprite [sprite]: Brick at"));
@@ -101,7 +93,7 @@ public class EditorTests
     // The editor after placing the row and the slime, then the given commands and a last look at the screen.
     static string Last(params string[] commands)
     {
-        var (_, output) = HostProcess.Run(NewFolder(), PlaceRowAndMonster.Concat(commands).Concat(new[] { "show", "quit" }).ToArray());
+        var (_, output) = HostProcess.Run(HostProcess.NewDataFolder(), PlaceRowAndMonster.Concat(commands).Concat(new[] { "show", "quit" }).ToArray());
         return output.Substring(output.LastIndexOf("scene:"));
     }
 
@@ -128,7 +120,7 @@ public class EditorTests
     [Fact]
     public void RotateAndFlip_TheSelectedUnit()
     {
-        var (_, output) = HostProcess.Run(NewFolder(), PlaceRowAndMonster.Concat(SelectLastBrick).Concat(new[] { "click PlaceUnitArrayControl/Rotate2", "show",
+        var (_, output) = HostProcess.Run(HostProcess.NewDataFolder(), PlaceRowAndMonster.Concat(SelectLastBrick).Concat(new[] { "click PlaceUnitArrayControl/Rotate2", "show",
             "click PlaceUnitArrayControl/Rotate", "type UI_TextInputBox(Clone)/InputField 90", "click UI_TextInputBox(Clone)/Confirm", "click PlaceUnitArrayControl/FlipX",
             "show", "quit" }).ToArray());
         string[] screens = output.Split("scene: ");
@@ -140,7 +132,7 @@ public class EditorTests
     [Fact]
     public void DeleteThenUndoF1AndRedoF2()
     {
-        var (_, output) = HostProcess.Run(NewFolder(), PlaceRowAndMonster.Concat(new[] { "pointer 570 190", "key down Mouse0", "pointer 760 240", "key up Mouse0",
+        var (_, output) = HostProcess.Run(HostProcess.NewDataFolder(), PlaceRowAndMonster.Concat(new[] { "pointer 570 190", "key down Mouse0", "pointer 760 240", "key up Mouse0",
             "click PlaceUnitArrayControl/Delete", "show", "key down F1", "key up F1", "show", "key down F2", "key up F2", "show", "quit" }).ToArray());
         string[] screens = output.Split("scene: ");
         Assert.Equal(new[] { 0, 4, 0 }, screens.Skip(1).Select(x => Count(x, "[sprite]: Brick at")).ToArray());
@@ -157,7 +149,7 @@ public class EditorTests
     [Fact]
     public void ObjectLibrary_AddRenameCloneDelete_AndDragIntoANewCategoryKeptBySave()
     {
-        var (_, output) = HostProcess.Run(NewFolder(), "click 游戏编辑器", "step 30", "click 取消", "click Top/ObjectEditor", "click 怪物/ShrinkButton",
+        var (_, output) = HostProcess.Run(HostProcess.NewDataFolder(), "click 游戏编辑器", "step 30", "click 取消", "click Top/ObjectEditor", "click 怪物/ShrinkButton",
             "click 怪物", "rclick 怪物", "click UI_MiniSelectPanel(Clone)/Grid/添加", "type 自定义单位/InputField 哥布林",
             "rclick ObjectSelect/哥布林", "click UI_MiniSelectPanel(Clone)/Grid/克隆",
             "rclick ObjectSelect/史莱姆", "show",
@@ -179,7 +171,7 @@ public class EditorTests
     [Fact]
     public void Levels_AddSetInitialSettingsAndDeleteButNeverTheLast()
     {
-        var (_, output) = HostProcess.Run(NewFolder(), "click 游戏编辑器", "step 30", "click 取消",
+        var (_, output) = HostProcess.Run(HostProcess.NewDataFolder(), "click 游戏编辑器", "step 30", "click 取消",
             "rclick LevelPanel/关卡", "click UI_MiniSelectPanel(Clone)/Grid/添加", "type New Level/InputField Boss",
             "rclick LevelPanel/Boss", "click UI_MiniSelectPanel(Clone)/Grid/设为初始关卡",
             "rclick LevelPanel/Level - 1", "show", "click UI_MiniSelectPanel(Clone)/Grid/设置关卡",
@@ -199,7 +191,7 @@ public class EditorTests
     [Fact]
     public void Attributes_DoubleClickOpensTheValuePanelAndSetsTheValue()
     {
-        var (_, output) = HostProcess.Run(NewFolder(), "click 游戏编辑器", "step 30", "click 取消", "click Top/ObjectEditor", "click 怪物/ShrinkButton",
+        var (_, output) = HostProcess.Run(HostProcess.NewDataFolder(), "click 游戏编辑器", "step 30", "click 取消", "click Top/ObjectEditor", "click 怪物/ShrinkButton",
             "click ObjectSelect/史莱姆", "click ObjectEditor/Attributes/宽度", "click ObjectEditor/Attributes/宽度", "show",
             "type UI_TextInputBox/InputField 80", "click UI_TextInputBox/Confirm", "click UI_VarSetPanel(Clone)/Confirm",
             "key down F11", "key up F11", "click ObjectAttributesEditor/时间限制", "click ObjectAttributesEditor/时间限制",
@@ -216,7 +208,7 @@ public class EditorTests
     public void MonsterHp_ChangedInTheLibraryIsSavedAndLoadedBack()
     {
         const string A = "UI_VarSetPanel_Array(Clone)";
-        var (_, output) = HostProcess.Run(NewFolder(), PlaceRowAndMonster.Concat(new[] { "click Top/ObjectEditor", "click 怪物/ShrinkButton",
+        var (_, output) = HostProcess.Run(HostProcess.NewDataFolder(), PlaceRowAndMonster.Concat(new[] { "click Top/ObjectEditor", "click 怪物/ShrinkButton",
             "click ObjectSelect/史莱姆", "click ObjectEditor/Attributes/技能", "click ObjectEditor/Attributes/技能",
             $"click {A}/List/Grid/SK_CollisionDamage_Monster", $"click {A}/Add", $"click {A}/Revise",
             "type UI_TextInputBox/InputField SK_UnitAttribute", "click UI_TextInputBox/Confirm", "click 字符串/Confirm", "click 数组/Confirm",
@@ -236,7 +228,7 @@ public class EditorTests
     [Fact]
     public void SomeoneElsesGame_AsksItsEditorPassword_AWrongOneIsRefused_TheRightOneOpensEditing()
     {
-        string data = NewFolder();
+        string data = HostProcess.NewDataFolder();
         PlayTests.MakeGame(data, gd =>
         {
             gd.gid.user = "S_someone";
@@ -258,7 +250,7 @@ public class EditorTests
     [Fact]
     public void AutoBackup_WarnsThenCopiesTheSavedGameIntoTheBackupFolder()
     {
-        string data = NewFolder();
+        string data = HostProcess.NewDataFolder();
         var (_, output) = HostProcess.Run(data, new[] { "click 设置", "type AutoBackup/InputField 10", "click 关闭" }.Concat(PlaceRowAndMonster).Concat(SaveAsTest)
             .Concat(new[] { "step 200", "show", "step 500", "show", "quit" }).ToArray());
         string[] screens = output.Split("scene: ");
@@ -271,7 +263,7 @@ public class EditorTests
     [Fact]
     public void GameInfo_EditedFieldsAreSavedWithTheGame()
     {
-        var (_, output) = HostProcess.Run(NewFolder(), new[] { "click 游戏编辑器", "step 30", "click 取消", "click Top/GameInfo",
+        var (_, output) = HostProcess.Run(HostProcess.NewDataFolder(), new[] { "click 游戏编辑器", "step 30", "click 取消", "click Top/GameInfo",
             "type 游戏信息/GameDescribe 一个测试", "type 游戏信息/MaxPlayerNumber 4", "type StarGrid/UI_StarFrame(Clone)/Time 120", "show" }
             .Concat(SaveAsTest).Concat(new[] { "click Top/Create", "step 10", "show",
             "click Top/Load", "step 10", "click test", "click Right/Confirm", "step 20", "show", "quit" }).ToArray());

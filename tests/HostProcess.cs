@@ -8,9 +8,11 @@ using Xunit;
 // Runs the program from its start (the host, in a process of its own) with a fresh data folder, feeding it commands.
 public static class HostProcess
 {
+    // A fresh data folder, its path without '-' (a game saved under a path with '-' counts as someone else's:
+    // GameInfoData.CanEdit).
     public static string NewDataFolder()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        string dir = Path.Combine(Path.GetTempPath(), "gametest" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         return dir;
     }

@@ -156,16 +156,8 @@ public class OnlineTests
     // it; A opens the hall and the game again. Run once, shared by the three tests below.
     class Showcase
     {
-        public string store = HostProcess.NewDataFolder(), a = Folder(), b = Folder(), upload, play, seen;
+        public string store = HostProcess.NewDataFolder(), a = HostProcess.NewDataFolder(), b = HostProcess.NewDataFolder(), upload, play, seen;
         public JObject found;
-    }
-
-    // A data folder without '-' (a game under a path with '-' counts as someone else's: GameInfoData.CanEdit).
-    static string Folder()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "onlinetest" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        return dir;
     }
 
     static readonly Lazy<Showcase> showcase = new Lazy<Showcase>(() =>

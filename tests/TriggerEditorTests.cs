@@ -6,14 +6,6 @@ using Xunit;
 // The editor's trigger editor, animation, audio, sprites and tutorial (issue 10), driven from the program's start.
 public class TriggerEditorTests
 {
-    // A data folder without '-' (a game saved under a path with '-' counts as someone else's).
-    static string NewFolder()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "trigedit" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        return dir;
-    }
-
     internal static readonly string[] OpenTriggers = { "click 游戏编辑器", "step 30", "click 取消", "click 对象库", "click 触发器" };
 
     // A new trigger "game start → add 10 Gold", written through the trigger tree, the function editor and the value panel.
@@ -29,7 +21,7 @@ public class TriggerEditorTests
     [Fact]
     public void GameStartTrigger_AddingTenGold_IsSaved_AndTestPlayShowsTenGold()
     {
-        string data = NewFolder();
+        string data = HostProcess.NewDataFolder();
         var (_, output) = HostProcess.Run(data, OpenTriggers.Concat(WriteGoldTrigger).Concat(new[]
         {
             "show", "click Top/Save", "type SaveGamePanel/Name test", "click 保存游戏", "step 20", "click Top/Test", "step 60", "show", "quit",
@@ -49,7 +41,7 @@ public class TriggerEditorTests
     [Fact]
     public void EditorTutorial_FromAnEditorLevelsDoor_ShowsFirstStep_AdvancesWhenItsActionIsDone_AndF12RunsItAgain()
     {
-        string data = NewFolder();
+        string data = HostProcess.NewDataFolder();
         PlayTests.MakeGame(data, gd =>
         {
             gd.gatd.ead.isEditorLevel = true;
@@ -77,7 +69,7 @@ public class TriggerEditorTests
     static void ImportSprites()
     {
         UnityEngine.EngineLoop.Reset();
-        string data = NewFolder();
+        string data = HostProcess.NewDataFolder();
         HostProcess.StartInProcess(data);
         foreach (string c in new[] { "click 游戏编辑器", "step 30", "click 取消", "click Top/Save", "type SaveGamePanel/Name sprites", "click 保存游戏", "step 20", "click 对象库", "click 图片" })
             Host.Run(c);

@@ -9,13 +9,6 @@ public class TriggerTreeTests
 {
     const string AddTen = "rclick <color=green>[游戏资源]</color> - 为<color=#0000FF> Gold </color>资源添加<color=#0000FF> 10 </color>数量";
 
-    static string NewFolder()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "trigtree" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        return dir;
-    }
-
     static string[] GoldTriggerThen(params string[] more)
     {
         return TriggerEditorTests.OpenTriggers.Concat(TriggerEditorTests.WriteGoldTrigger).Concat(more).Append("quit").ToArray();
@@ -26,7 +19,7 @@ public class TriggerTreeTests
     [Fact]
     public void CopyPasteDeleteModify_AreSaved_AndTheSavedGameAddsWhatTheActionsSay()
     {
-        string data = NewFolder();
+        string data = HostProcess.NewDataFolder();
         HostProcess.Run(data, GoldTriggerThen(AddTen, "click 复制", AddTen, "click 粘贴", AddTen, "click 粘贴", AddTen, "click 删除",
             AddTen, "click 修改", "click 10", "type UI_TextInputBox/InputField 25", "click UI_TextInputBox/Confirm", "click UI_VarSetPanel(Clone)/Confirm",
             "click UI_FunctionEditor(Clone)/Yes", "click Top/Save", "type SaveGamePanel/Name test", "click 保存游戏", "step 20"));
@@ -39,7 +32,7 @@ public class TriggerTreeTests
     [Fact]
     public void DisabledAction_IsSkippedInTestPlay()
     {
-        var (_, output) = HostProcess.Run(NewFolder(), GoldTriggerThen(AddTen, "click 复制", AddTen, "click 粘贴", AddTen, "click 关闭/开启",
+        var (_, output) = HostProcess.Run(HostProcess.NewDataFolder(), GoldTriggerThen(AddTen, "click 复制", AddTen, "click 粘贴", AddTen, "click 关闭/开启",
             "click Top/Test", "step 60", "show"));
         Assert.Contains("Resources/Gold/Text: 10\n", output);
     }
@@ -49,7 +42,7 @@ public class TriggerTreeTests
     public void FunctionWithANullParameter_IsNotConfirmed()
     {
         UnityEngine.EngineLoop.Reset();
-        HostProcess.StartInProcess(NewFolder());
+        HostProcess.StartInProcess(HostProcess.NewDataFolder());
         foreach (string c in TriggerEditorTests.OpenTriggers.Concat(new[] { "rclick ObjectSelect/Content/UI_ButtonNode(Clone)/Button", "click 添加",
             "rclick 动作", "click 添加函数", "click UI_FunctionEditor(Clone)/Type", "click 系统", "click UI_FunctionEditor(Clone)/Function",
             "click [系统] - 注释", "click UI_FunctionEditor(Clone)/Yes" })) Host.Run(c);

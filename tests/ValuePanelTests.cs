@@ -13,8 +13,7 @@ public class ValuePanelTests
     // The editor of a new game, started in this process, then the given commands.
     static void Editor(params string[] commands)
     {
-        string dir = Path.Combine(Path.GetTempPath(), "valuepanel" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
+        string dir = HostProcess.NewDataFolder();
         EngineLoop.Reset();
         HostProcess.StartInProcess(dir);
         foreach (string c in new[] { "click 游戏编辑器", "step 30", "click 取消" }.Concat(commands)) Host.Run(c);
