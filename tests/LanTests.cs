@@ -148,7 +148,7 @@ public class LanTests
         a.Do("step 30");
         a.Do("key up RightArrow");
         string moved = At(a.Do("show"), "Player/Sprite");   // the host's player is the first
-        Assert.NotEqual("0, -0.02", moved);
+        Assert.NotEqual("1.28, 1.26", moved);
         b.Until(s => At(s, "Player/Sprite") == moved, "the host's move");
 
         b.Do("key down LeftArrow");
@@ -212,10 +212,10 @@ public class LanTests
         a.Do("key up RightArrow");
         a.Do("step 30");
         string moved = At(a.Do("show"), "Player/Sprite");
-        Assert.NotEqual("0, -0.02", moved);
+        Assert.NotEqual("1.28, 1.26", moved);
         string screen = b.Until(s => At(s, @"UnitPlayback\(Clone\) \[sprite\]") == moved, "the ghost's move");
         Assert.Contains("UI_FloatingText(Clone)/Text: 玩家1", screen);   // the ghost's name
-        Assert.Equal("0, -0.02", At(screen, "Player/Sprite"));            // B's own player stayed
+        Assert.Equal("1.28, 1.26", At(screen, "Player/Sprite"));          // B's own player stayed
 
         b.Do("key down Return");
         b.Do("type InfoInputBox/InputField 你好");

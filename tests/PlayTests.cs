@@ -200,43 +200,36 @@ public class PlayTests
         Assert.Equal("1.28, 1.26", PlayerAt(s[4]));
     }
 
-    // The official world (installed by the 世界 button) given two level entrances (GameLoader, the second led by the
-    // first) and their level games beside it: win level 1 → 下一关 opens level 2; win it → 返回 goes back to the world,
-    // whose archive now holds both clearances (the grades shown over the entrances).
+    // The official world (installed by the 世界 button): its first entrance (WL_1) opens level 1; won (over the spikes to
+    // the exit) → 返回 banks into the world's archive: the level's 6 stars, its grade over the entrance, the second entrance
+    // (led by the first) unlocked. After a restart the world shows the same and the second entrance opens level 2, where
+    // dying on the spikes earns 初见杀 (the first death in an official level).
     [Fact]
-    public void WorldLevel_Won_BanksIntoTheWorldArchive_AndNextOpensTheFollowingLevel()
+    public void WorldLevel_Won_BanksIntoTheWorldArchive_KeptAfterARestart()
     {
         string data = HostProcess.NewDataFolder();
-        HostProcess.Run(data, "click 世界", "step 60", "quit");
-        string world = Path.Combine(data, "GameFile", "官方", "世界关卡");
-        foreach (string l in new[] { "WL_1", "WL_2" }) Directory.Move(MakeGame(data), Path.Combine(world, "AG_" + l));
-        GameData gd = GameEditor.GameFileToGameData(Path.Combine(world, "AG_World"));
-        GameData.SetInstance(gd);
-        PlaceUnitData first = Pud("GameLoader", 2.56f, 1.28f), second = Pud("GameLoader", 3.84f, 1.28f);
-        first.Oada.Add(typeof(SK_LoadGame), "gameName", "WL_1");
-        second.Oada.Add(typeof(SK_LoadGame), "gameName", "WL_2");
-        second.Oada.Add(typeof(SK_LoadGame), "leadLevel", first.ID);
-        var puds = new List<PlaceUnitData> { first, second };
-        for (int i = 0; i < 12; i++) puds.Add(Pud("Brick", i * 0.64f, 0.64f));
-        gd.lda.ldArray[0].puda = new PlaceUnitDataArray { pudArray = puds.ToArray() };
-        gd.od = new OriginData { originPos = VectorData.Create(new Vector3(1.28f, 1.28f, 0f)) };
-        gd.lda.Save();
-        GameEditor.JsonToGameFile(world, "AG_World", GameEditor.GameDataToJson(gd));
-        // (the start-up connection ends first, in the menu: ~6 s of real-time frames; the win panel's server request then
-        // fails offline with an info box that pauses the game: 确定 closes it)
-        var (_, output) = HostProcess.Run(data, Screens(new[] { "step 400", "click 世界", "step 60", "click UI_GameInfoBox(Clone)/Select", "step 60", "show",
-            "key down RightArrow", "step 20", "key up RightArrow", "step 10", "key down E", "key up E", "step 60", "show",
-            "key down RightArrow", "step 80", "key up RightArrow", "key down E", "key up E", "step 10", "show", "click 下一关", "step 120", "click 确定", "show",
-            "key down RightArrow", "step 80", "key up RightArrow", "key down E", "key up E", "step 10", "click 返回", "step 60", "show" }));
+        // (the start-up connection ends first, in the menu: ~6 s of real-time frames)
+        string[] toWorld = { "step 400", "click 世界", "step 60", "click UI_GameInfoBox(Clone)/Select", "step 60", "show" };
+        var (_, output) = HostProcess.Run(data, Screens(toWorld, new[] { "key down RightArrow", "step 40", "key up RightArrow", "key down E", "key up E", "step 60",
+            "key down RightArrow", "step 30", "key down Space", "step 40", "key up Space", "step 60", "key up RightArrow", "key down E", "key up E", "step 10", "show",
+            "click 返回", "step 120", "show" }));
         string[] s = output.Split("scene: ");
-        Assert.Contains("GameLoader/Sprite [sprite]: window at 2.56, 1.28", s[1]);
-        Assert.Contains("GameLoader/Sprite [sprite]: window_close at 3.84, 1.28", s[1]);// led by level 1, not yet won
+        Assert.Contains("GameLoader/Sprite [sprite]: window at 3.2, 1.28", s[1]);
+        Assert.Contains("GameLoader/Sprite [sprite]: window_close at 5.12, 1.28", s[1]);// led by level 1, not yet won
+        Assert.Contains("Resources/Star/Text: 0\n", s[1]);
+        Assert.Contains("UI_WinPanel(Clone)/NextButton/Text: 下一关", s[2]);
         Assert.Contains("Level - 1/Exit/Sprite", s[2]);
-        Assert.Contains("UI_WinPanel(Clone)/NextButton/Text: 下一关", s[3]);
-        Assert.Equal("1.28, 1.26", PlayerAt(s[4]));
-        Assert.Contains("Level - 1/Exit/Sprite", s[4]);
-        Assert.Contains("Resources/Star/Text: 12\n", s[5]);// 6 stars banked from each level
-        Assert.Equal(2, s[5].Split("UI_FloatingText(Clone)/Text: [ S ]").Length - 1);
-        Assert.Contains("GameLoader/Sprite [sprite]: window at 3.84, 1.28", s[5]);
+        string banked = s[3];
+        (_, output) = HostProcess.Run(data, Screens(toWorld, new[] { "key down RightArrow", "step 30", "key up RightArrow", "key down E", "key up E", "step 60",
+            "key down RightArrow", "step 80", "key up RightArrow", "step 10", "show" }));
+        s = output.Split("scene: ");
+        foreach (string world in new[] { banked, s[1] })
+        {
+            Assert.Contains("Resources/Star/Text: 6\n", world);
+            Assert.Equal(1, world.Split("UI_FloatingText(Clone)/Text: [ S ]").Length - 1);
+            Assert.Contains("GameLoader/Sprite [sprite]: window at 5.12, 1.28", world);
+        }
+        Assert.Contains("Resources/Death/Text: 1", s[2]);
+        Assert.Contains("UI_UnlockFrame_New(Clone)/Text: 初见杀", s[2]);
     }
 }
