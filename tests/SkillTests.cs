@@ -186,4 +186,52 @@ public class SkillTests
         Run(0.6f, KeyCode.RightArrow);
         Assert.Contains("终点在右边", Host.Show());
     }
+
+    // A treasure box (E) shows what it gives in the unlock panel, adds its gold and items; OK closes the panel; Q opens
+    // the item panel, which shows the items and selects the first, and → chooses the next.
+    [Fact]
+    public void TreasureBox_GivesGoldAndItems_ThenQOpensTheItemPanel_AndAnItemIsChosen()
+    {
+        GameData gd = NewGame();
+        ItemData key = new ItemData { name = "钥匙", text = "开门用" }, potion = new ItemData { name = "药水", text = "回复生命" };
+        gd.ida.AddData(key);
+        gd.ida.AddData(potion);
+        AddLevel(gd, Place(Custom(gd, "Box", "Unit", Trigger, "SK_TreasureBox").id, 2.5f, 0.32f, A<SK_TreasureBox>("rName", new[] { "Gold" }),
+            A<SK_TreasureBox>("rCount", new[] { 5 }), A<SK_TreasureBox>("ids", new[] { key, potion })));
+        Unit player = Start(gd);
+        Run(0.2f, KeyCode.RightArrow);
+        Press(KeyCode.E);
+        string screen = Host.Show();
+        Assert.Contains("UI_UnlockPanel(Clone)/Grid/UI_GridBox(Clone)/Count: 5", screen);
+        Assert.Equal(5f, GameResourceManager.GetResourceData("Gold").value);
+        Host.Run("click UI_UnlockPanel(Clone)/OK");
+        Run(1f);
+        Assert.DoesNotContain("UI_UnlockPanel", Host.Show());
+
+        Press(KeyCode.Q);
+        screen = Host.Show();
+        Assert.Equal(2, screen.Split("UI_ItemPanel(Clone)/Grid/UI_ItemFrame(Clone)").Length - 1);
+        Assert.Contains("[钥匙]</color> / 开门用", screen);
+        Press(KeyCode.RightArrow);
+        Assert.Contains("[药水]</color> / 回复生命", Host.Show());
+        Assert.Equal("药水", ((SK_ItemControl)player.GetSkill(typeof(SK_ItemControl))).GetCurrentItem().name);
+    }
+
+    // A level portal (E) darkens the screen (the filter panel) and, half way, moves the player to its level and place.
+    [Fact]
+    public void LevelPortal_MovesThePlayerToTheOtherLevel()
+    {
+        GameData gd = NewGame();
+        LevelData first = AddLevel(gd), second = AddLevel(gd, Place("Brick", 4, 0.32f));
+        first.puda.pudArray = new[] { Place(Custom(gd, "Door", "Unit", Trigger, "SK_LevelPortal").id, 2.5f, 0.32f,
+            A<SK_LevelPortal>("level", second.id), A<SK_LevelPortal>("pos", new Vector2(4, 1))) };
+        Unit player = Start(gd);
+        Run(0.2f, KeyCode.RightArrow);
+        Press(KeyCode.E);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<UI_FilterPanel>());
+        Run(1.5f);
+        Assert.Equal(second.id, LevelManager.CurrentLevel.ld.id);
+        Assert.Equal(second.id, player.Level.ld.id);
+        Assert.Equal(4f, player.GetPos().x, 1);
+    }
 }

@@ -76,4 +76,27 @@ public class TriggerTests
         var (_, output) = HostProcess.Run(data, PlayTests.Screens(PlayTests.ChooseGame, new[] { "show" }));
         Assert.Contains("Resources/Gold/Text: 8\n", output);// 5, then 0 + 1 + 2 by the loop
     }
+
+    // The actions 创建对话框 (its name and text, 下一步 closes it) and, a second later, 游戏胜利 (the win view with the
+    // time, gold, deaths and one frame per star; 返回 goes back to the main menu).
+    [Fact]
+    public void DialogBoxAction_ShowsItsText_ThenWinAction_ShowsTheWinView()
+    {
+        string data = HostProcess.NewDataFolder();
+        PlayTests.MakeGame(data, gd => gd.tda.AddData(Trigger("对话", true,
+            Fd("A", typeof(GameFunction).GetMethod("CreateDialogBox"), null, "老人", "欢迎来到这里"),
+            Fd("A", typeof(ActionFunction).GetMethod("S_Wait"), 1f),
+            Fd("A", typeof(GameFunction).GetMethod("Win")))));
+        var (_, output) = HostProcess.Run(data, PlayTests.Screens(PlayTests.ChooseGame.AsSpan(0, PlayTests.ChooseGame.Length - 1).ToArray(),
+            new[] { "step 20", "show", "click UI_DialogBox(Clone)/Next", "step 2", "show", "step 60", "show", "click UI_Win(Clone)/ReturnButton", "step 30", "show" }));
+        string[] s = output.Split("scene: ");
+        Assert.Contains("UI_DialogBox(Clone)/Name: 老人", s[1]);
+        Assert.Contains("UI_DialogBox(Clone)/Content: 欢迎来到这里", s[1]);
+        Assert.DoesNotContain("UI_DialogBox", s[2]);
+        Assert.DoesNotContain("UI_Win", s[2]);
+        Assert.Contains("UI_Win(Clone)/Label: 胜利！", s[3]);
+        Assert.Contains("UI_Win(Clone)/Time: 1.0", s[3]);
+        Assert.Contains("UI_Win(Clone)/StarGrid/UI_StarInfoFrame(Clone)/Condition: 时间 ≤", s[3]);
+        Assert.StartsWith("MainMenu", s[4]);
+    }
 }
