@@ -203,6 +203,21 @@ public class EditorTests
         Assert.Contains("ValueText: 30", lines[Array.FindIndex(lines, l => l.EndsWith("Text: 时间限制")) + 1]);
     }
 
+    // 游戏信息 → 其它设置: the game info's attributes; 允许其他玩家查看关卡 set to 真 and saved (保存 closes the editor) is
+    // what 其它设置 shows when opened again.
+    [Fact]
+    public void GameInfo_OtherSettings_EditsAndKeeps_OpenView()
+    {
+        const string E = "UI_ObjectAttributesEditor(Clone)";
+        var (_, output) = HostProcess.Run(HostProcess.NewDataFolder(), "click 游戏编辑器", "step 30", "click 取消", "click Top/GameInfo", "click 其它设置", "step 5",
+            $"click {E}/允许其他玩家查看关卡", $"click {E}/允许其他玩家查看关卡", "click UI_VarSetPanel_Boolean(Clone)/True", "click UI_VarSetPanel(Clone)/Confirm",
+            $"click {E}/Save", "step 5", "show", "click 其它设置", "step 5", "show", "quit");
+        string[] screens = output.Split("scene: ");
+        Assert.DoesNotContain(E, screens[^2]);
+        string[] lines = screens[^1].Split('\n');
+        Assert.EndsWith("ValueText: True", lines[Array.FindIndex(lines, l => l.StartsWith("Canvas/" + E) && l.EndsWith("Text: 允许其他玩家查看关卡")) + 1]);
+    }
+
     // The slime gets the unit attribute skill (SK_UnitAttribute) in the object library and its hp (最大血量) is set to 25.
     [Fact]
     public void MonsterHp_ChangedInTheLibraryIsSavedAndLoadedBack()

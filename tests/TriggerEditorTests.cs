@@ -64,6 +64,32 @@ public class TriggerEditorTests
         Assert.Contains("UI_Aikesi/Bubble/Text: <CreateUnit_Run>", s[5]);
     }
 
+    // The 指针 tutorial adds its help to the editor's help panel. Its first run, as the editor wakes, comes before the panel's
+    // own Start (which hides it); run again by F12, its frame shows the label and the content, and a click on the label folds it.
+    [Fact]
+    public void EditorTutorial_Help_ShowsInTheHelpPanel_AndItsLabelFoldsTheContent()
+    {
+        string data = HostProcess.NewDataFolder();
+        PlayTests.MakeGame(data, gd =>
+        {
+            gd.gatd.ead.isEditorLevel = true;
+            gd.gatd.ead.editorTutorial = "Pointer";
+            UnitData door = new UnitData { name = "编辑器入口", unitType = "Unit", iconPath = "GameLoader", width = 64, height = 64, skill = new[] { "SK_ToEditor" } };
+            gd.uda.AddData(door);
+            LevelData ld = gd.lda.GetAllDataArray<LevelData>()[0];
+            ld.puda.pudArray = ld.puda.pudArray.Append(PlayTests.Pud(door.id, 1.28f, 1.28f)).ToArray();
+        });
+        const string Frame = "HelpInfoPanel/Scroll/Grid/UI_HelpInfoFrame(Clone)";
+        var (_, output) = HostProcess.Run(data, PlayTests.Screens(PlayTests.ChooseGame, new[] {
+            "key down E", "key up E", "step 60", "click 取消", "click UI_InfoBox(Clone)/OK", "click Top/Test", "step 60", "key down E", "key up E", "step 60",
+            "key down F12", "key up F12", "step 5", "show", "click " + Frame + "/Label", "show" }));
+        string[] s = output.Split("scene: ");
+        Assert.Contains(Frame + "/Label/Text: ", s[1]);
+        Assert.Contains(Frame + "/Content: ", s[1]);
+        Assert.Contains(Frame + "/Label/Text:", s[2]);
+        Assert.DoesNotContain(Frame + "/Content", s[2]);
+    }
+
     // Starts the editor in this process, saves a new game, puts two frames and a 2x1 sheet into its Sprite/ folder and
     // imports them (图片 → right-click → 刷新图片).
     static void ImportSprites()
