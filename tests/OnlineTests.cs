@@ -75,6 +75,25 @@ public class OnlineTests
         Assert.Contains("User/UserButton/NameText: 未登入", screens[3]);
     }
 
+    // The game hall's 查找 tab: [ 查找游戏 ] opens the find panel; a part of a name finds that game on the server only.
+    [Fact]
+    public void GameHall_FindGame_ByName_ListsTheServersGameOfThatName()
+    {
+        GameServer server = StartServer();
+        string a = LogIn(server, "device-A");
+        Upload(server, "g1", a, "跳跳乐");
+        Upload(server, "g2", a, "别的游戏");
+        var (code, output) = HostProcess.RunOnline(HostProcess.NewDataFolder(), "127.0.0.1:" + server.Port,
+            "step 180", "click 取消", "click 开始游戏", "step 30", "click 查找", "step 10", "click [ 查找游戏 ]", "show",
+            "type UI_GameFileFindPanel(Clone)/Name 跳跳", "click UI_GameFileFindPanel(Clone)/Confirm", "step 60", "show", "quit");
+        server.Stop();
+        Assert.Equal(0, code);
+        string[] screens = output.Split("scene: ");
+        Assert.Contains("UI_GameFileFindPanel(Clone)/Name [input]", screens[1]);
+        Assert.Contains("Grid/AG_g1/GameName: 跳跳乐", screens[2]);
+        Assert.DoesNotContain("别的游戏", screens[2]);
+    }
+
     [Fact]
     public void ServerDown_TheLoginShowsTheCodesOwnErrorText()
     {
