@@ -33,6 +33,7 @@ public static partial class Scenes
         UI_InfoInputBox ib = Add<UI_InfoInputBox>(canvas, "InfoInputBox");
         ib.inputField = Add<InputField>(ib.transform, "InputField");
         ib.inputField.gameObject.SetActive(false);
+        OBJ.CreateUI("UI/Game/UI_InfoPanel", canvas);// the info panel: from the scene's start it hears the LAN's lines
 
         canvas.gameObject.SetActive(true);
     }

@@ -158,6 +158,8 @@ public class LanTests
         Assert.StartsWith("-", movedB);
         a.Until(s => At(s, @"Player/Sprite \[sprite\]: SanRen_MZ") == movedB, "the joined player's move");
 
+        foreach (string c in new[] { "key down Return", "type InfoInputBox/InputField 大家好", "key up Return", "key down Return", "key up Return" }) a.Do(c);
+        b.Until("UI_TextInfo(Clone)/Text: [玩家1]: 大家好");  // the host's first line: the joined side's info panel listens from the scene's start
         foreach (string c in new[] { "key down Return", "type InfoInputBox/InputField 你好", "key up Return", "key down Return", "key up Return" }) b.Do(c);
         a.Until("UI_TextInfo(Clone)/Text: [玩家2]: 你好");   // a line of the info panel, sent over the LAN
         server.Stop();
