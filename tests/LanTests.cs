@@ -257,7 +257,7 @@ public class LanTests
         using var plain = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
         plain.Connect("127.0.0.1", server.Port);
         plain.Send(SocketReceive.GetSendBytes("[T]{}[T]" + JObject.FromObject(new { type = "[OI]" })));
-        Assert.Equal("{}", Encoding.UTF8.GetString(Read(plain)));
+        Assert.Contains("\"error\"", Encoding.UTF8.GetString(Read(plain)));   // an ordinary client's unknown request
         server.Stop();
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
@@ -48,14 +49,40 @@ public class OnlineTests
     }
 
     // Uploads a game folder the way FileTransfer does: the folder, then each file, the last one marked isEnd.
-    static JObject Upload(GameServer server, string id, string user, string name)
+    static JObject Upload(GameServer server, string id, string user, string name, string gd = null)
     {
-        var gid = new GameInfoData { id = id, user = user, name = name, author = "A" };
+        var gid = new GameInfoData { id = id, user = user, name = name, author = "A", gd = gd };
         string gidLine = XJson.XEncrypt(XJson.ToJson(new JsonData { type = "GameInfoData", id = id, json = XJson.ToJson(gid) }));
         using var c = new Client(server.Port);
         c.Ask(new { type = "<GFT>", fti = new { isDirectory = true, name = "AG_" + id } });
         c.Ask(new { type = "<GFT>", fti = new { path = "AG_" + id, name = "GameInfoData.gid", data = Encoding.UTF8.GetBytes(gidLine) } });
         return c.Ask(new { type = "<GFT>", fti = new { path = "AG_" + id + "/Sprite", name = "a.png", data = new byte[] { 1, 2, 3 }, isEnd = true } });
+    }
+
+    // A whole game (PlayTests.MakeGame: ground, spikes, an exit) uploaded file by file the way FileTransfer does; its id.
+    static string UploadGame(GameServer server, string name, string user = null, string difficulty = null)
+    {
+        string folder = PlayTests.MakeGame(HostProcess.NewDataFolder(), gd => { gd.gid.name = name; gd.gid.author = "甲"; gd.gid.user = user; gd.gid.gd = difficulty; });
+        string id = GameEditor.GameFileToData<GameInfoData>(folder).id;
+        string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
+        using var c = new Client(server.Port);
+        c.Ask(new { type = "<GFT>", fti = new { isDirectory = true, name = "AG_" + id } });
+        for (int i = 0; i < files.Length; i++)
+        {
+            string dir = Path.GetRelativePath(folder, Path.GetDirectoryName(files[i])).Replace('\\', '/');
+            var fti = new { path = "AG_" + id + (dir == "." ? "" : "/" + dir), name = Path.GetFileName(files[i]), data = File.ReadAllBytes(files[i]), isEnd = i == files.Length - 1 };
+            Assert.False(c.Ask(new { type = "<GFT>", fti }).ContainsKey("error"));
+        }
+        return id;
+    }
+
+    // The host's login: the device key it will send (its PlayerPrefs "[UserKey]").
+    static string DataFolderWithKey(string deviceKey)
+    {
+        string data = HostProcess.NewDataFolder();
+        UnityEngine.Application.SetDataFolder(data);
+        UnityEngine.PlayerPrefs.SetString("[UserKey]", deviceKey);
+        return data;
     }
 
     [Fact]
@@ -146,7 +173,7 @@ public class OnlineTests
         Assert.False(Ask(server, new { type = "<SAVE>", userID = a, ssd = new { key = "k", json = "{\"time\":700}" } }).ContainsKey("error"));
         JObject save = Ask(server, new { type = "[SAVE]", userID = a });
         Assert.Equal("{\"time\":700}", (string)save["ssda"]["ssds"][0]["json"]);
-        Assert.Empty(Ask(server, new { type = "[NOPE]" }));
+        Assert.Equal("未知请求：[NOPE]", (string)Ask(server, new { type = "[NOPE]" })["error"]);
         server.Stop();
     }
 
@@ -229,5 +256,123 @@ public class OnlineTests
         Assert.Contains("GameInfo/Info/WR: 玩家2", screens[1]);
         Assert.StartsWith("Game\n", screens[2]);
         Assert.Contains("[玩家留言] / 好玩，加油", screens[2]);
+    }
+
+    // [AIA]: a user with a game on the server has one achievement unlocked, 成就等级 1: the Lv 1 skin opens, Lv 2 stays locked.
+    [Fact]
+    public void Achievements_AGameOnTheServerIsLevel1_AndTheLv1SkinOpens()
+    {
+        GameServer server = StartServer();
+        string data = DataFolderWithKey("device-A");
+        Upload(server, "g1", LogIn(server, "device-A"), "跳跳乐");
+        var (_, output) = HostProcess.RunOnline(data, "127.0.0.1:" + server.Port, "step 180", "click 取消", "click 皮肤", "step 30", "click >", "show", "quit");
+        server.Stop();
+        Assert.Contains("Button/Text: 应用\nCanvas/SkinPanel/Grid/UI_SkinBox(Clone)/Button/Label: Player_Kid\n", output);
+        Assert.Contains("Button/Text: 成就等级需到达 / Lv 2\nCanvas/SkinPanel/Grid/UI_SkinBox(Clone)/Button/Label: Player_LKid\n", output);
+    }
+
+    // The hall's 下载 fetches the files with [GFT_DATA] only: serving them counts the download and the 游玩记录 entry.
+    [Fact]
+    public void TwoDownloads_ShowDT2_AndTheGameIsInThePlayRecord()
+    {
+        GameServer server = StartServer();
+        string id = UploadGame(server, "跳跳乐");
+        var (_, output) = HostProcess.RunOnline(HostProcess.NewDataFolder(), "127.0.0.1:" + server.Port, "step 180", "click 取消", "click 在线大厅", "step 60",
+            "click Right/Download", "step 120", "click Right/Download", "step 120", "show",
+            "click Right/Cancel", "click Canvas/MainMenu/User/UserButton", "step 60", "click 游玩记录", "step 120", "show", "quit");
+        server.Stop();
+        string[] screens = output.Split("scene: ");
+        Assert.Contains("Right/GameInfo/Info/DT: 2\n", screens[1]);
+        Assert.Contains("Canvas/UI_GameFileSelectPanel(Clone)/Top/Left/SR/Grid/AG_" + id + "/GameName: 跳跳乐", screens[2]);
+    }
+
+    // An administrator (admInfo in the store) shares a level and moves it into a category added by <AD>: the hall shows
+    // the category with that game alone; the sharer's follower sees the level in their 关注 list.
+    [Fact]
+    public void SharedLevel_ReachesTheFollower_AndACategoryHoldsTheGameInTheHall()
+    {
+        string store = HostProcess.NewDataFolder();
+        File.WriteAllText(Path.Combine(store, "store.json"), "{\"users\":{\"adm\":{\"info\":{\"id\":\"adm\",\"name\":\"管理员\",\"admInfo\":{\"sl\":true}}}},\"deviceKeys\":{\"device-Adm\":\"adm\"}}");
+        GameServer server = StartServer(store);
+        string at = "127.0.0.1:" + server.Port, f = LogIn(server, "device-F");
+        Ask(server, new { type = "<LU>", userID = f, content = "adm" });
+        string g1 = UploadGame(server, "跳跳乐", "adm"), g2 = UploadGame(server, "别的", "adm");
+        Assert.Equal("没有权限", (string)Ask(server, new { type = "<AD>", content = "精选", userID = f })["error"]);
+        Assert.False(Ask(server, new { type = "<AD>", content = "精选", userID = "adm" }).ContainsKey("error"));
+        var (_, admin) = HostProcess.RunOnline(DataFolderWithKey("device-Adm"), at, "step 180", "click 取消", "click 在线大厅", "step 60", "click SR/Grid/AG_" + g1, "step 30",
+            "click Right/GameInfo/AO", "click 分享关卡", "click UI_Confirmed(Clone)/OK", "step 60", "show", "click UI_InfoBox(Clone)/OK",
+            "click Right/GameInfo/AO", "click 分类", "step 60", "click UI_SelectBoxPanel(Clone)/Grid/精选", "step 60", "show", "click UI_InfoBox(Clone)/OK",
+            "click Types/Grid/精选", "step 60", "show", "quit");
+        var (_, follower) = HostProcess.RunOnline(DataFolderWithKey("device-F"), at, "step 180", "click 取消",
+            "click Canvas/MainMenu/User/UserButton", "step 60", "click LikeList", "step 60", "show", "quit");
+        server.Stop();
+        string[] screens = admin.Split("scene: ");
+        Assert.Contains("UI_InfoBox(Clone)/SR/Content: 分享关卡成功", screens[1]);
+        Assert.Contains("UI_InfoBox(Clone)/SR/Content: 进行分类成功！", screens[2]);
+        Assert.Contains("Left/Types/Grid/精选/Text: 精选", screens[3]);
+        Assert.Contains("SR/Grid/AG_" + g1 + "/GameName: 跳跳乐", screens[3]);
+        Assert.DoesNotContain("AG_" + g2, screens[3]);
+        Assert.Contains("UI_InfoListPanel(Clone)/List/Grid/管理员 - [跳跳乐]/Text", follower);
+    }
+
+    // 取消跨平台登录: the device keys a login code moved to another user go back to their own user.
+    [Fact]
+    public void CrossPlatformLogin_IsCancelled_BackToTheDevicesOwnUser()
+    {
+        GameServer server = StartServer();
+        string a = LogIn(server, "device-A"), b = LogIn(server, "device-B");
+        Ask(server, new { type = "[ULC]", content = (string)Ask(server, new { type = "[LC]", userID = b })["content"], userInfo = new { id = a } });
+        JObject ui = (JObject)Ask(server, new { type = "[UI]", content = "device-A" })["userInfo"];
+        Assert.Equal((b, a), ((string)ui["id"], (string)ui["AA"]));
+        Assert.False(Ask(server, new { type = "[CAA]", userInfo = ui }).ContainsKey("error"));
+        Assert.Equal(a, LogIn(server, "device-A"));
+        Assert.Equal(b, LogIn(server, "device-B"));
+        Assert.Equal("没有跨平台登录", (string)Ask(server, new { type = "[CAA]", userInfo = ui })["error"]);
+        server.Stop();
+    }
+
+    // 自定义挑战: a hall game with a unit of SK_CustomPassing; the stand-in holds three 简单 games (one challenge). The
+    // player asks for the list of challenge types, picks 简单 and 第1期, the three games stand as entrances; the first
+    // one is downloaded and played to its win.
+    [Fact]
+    public void CustomChallenge_IsMadeOfStoredGames_AndItsGamePlays()
+    {
+        GameServer server = StartServer();
+        foreach (string name in new[] { "第一关", "第二关", "第三关" }) UploadGame(server, name, null, "Easy");
+        string data = HostProcess.NewDataFolder();
+        HostProcess.Run(data, "click 自定义挑战", "step 60", "quit");
+        string hall = Path.Combine(data, "GameFile", "自定义挑战", "AG_CP");
+        Directory.Delete(hall, true);
+        Directory.Move(PlayTests.MakeGame(data, gd =>
+        {
+            UnitData cp = new UnitData { name = "挑战", unitType = "Unit", iconPath = "Sign", width = 64, height = 64, skill = new[] { "SK_CustomPassing" } };
+            gd.uda.AddData(cp);
+            var puds = new List<PlaceUnitData> { PlayTests.Pud("Origin", 1.28f, 1.28f), PlayTests.Pud(cp.id, 1.92f, 1.28f) };
+            for (int i = 0; i < 20; i++) puds.Add(PlayTests.Pud("Brick", i * 0.64f, 0.64f));
+            gd.lda.GetAllDataArray<LevelData>()[0].puda.pudArray = puds.ToArray();
+        }), hall);
+        var (_, output) = HostProcess.RunOnline(data, "127.0.0.1:" + server.Port, "step 180", "click 取消", "click 自定义挑战", "step 60", "show",
+            "key down RightArrow", "step 8", "key up RightArrow", "key down E", "key up E", "step 60", "show",
+            "click 简单", "step 60", "show", "click 第1期", "step 60", "show",
+            "key down RightArrow", "step 40", "key up RightArrow", "step 10", "key down E", "key up E", "step 200", "show",
+            "key down RightArrow", "step 80", "key up RightArrow", "key down E", "key up E", "step 10", "show", "quit");
+        string[] s = output.Split("scene: ");
+        Assert.Contains("UI_SelectBoxPanel(Clone)/Label: 你想玩什么\nCanvas/UI_SelectBoxPanel(Clone)/Grid/UI_SelectBox(Clone)/Text: 简单\n", s[2]);
+        Assert.Contains("UI_SelectBoxPanel(Clone)/Grid/UI_SelectBox(Clone)/Text: 第1期", s[3]);
+        Assert.Contains("UI_FloatingText(Clone)/Text: 第一关 / 作者 - 甲", s[4]);
+        Assert.Contains("UI_FloatingText(Clone)/Text: [ 简单 ] / 第1期", s[4]);
+        Assert.Contains("GameLoader/Sprite [sprite]: window at 3.84, 1.28", s[4]);
+        Assert.Equal(2, s[4].Split("GameLoader/Sprite [sprite]: window_close").Length - 1);// led by the first, not yet won
+        Assert.Contains("名字：第一关", s[5]);
+        Assert.Contains("Level - 1/Exit/Sprite", s[5]);
+        Assert.Contains("UI_WinPanel(Clone)/Label: 胜利！", s[6]);
+        Assert.Single(Directory.GetDirectories(Path.Combine(data, "GameFile", "自定义挑战", "简单", "第1期"), "AG_*"));
+
+        // [CP_C]: three more 简单 games make a newer challenge, which "N" asks for
+        Assert.Equal("N", (string)Ask(server, new { type = "[CP_C]", content = "简单", label = "第1期", count = 1 })["content"]);
+        for (int i = 0; i < 3; i++) Upload(server, "n" + i, null, "新" + i, "Easy");
+        Assert.Equal("Y", (string)Ask(server, new { type = "[CP_C]", content = "简单", label = "第1期", count = 1 })["content"]);
+        Assert.Equal("第2期", (string)Ask(server, new { type = "[CP]", content = "简单", label = "N" })["cpd"]["name"]);
+        server.Stop();
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the game's online server (not in the project): answers each request type the client sends, from the
-// store, in the JsonTI fields the client reads. "[X]" types read, "<X>" types write; unknown types get a plain "{}".
+// store, in the JsonTI fields the client reads. "[X]" types read, "<X>" types write; unknown types get an error.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,12 +9,14 @@ using Newtonsoft.Json.Linq;
 
 public class Requests
 {
-    // Per connection: the address the client reached (sent back as the game server's address) and the upload /
-    // download in progress.
+    // Per connection: the address the client reached (sent back as the game server's address), the user its requests
+    // last named and the upload / download in progress.
     public class Session
     {
         public string address;
         public int port;
+        public string user;
+        public string downloadID, countedID;
         public string uploadFolder;
         public Queue<string> download;
         public string downloadRoot;
@@ -37,6 +39,7 @@ public class Requests
         string label = (string)q["label"];
         string userID = (string)q["userID"] ?? (string)q["userInfo"]?["id"];
         Console.WriteLine("request " + type + " " + content);
+        if (userID != null) s.user = userID;
         switch (type)
         {
             // ---- users ----
@@ -55,7 +58,9 @@ public class Requests
                         store.Save();
                     }
                     r["userInfo"] = UserInfo(u);
+                    if (store.crossKeys.TryGetValue(content, out string own)) r["userInfo"]["AA"] = own; // logged in by a login code
                     r["si"] = ServerInfo(s);
+                    s.user = (string)u.info["id"];
                 }
                 break;
             case "<UI>":
@@ -94,7 +99,22 @@ public class Requests
                     IEnumerable<Store.User> list = label == "Fans"
                         ? store.users.Values.Where(u => u.follows.Contains(content))
                         : (store.GetUser(content)?.follows ?? new List<string>()).Select(store.GetUser).Where(u => u != null);
-                    r["ids"] = new JArray(list.Select(u => new JObject { ["userInfo"] = UserInfo(u) }));
+                    // the users followed come with the levels they shared (one line each)
+                    r["ids"] = new JArray(list.SelectMany(u =>
+                    {
+                        var shared = label == "Fans" ? new List<Store.Game>() : u.shares.Select(store.GetGame).Where(g => g != null).ToList();
+                        return shared.Count == 0 ? new[] { new JObject { ["userInfo"] = UserInfo(u) } }
+                            : shared.Select(g => new JObject { ["userInfo"] = UserInfo(u), ["gid"] = Gid(g) });
+                    }));
+                }
+                break;
+            case "<ID_SL>":// 分享关卡: kept for the sharer's followers
+                {
+                    Store.User u = store.GetUser(userID);
+                    Store.Game g = store.GetGame((string)q["infoData"]?["gid"]?["id"]);
+                    if (u == null || g == null) { r["error"] = u == null ? "用户不存在" : "游戏不在服务器上"; break; }
+                    if (!u.shares.Contains(g.id)) u.shares.Add(g.id);
+                    store.Save();
                 }
                 break;
             case "[LC]":
@@ -108,9 +128,25 @@ public class Requests
             case "[ULC]":
                 if (content == null || !store.loginCodes.TryGetValue(content, out string codeUser)) { r["error"] = "登录码无效"; break; }
                 foreach (string key in store.deviceKeys.Where(k => k.Value == userID).Select(k => k.Key).ToList())
+                {
                     store.deviceKeys[key] = codeUser;
+                    if (store.crossKeys.GetValueOrDefault(key, userID) == codeUser) store.crossKeys.Remove(key);
+                    else store.crossKeys.TryAdd(key, userID);
+                }
                 store.loginCodes.Remove(content);
                 store.Save();
+                break;
+            case "[CAA]":// 取消跨平台登录: the device keys a login code moved to this user go back to their own users
+                {
+                    var moved = store.crossKeys.Where(k => store.deviceKeys.GetValueOrDefault(k.Key) == userID).ToList();
+                    if (moved.Count == 0) { r["error"] = "没有跨平台登录"; break; }
+                    foreach (var k in moved) { store.deviceKeys[k.Key] = k.Value; store.crossKeys.Remove(k.Key); }
+                    store.Save();
+                }
+                break;
+            case "[AIA]":
+                if (store.GetUser(userID) == null) r["error"] = "用户不存在";
+                else r["aia"] = Achievements(userID);
                 break;
 
             // ---- favourites ----
@@ -169,11 +205,34 @@ public class Requests
             case "[GS]":
                 r["gfia"] = Search(q["gsi"]?.ToObject<GameSearchInfo>());
                 break;
-            case "[GDPTL]":
-                r["data"] = new JArray(
+            case "[GDPTL]":// the hall's types, then one per category (its games by path)
+                r["data"] = new JArray(new[]
+                {
                     new JObject { ["label"] = "最新", ["ss"] = "ut" },
                     new JObject { ["label"] = "最多下载", ["ss"] = "dc" },
-                    new JObject { ["label"] = "最多点赞", ["ss"] = "lc" });
+                    new JObject { ["label"] = "最多点赞", ["ss"] = "lc" },
+                }.Concat(store.categories.Select(c => new JObject
+                {
+                    ["label"] = c, ["ss"] = "ut",
+                    ["srList"] = new JArray(new JObject { ["type"] = "path", ["op"] = "=", ["value"] = ServerPath + "/" + c, ["isText"] = true }),
+                })));
+                break;
+            case "[GAD]":
+                r["contents"] = new JArray(store.categories.Select(c => ServerPath + "/" + c));
+                break;
+            case "<AD>":
+                if (!CanSetLevel(userID)) r["error"] = "没有权限";
+                else if (string.IsNullOrWhiteSpace(content) || content.Contains('/') || store.categories.Contains(content)) r["error"] = "分类名字无效";
+                else { store.categories.Add(content); store.Save(); }
+                break;
+            case "<MD>":// move a game (content: its server path) into a category (url: the category's path)
+                {
+                    Store.Game g = store.GetGame(IdOfPath(content));
+                    string category = q["url"]?.ToString().Replace('\\', '/').Split('/').Last();
+                    if (!CanSetLevel(userID)) r["error"] = "没有权限";
+                    else if (g == null || !store.categories.Contains(category)) r["error"] = g == null ? "游戏不存在" : "分类不存在";
+                    else { g.category = category; store.Save(); }
+                }
                 break;
             case "[GGF]":
                 {
@@ -195,18 +254,12 @@ public class Requests
                     r["si"] = ServerInfo(s);
                 }
                 break;
-            case "<SGI_D>":
+            case "<SGI_D>":// a download (already counted when this connection served its files)
                 {
                     Store.Game g = store.GetGame(content);
                     if (g == null) { r["error"] = "游戏不存在"; break; }
-                    g.downloads++;
-                    Store.User u = store.GetUser(userID);
-                    if (u != null)
-                    {
-                        if (!u.favourites.ContainsKey("PR")) u.favourites["PR"] = new List<string>();
-                        if (!u.favourites["PR"].Contains(content)) u.favourites["PR"].Add(content);
-                    }
-                    store.Save();
+                    if (s.countedID != content) CountDownload(g, userID);
+                    s.countedID = null;
                 }
                 break;
             case "<Delete>":
@@ -230,6 +283,26 @@ public class Requests
                     if (label == null) { g.likes.Clear(); g.disLikes.Clear(); }
                     store.Save();
                 }
+                break;
+
+            // ---- 自定义挑战 (SK_CustomPassing) ----
+            case "[CP_L]":
+                r["contents"] = new JArray(ChallengeTypes.Keys.Where(t => Challenges(t).Count > 0));
+                break;
+            case "[CP]":// label: a challenge's name, "N" the newest, none the list of the type's challenges
+                {
+                    List<List<Store.Game>> all = Challenges(content);
+                    int n = label == "N" ? all.Count : Enumerable.Range(1, all.Count).FirstOrDefault(i => ChallengeName(i) == label);
+                    if (n < 1 || n > all.Count) { r["contents"] = new JArray(Enumerable.Range(1, all.Count).Reverse().Select(ChallengeName)); break; }
+                    r["cpd"] = new JObject
+                    {
+                        ["type"] = content, ["name"] = ChallengeName(n), ["arrayCount"] = all.Count,
+                        ["gids"] = new JArray(all[n - 1].Select(Gid)),
+                    };
+                }
+                break;
+            case "[CP_C]":// is there a challenge newer than the count the client's one was made with?
+                r["content"] = Challenges(content).Count > ((int?)q["count"] ?? 0) ? "Y" : "N";
                 break;
 
             // ---- ratings and ranking ----
@@ -353,6 +426,9 @@ public class Requests
                     r["ssda"] = new JObject { ["ssds"] = new JArray(u.saves.Select(kv => new JObject { ["key"] = kv.Key, ["json"] = kv.Value })) };
                 }
                 break;
+            default:
+                r["error"] = "未知请求：" + type;
+                break;
         }
         return r.ToString(Formatting.None);
     }
@@ -369,6 +445,66 @@ public class Requests
         ui["fansCount"] = store.users.Values.Count(x => x.follows.Contains((string)u.info["id"]));
         ui["collectGameCount"] = u.favourites.Where(f => f.Key != "PR").Sum(f => f.Value.Count);
         return ui;
+    }
+
+    bool CanSetLevel(string userID)
+    {
+        JToken adm = store.GetUser(userID)?.info["admInfo"];
+        return adm != null && adm.Type == JTokenType.Object && ((bool?)adm["sl"] == true || (bool?)adm["all"] == true);
+    }
+
+    // The server's achievements, counted from the store; 成就等级 = how many of them are unlocked (value ≥ maxValue).
+    JObject Achievements(string userID)
+    {
+        List<Store.Game> own = store.games.Values.Where(g => g.user == userID).ToList();
+        var ais = new[]
+        {
+            new JObject { ["id"] = "Upload", ["name"] = "创作者", ["cText"] = "在服务器上有1个游戏", ["value"] = own.Count, ["maxValue"] = 1 },
+            new JObject { ["id"] = "Clearance", ["name"] = "挑战者", ["cText"] = "通关1个服务器上的游戏", ["value"] = store.games.Values.Count(g => g.ranking.Any(c => (string)c["u"] == userID)), ["maxValue"] = 1 },
+            new JObject { ["id"] = "Liked", ["name"] = "受欢迎", ["cText"] = "游戏获得1个赞", ["value"] = own.Sum(g => g.likes.Count), ["maxValue"] = 1 },
+            new JObject { ["id"] = "Fans", ["name"] = "人气作者", ["cText"] = "拥有10个粉丝", ["value"] = store.users.Values.Count(u => u.follows.Contains(userID)), ["maxValue"] = 10 },
+        };
+        foreach (JObject ai in ais) ai["isUnlock"] = (int)ai["value"] >= (int)ai["maxValue"];
+        int level = ais.Count(ai => (bool)ai["isUnlock"]);
+        return new JObject { ["level"] = level, ["score"] = level, ["scoreMax"] = ais.Length, ["type"] = "Server", ["ais"] = new JArray(ais) };
+    }
+
+    // A download: counted once, and the game goes into the user's 游玩记录 ("PR").
+    void CountDownload(Store.Game g, string userID)
+    {
+        g.downloads++;
+        Store.User u = store.GetUser(userID);
+        if (u != null)
+        {
+            if (!u.favourites.ContainsKey("PR")) u.favourites["PR"] = new List<string>();
+            if (!u.favourites["PR"].Contains(g.id)) u.favourites["PR"].Add(g.id);
+        }
+        store.Save();
+    }
+
+    static string PathOf(Store.Game g)
+    {
+        return g.category == null ? ServerPath : ServerPath + "/" + g.category;
+    }
+
+    // 自定义挑战: a type is a game difficulty (its name as the game shows it); its challenges are its games in upload order,
+    // three a challenge, named 第1期, 第2期, … (a last group of fewer than three waits for more games).
+    const int ChallengeSize = 3;
+
+    static readonly Dictionary<string, string> ChallengeTypes = Enum.GetNames(typeof(GameFileFindInfo.GameDifficulty)).Skip(1)
+        .ToDictionary(d => Tool.GetInfoAttribute(typeof(GameFileFindInfo.GameDifficulty), d).Name);   // 简单 -> Easy, …
+
+    List<List<Store.Game>> Challenges(string type)
+    {
+        string gd = type != null ? ChallengeTypes.GetValueOrDefault(type) : null;
+        List<Store.Game> games = store.games.Values.Where(g => gd != null && (string)Gid(g)["gd"] == gd)
+            .OrderBy(g => g.createTime).ToList();
+        return Enumerable.Range(0, games.Count / ChallengeSize).Select(i => games.Skip(i * ChallengeSize).Take(ChallengeSize).ToList()).ToList();
+    }
+
+    static string ChallengeName(int n)
+    {
+        return "第" + n + "期";
     }
 
     static string IdOfPath(string path)
@@ -473,11 +609,17 @@ public class Requests
             string root = Path.Combine(store.GamesFolder, "AG_" + id);
             if (store.GetGame(id) == null || !Directory.Exists(root)) { r["content"] = "N"; r["error"] = "游戏不存在"; return r; }
             s.downloadRoot = root;
+            s.downloadID = id;
             s.download = new Queue<string>(Directory.GetDirectories(root, "*", SearchOption.AllDirectories)
                 .Concat(Directory.GetFiles(root, "*", SearchOption.AllDirectories)).Prepend(root));
             s.downloadCount = s.download.Count;
         }
-        if (s.download == null || s.download.Count == 0) { s.download = null; return r; }
+        if (s.download == null || s.download.Count == 0)
+        {
+            if (s.download != null && store.GetGame(s.downloadID) != null) { CountDownload(store.GetGame(s.downloadID), s.user); s.countedID = s.downloadID; }
+            s.download = null;
+            return r;
+        }
         string entry = s.download.Dequeue();
         string rel = Path.GetRelativePath(store.GamesFolder, entry).Replace('\\', '/');
         JObject fti = new JObject
@@ -509,7 +651,7 @@ public class Requests
     {
         JObject gfi = new JObject
         {
-            ["path"] = ServerPath,
+            ["path"] = PathOf(g),
             ["updateTime"] = g.updateTime,
             ["createTime"] = g.createTime,
             ["sgi"] = GameInfo(g, userID),
@@ -576,7 +718,7 @@ public class Requests
         JObject gid = Gid(g);
         if (sr.type == "name" || sr.type == "author" || sr.type == "id" || sr.isText)
         {
-            string v = sr.type == "id" ? g.id : (string)gid[sr.type] ?? "";
+            string v = sr.type == "id" ? g.id : sr.type == "path" ? PathOf(g) : (string)gid[sr.type] ?? "";
             return sr.op == "c" || sr.op == null ? v.Contains(sr.value ?? "") : sr.op == "!=" ? v != sr.value : v == sr.value;
         }
         if (!double.TryParse(sr.value, out double want)) return true;

@@ -1,5 +1,6 @@
 // Stand-in for the game's online server (not in the project): what it keeps, in its store folder.
-//   store.json  users, device keys, follows, favourites, games' server records, rankings, run recordings, likes, messages, tags, saves
+//   store.json  users, device keys, follows, favourites, shared levels, games' server records, rankings, run recordings,
+//               likes, messages, tags, saves, game categories
 //   Games/AG_<id>/...  the uploaded game files, as the editor sent them
 using System;
 using System.Collections.Generic;
@@ -15,11 +16,13 @@ public class Store
         public List<string> follows = new List<string>();       // users this user follows
         public Dictionary<string, List<string>> favourites = new Dictionary<string, List<string>>(); // folder -> game ids ("PR": played)
         public Dictionary<string, string> saves = new Dictionary<string, string>(); // cloud save: key -> json
+        public List<string> shares = new List<string>();        // games this user shared with their followers (分享关卡)
     }
 
     public class Game
     {
         public string id, user, createTime, updateTime, gidJson, egidJson, gadJson;
+        public string category;                                 // the category it was moved into (null: none)
         public int downloads, clearances;
         public long fileSize;
         public List<string> likes = new List<string>(), disLikes = new List<string>(), tags = new List<string>();
@@ -30,6 +33,8 @@ public class Store
     public Dictionary<string, User> users = new Dictionary<string, User>();
     public Dictionary<string, string> deviceKeys = new Dictionary<string, string>();   // device key -> user id
     public Dictionary<string, string> loginCodes = new Dictionary<string, string>();   // login code -> user id
+    public Dictionary<string, string> crossKeys = new Dictionary<string, string>();    // device key a login code moved -> its own user id
+    public List<string> categories = new List<string>();                               // game categories (分类)
     public Dictionary<string, Game> games = new Dictionary<string, Game>();
     public Dictionary<string, List<JObject>> messages = new Dictionary<string, List<JObject>>(); // "game/level" -> PMInfo
 
