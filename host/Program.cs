@@ -1,4 +1,4 @@
-// The program's start: does the Unity player's part. Sets the data folder and the game server's address, registers
+// The program's start: does the Unity player's part. Sets the data folder, the game server's address and the platform, registers
 // one builder per scene, loads "MainMenu", runs frames and reads plain commands from standard input.
 using System;
 using System.IO;
@@ -16,6 +16,8 @@ public static class Host
     public static int Main(string[] args)
     {
         Console.OutputEncoding = Encoding.UTF8;
+        string platform = Setting(args, "--platform", "GAME_PLATFORM", null);// e.g. Android: the phone player
+        if (platform != null) Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), platform, true);
         Start(Setting(args, "--data", "GAME_DATA", Path.Combine(AppContext.BaseDirectory, "GameData")),
               Setting(args, "--server", "GAME_SERVER", "127.0.0.1:8888"));
         string line;
@@ -81,7 +83,10 @@ public static class Host
         }
     }
 
-    // One command: step [n] | click <path or label> | rclick <path or label> | drag <from> <to> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> (screen pixels) | show | quit
+    // The objects that press holds, with their fingers.
+    static readonly System.Collections.Generic.Dictionary<GameObject, PointerEventData> pressed = new System.Collections.Generic.Dictionary<GameObject, PointerEventData>();
+
+    // One command: step [n] | click <path or label> | rclick <path or label> | drag <from> <to> | press <path or label> [dx dy] | release <path or label> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> (screen pixels) | show | quit
     public static string Run(string line)
     {
         string[] w = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
@@ -119,6 +124,26 @@ public static class Host
                 foreach (IPointerUpHandler h in from.GetComponents<IPointerUpHandler>()) h.OnPointerUp(drag);
                 Frames(10);
                 return "";
+            case "press":// a finger put on an object (at its middle, or dx dy pixels from it) and held there until release
+                string[] pr = SplitAfterName(rest, x => FindPressable(x) != null);
+                Component on = FindPressable(pr[0]);
+                if (on == null) return "no object: " + pr[0] + "\n";
+                RectTransform ort = (RectTransform)on.transform;
+                Vector3 mid = ort.TransformPoint(ort.rect.center);
+                string[] by = pr.Length > 1 ? pr[1].Split(' ') : new[] { "0", "0" };
+                PointerEventData finger = new PointerEventData(EventSystem.current) { position = new Vector2(mid.x + float.Parse(by[0]), mid.y + float.Parse(by[1])), pointerId = pressed.Count };
+                pressed[on.gameObject] = finger;
+                foreach (IPointerDownHandler h in on.GetComponents<IPointerDownHandler>()) h.OnPointerDown(finger);
+                foreach (IPointerEnterHandler h in on.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(finger);
+                Frames(2);
+                return "";
+            case "release":// the finger of press lifted
+                Component off = FindPressable(rest);
+                if (off == null || !pressed.Remove(off.gameObject, out PointerEventData lift)) return "not pressed: " + rest + "\n";
+                foreach (IPointerUpHandler h in off.GetComponents<IPointerUpHandler>()) h.OnPointerUp(lift);
+                foreach (IPointerExitHandler h in off.GetComponents<IPointerExitHandler>()) h.OnPointerExit(lift);
+                Frames(2);
+                return "";
             case "key":
                 string[] k = rest.Split(' ');
                 Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), k[1]), k[0] == "down");
@@ -143,7 +168,7 @@ public static class Host
                 Application.Quit();
                 return "";
         }
-        return "commands: step [n] | click <path or label> | rclick <path or label> | drag <from> <to> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> | show | quit\n";
+        return "commands: step [n] | click <path or label> | rclick <path or label> | drag <from> <to> | press <path or label> [dx dy] | release <path or label> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> | show | quit\n";
     }
 
     // "name rest" split after the shortest leading run of words that names an object (a path or label may hold spaces).
@@ -158,12 +183,15 @@ public static class Host
     // What the pointer can press: a button, else a text, by path or label.
     static Component FindPointable(string key) { return (Component)Find<Button>(key) ?? Find<Text>(key); }
 
+    // What a finger can press and hold: an object that takes pointer down or enter (a virtual key, the rocker, a button).
+    static Component FindPressable(string key) { return Find<MonoBehaviour>(key, c => c is IPointerDownHandler || c is IPointerEnterHandler); }
+
     static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
     // A component by its object's path ("Canvas/Panel/Button") or by the text of a Text under it.
-    static T Find<T>(string key) where T : Component
+    static T Find<T>(string key, Func<T, bool> can = null) where T : Component
     {
-        T[] all = UnityEngine.Object.FindObjectsOfType<T>();
+        T[] all = UnityEngine.Object.FindObjectsOfType<T>().Where(c => can == null || can(c)).ToArray();
         return all.FirstOrDefault(c => PathOf(c.transform) == key || PathOf(c.transform).EndsWith("/" + key))
             ?? all.FirstOrDefault(c => c.GetComponentsInChildren<Text>().Any(x => x.text == key))
             ?? all.FirstOrDefault(c => BesideLabel(c.transform, key));
@@ -203,10 +231,13 @@ public static class Host
         return null;
     }
 
-    // The screen: each active object with a text, by path.
+    // The screen: the main camera, each active object with a text, by path.
     public static string Show()
     {
         var sb = new StringBuilder("scene: " + SceneManager.GetActiveScene().name + "\n");
+        if (Camera.main != null)
+            sb.Append("camera: ").Append(Camera.main.transform.position.x.ToString("0.##")).Append(", ").Append(Camera.main.transform.position.y.ToString("0.##"))
+              .Append(" size ").Append(Camera.main.orthographicSize.ToString("0.##")).Append('\n');
         foreach (Text x in UnityEngine.Object.FindObjectsOfType<Text>().Where(x => x.enabled && !string.IsNullOrEmpty(x.text)))
             sb.Append(PathOf(x.transform)).Append(": ").Append(x.text.Replace("\n", " / ")).Append('\n');
         foreach (InputField x in UnityEngine.Object.FindObjectsOfType<InputField>())
@@ -215,7 +246,8 @@ public static class Host
             sb.Append(PathOf(x.transform)).Append(" [sprite]: ").Append(x.sprite.name).Append(" at ")
               .Append(x.transform.position.x.ToString("0.##")).Append(", ").Append(x.transform.position.y.ToString("0.##"))
               .Append(Mathf.RoundToInt(x.transform.eulerAngles.z) % 360 != 0 ? " turned " + Mathf.RoundToInt(x.transform.eulerAngles.z) : "")
-              .Append(x.flipX ? " flipped x" : "").Append(x.flipY ? " flipped y" : "").Append('\n');
+              .Append(x.flipX ? " flipped x" : "").Append(x.flipY ? " flipped y" : "")
+              .Append(x.color.a < 1 ? " alpha " + x.color.a.ToString("0.##") : "").Append('\n');
         foreach (LineRenderer x in UnityEngine.Object.FindObjectsOfType<LineRenderer>().Where(x => x.enabled && x.positionCount > 1))
             sb.Append(PathOf(x.transform)).Append(" [line]: ").Append(string.Join(" to ", Enumerable.Range(0, x.positionCount)
               .Select(i => x.GetPosition(i).x.ToString("0.##") + ", " + x.GetPosition(i).y.ToString("0.##")))).Append('\n');

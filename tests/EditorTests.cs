@@ -124,7 +124,7 @@ public class EditorTests
             "click PlaceUnitArrayControl/Rotate", "type UI_TextInputBox(Clone)/InputField 90", "click UI_TextInputBox(Clone)/Confirm", "click PlaceUnitArrayControl/FlipX",
             "show", "quit" }).ToArray());
         string[] screens = output.Split("scene: ");
-        Assert.Contains("[sprite]: Brick at 1.28, -1.92 turned 270\n", screens[^2]);// 反向旋转: a quarter turn back
+        Assert.Contains("[sprite]: Brick at 1.28, -1.92 turned 270 alpha 0.5\n", screens[^2]);// 反向旋转: a quarter turn back (still selected: half alpha)
         Assert.Contains("[sprite]: Brick at 1.28, -1.92 turned 90 flipped x", screens[^1]);
         Assert.Contains("[sprite]: Brick at 0.64, -1.92\n", screens[^1]);
     }

@@ -36,7 +36,19 @@ public static class HostProcess
     // The same, with the game's server at the given address (HOST:PORT).
     public static (int exitCode, string output) RunOnline(string dataFolder, string server, params string[] commands)
     {
-        var psi = new ProcessStartInfo("dotnet", "\"" + typeof(Host).Assembly.Location + "\" --data \"" + dataFolder + "\" --server " + server)
+        return RunAs(null, dataFolder, server, commands);
+    }
+
+    // The same, started as the phone player (Android), offline.
+    public static (int exitCode, string output) RunPhone(string dataFolder, params string[] commands)
+    {
+        return RunAs("Android", dataFolder, "127.0.0.1:1", commands);
+    }
+
+    static (int exitCode, string output) RunAs(string platform, string dataFolder, string server, string[] commands)
+    {
+        var psi = new ProcessStartInfo("dotnet", "\"" + typeof(Host).Assembly.Location + "\" --data \"" + dataFolder + "\" --server " + server
+            + (platform == null ? "" : " --platform " + platform))
         {
             RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
             StandardOutputEncoding = System.Text.Encoding.UTF8,

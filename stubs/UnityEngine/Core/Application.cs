@@ -1,4 +1,4 @@
-// Stand-in for Unity: Application (paths inside one data folder that the host sets, platform, version, Quit).
+// Stand-in for Unity: Application (paths inside one data folder that the host sets, platform (a setting), version, Quit; OpenURL prints the address).
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -41,14 +41,16 @@ namespace UnityEngine
         public static string streamingAssetsPath => Sub("StreamingAssets");
         public static string temporaryCachePath => Sub("Temp");
 
-        public static RuntimePlatform platform =>
+        // The player's platform: this machine's desktop player unless the host sets another (e.g. Android, the phone player).
+        public static RuntimePlatform platform { get; set; } =
             RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer :
             RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static string version { get; set; } = "1.0";
 
-        public static void OpenURL(string url) { }
+        // Nothing is opened: the address the player would open goes to standard output.
+        public static void OpenURL(string url) { Console.WriteLine("open url: " + url); }
 
         // Stand-in's own: set by Quit (after OnApplicationQuit has gone to every active script), read by the host.
         public static bool quitRequested { get; internal set; }

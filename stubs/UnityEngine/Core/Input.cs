@@ -1,4 +1,4 @@
-// Stand-in for Unity: Input (keys, mouse, axes, touches), with setters for the host; edges are per frame.
+// Stand-in for Unity: Input (keys, mouse, axes, touches; on a phone the pointer is a touch), with setters for the host; edges are per frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,9 +28,20 @@ namespace UnityEngine
         public static string inputString { get; private set; } = "";
         public static bool anyKey => held.Count > 0;
         public static bool anyKeyDown => downNow.Count > 0;
-        public static int touchCount => touchList.Length;
-        public static Touch[] touches => (Touch[])touchList.Clone();
-        public static Touch GetTouch(int index) => touchList[index];
+        public static int touchCount => Touches().Length;
+        public static Touch[] touches => (Touch[])Touches().Clone();
+        public static Touch GetTouch(int index) => Touches()[index];
+
+        // On the phone player the pointer is a finger: while the host sets no touches, the left button held (or let go
+        // this frame) is touch 0 at the pointer.
+        static Touch[] Touches()
+        {
+            bool phone = Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer;
+            if (touchList.Length > 0 || !phone || !(GetMouseButton(0) || GetMouseButtonUp(0))) return touchList;
+            TouchPhase phase = GetMouseButtonDown(0) ? TouchPhase.Began : GetMouseButtonUp(0) ? TouchPhase.Ended
+                : mouseDelta != Vector3.zero ? TouchPhase.Moved : TouchPhase.Stationary;
+            return new[] { new Touch { fingerId = 0, position = mousePos, phase = phase } };
+        }
 
         // Host side: the state that the next frame sees.
         public static void SetKey(KeyCode key, bool down)
