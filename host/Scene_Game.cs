@@ -28,6 +28,16 @@ public static partial class Scenes
         ui.hpPanel.panel.SetActive(false);
         ui.vkm = Add<UI_VirtualKeyManager>(u, "VirtualKeys");
         ui.vkm.gameObject.SetActive(false);
+        // the phone's virtual keys: a key template (copied once per control key) and the move rocker, both inactive
+        ui.vkm.vkPrefab = Add<UI_VirtualKey>(ui.vkm.transform, "VirtualKey");
+        ui.vkm.vkPrefab.gameObject.AddComponent<Image>();
+        Label(ui.vkm.vkPrefab.transform, "Text", "");
+        ui.vkm.vkPrefab.gameObject.SetActive(false);
+        ui.vkm.vr = Add<UI_VirtualRocker>(ui.vkm.transform, "VirtualRocker");
+        ui.vkm.vr.border = Add<RectTransform>(ui.vkm.vr.transform, "Border");
+        ui.vkm.vr.border.anchoredPosition = new Vector2(60, 0);
+        ui.vkm.vr.vr = Add<Image>(ui.vkm.vr.transform, "VR").rectTransform;
+        ui.vkm.vr.gameObject.SetActive(false);
 
         // 聊天: Enter opens the input line, Enter again sends it
         UI_InfoInputBox ib = Add<UI_InfoInputBox>(canvas, "InfoInputBox");

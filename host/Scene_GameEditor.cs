@@ -110,6 +110,24 @@ public static partial class Scenes
         ui.ec.pu = ui.pu;
         ui.ec.spu = ui.spu;
 
+        // The phone's touch control (it removes itself on a desktop player): the touch modes 选择/移动/缩放, the held
+        // keys (橡皮擦, 无视网格, 指向, 取消选择, 菜单) and the A S D F C Q W E R T keys, and the camera's move area.
+        UI_EditorControl_Phone phone = Add<UI_EditorControl_Phone>(u, "PhoneControl");
+        phone.ec = ui.ec;
+        phone.rmt = ge.rmt;
+        phone.pua = ge.pua;
+        phone.puc = ge.puc;
+        phone.pue = ge.pua.pue;
+        phone.pop = ui.pop;
+        phone.ap = ui.ap;
+        phone.cameraControlSP = SelectPanel(phone.transform, "CameraControl");
+        phone.cameraControlSP.autoSelect = true;// 选择 at the start
+        phone.keyControlSP = SelectPanel(phone.transform, "KeyControl");
+        phone.keyControlSP.canCancel = true;// a key stays held until its frame is clicked again
+        phone.keyControlSP2 = SelectPanel(phone.transform, "KeyControl2");
+        phone.keyControlSP2.canCancel = true;
+        phone.moveEC = Add<UI_EventCallback>(phone.transform, "Move");
+
         // Saving, the level list and settings, the object library, the tool panel (game info) and the rest.
         ui.sgp = Add<UI_SaveGamePanel>(u, "SaveGamePanel");
         ui.sgp.nameIF = Add<InputField>(ui.sgp.transform, "Name");

@@ -28,6 +28,26 @@ public class EditorTests
         Assert.Contains("Button/Text: Level - 1", output);
         Assert.Contains("[sprite]: Origin at 0, 0", output);
         Assert.Contains("PlaceObject/Grid/UI_PlaceUnitSelectFrame(Clone)/Text: 史莱姆", output);
+        Assert.DoesNotContain("PhoneControl", output);// the phone's touch control removes itself on the desktop player
+    }
+
+    // The phone player: the tutorial's address is opened; a touch places a brick; 取消选择, a touch selects it, 移动 and a
+    // touch move it; the camera follows a drag in 移动 mode and zooms with one in 缩放 mode.
+    [Fact]
+    public void PhonePlayer_TouchPlacesAndMovesAUnit_AndTheCameraModesMoveAndZoom()
+    {
+        string[] tap = { "key down Mouse0", "key up Mouse0" };
+        var (_, output) = HostProcess.RunPhone(HostProcess.NewDataFolder(), new[] { "click 游戏编辑器", "step 30", "click 确定",
+            "click 砖块", "pointer 594 216" }.Concat(tap).Concat(new[] { "click KeyControl/Grid/取消选择" }).Concat(tap)
+            .Concat(new[] { "click PlaceUnitArrayControl/Move", "pointer 732 334" }).Concat(tap).Concat(new[] {
+            "click CameraControl/Grid/移动", "step 30", "pointer 640 300", "key down Mouse0", "pointer 640 200", "key up Mouse0", "show",
+            "click CameraControl/Grid/缩放", "step 30", "pointer 640 300", "key down Mouse0", "pointer 760 300", "key up Mouse0", "show", "quit" }).ToArray());
+        Assert.Contains("open url: https://video.example/editor-tutorial", output);
+        string[] s = output.Split("scene: ");
+        Assert.Equal(1, Count(s[1], "[sprite]: Brick at"));
+        Assert.Contains("[sprite]: Brick at 1.28, -0.64 alpha 0.5\n", s[1]);// moved, still selected
+        Assert.Contains("camera: 0, 1.3 size 5\n", s[1]);
+        Assert.Contains("camera: 0, 1.3 size 7\n", s[2]);
     }
 
     [Fact]

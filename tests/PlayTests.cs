@@ -94,10 +94,30 @@ public class PlayTests
         Assert.Contains("Resources/Death/Text: 0", s[1]);
         Assert.Contains("Resources/Time/Text:", s[1]);
         Assert.DoesNotContain("按下 [E] 键通关", s[1]);
+        Assert.DoesNotContain("VirtualKeys", s[1]);// the phone's keys are not on the desktop player
         Assert.Contains("按下 [E] 键通关", s[2]);
         Assert.DoesNotContain("UI_WinPanel", s[2]);
         Assert.Contains("UI_WinPanel(Clone)/Label: 胜利！", s[3]);
         Assert.Contains("最终评分：", s[3]);
+    }
+
+    // The phone player (its games in the persistent folder): the virtual keys alone jump, walk to the exit and win.
+    [Fact]
+    public void PhonePlayer_VirtualKeysOnly_JumpWalkAndInteractToWin()
+    {
+        string data = HostProcess.NewDataFolder();
+        string game = MakeGame(data), phoneGames = Path.Combine(data, "Persistent", "GameFile", "我的游戏");
+        Directory.CreateDirectory(phoneGames);
+        Directory.Move(game, Path.Combine(phoneGames, Path.GetFileName(game)));
+        var (_, output) = HostProcess.RunPhone(data, Screens(ChooseGame, new[] { "show", "press 跳跃", "step 10", "show", "release 跳跃", "step 60",
+            "press 右", "step 80", "release 右", "press 交互", "release 交互", "step 10", "show" }));
+        string[] s = output.Split("scene: ");
+        Assert.Contains("VirtualKeys/Right/Text: 右", s[1]);
+        Assert.Contains("VirtualKeys/Interaction/Text: 交互", s[1]);
+        Assert.DoesNotContain("VirtualKeys/Up/", s[1]);// up and down keys come with 使用十字按键 only
+        Assert.Equal("1.28, 1.26", PlayerAt(s[1]));
+        Assert.True(float.Parse(PlayerAt(s[2]).Split(", ")[1]) > 2f, PlayerAt(s[2]));
+        Assert.Contains("UI_WinPanel(Clone)/Label: 胜利！", s[3]);
     }
 
     [Fact]

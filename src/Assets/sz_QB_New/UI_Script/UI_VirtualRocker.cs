@@ -55,6 +55,7 @@ public class UI_VirtualRocker : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         }
         if (pi == null)
             return;
+        pi.useHandleK = true;//摇杆的方向(axis_ES)经手柄输入交给玩家
         if (ed != null && ed.pointerId == edID)
         {
             Vector3 pos;
