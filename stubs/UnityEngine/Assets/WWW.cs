@@ -1,4 +1,4 @@
-// Stand-in for Unity: WWW (reads file:// URLs and plain paths from disk; done from the next frame on, as a download is;
+// Stand-in for Unity: WWW (reads file:// URLs, the phone package's jar:file://…!/assets (the streaming assets) and plain paths from disk; done from the next frame on, as a download is;
 // other URLs end with an error).
 using System;
 using System.IO;
@@ -24,7 +24,8 @@ namespace UnityEngine
         {
             this.url = url;
             string path = url;
-            if (path.StartsWith("file://")) path = path.Substring(7);
+            if (path.StartsWith("jar:file://") && path.Contains("!/assets")) path = Application.streamingAssetsPath + path.Substring(path.IndexOf("!/assets") + 8);// the phone package's assets
+            else if (path.StartsWith("file://")) path = path.Substring(7);
             else if (path.Contains("://")) { error = "Cannot connect to destination host"; return; }
             if (Path.DirectorySeparatorChar == '/') path = path.Replace('\\', '/');
             try { data = File.ReadAllBytes(path); }
