@@ -171,6 +171,10 @@ public static partial class Scenes
         ui.oe.gameObject.SetActive(false);
 
         ui.oae = AttributesEditor(u, "ObjectAttributesEditor");
+        Btn(ui.oae.transform, "Save", "保存", ui.oae.SaveAndClose);// F11's game attributes, a placed unit's skill values
+        UI_Windows oaeWindows = ui.oae.gameObject.AddComponent<UI_Windows>();// its close button (the editor's Awake joins it to Close)
+        oaeWindows.closeButton = Btn(ui.oae.transform, "Close", "关闭");
+        oaeWindows.scaleControlArray = new UI_ScaleControl[0];
         ui.oae.gameObject.SetActive(false);
 
         ui.tool = Add<UI_Tool>(u, "Tool");

@@ -18,6 +18,15 @@ public class EditorTests
 
     static readonly string[] SaveAsTest = { "click Top/Save", "type SaveGamePanel/Name test", "click 保存游戏", "step 20" };
 
+    // The program started in this process (its start-up connection stopped, so no failure box pauses play), then the
+    // commands; what they printed.
+    static string InProcess(string data, params string[] commands)
+    {
+        UnityEngine.EngineLoop.Reset();
+        HostProcess.StartInProcess(data);
+        return string.Concat(commands.Select(Host.Run));
+    }
+
     static int Count(string output, string what) => Regex.Matches(output, Regex.Escape(what)).Count;
 
     [Fact]
@@ -272,5 +281,26 @@ public class EditorTests
         Assert.Contains("游戏信息/GameDescribe [input]: 无描述信息", screens[^2]);
         Assert.Contains("游戏信息/GameDescribe [input]: 一个测试", screens[^1]);
         Assert.Contains("游戏信息/MaxPlayerNumber [input]: 4", screens[^1]);
+    }
+
+    // A placed unit's own skill value: 游戏入口's 游戏名字 set from its 技能 tab (both units one click places are selected)
+    // opens at play and leads into that game (AG_Play: its spikes and exit).
+    [Fact]
+    public void GameLoader_GivenAGameNameInItsSkillTab_LeadsIntoThatGameAtPlay()
+    {
+        string data = HostProcess.NewDataFolder();
+        PlayTests.MakeGame(data);
+        string output = InProcess(data, new[] { "click 游戏编辑器", "step 30", "click 取消", "click 游戏入口", "pointer 732 360", "key down Mouse0", "key up Mouse0",
+            "click 取消选择", "pointer 690 400", "key down Mouse0", "pointer 770 330", "key up Mouse0",
+            "click Tabs/Grid/技能", "click Skills/List/Grid/SK_LoadGame", "click Skills/List/Grid/SK_LoadGame",
+            "click ObjectAttributesEditor/游戏名字(文件名)", "click ObjectAttributesEditor/游戏名字(文件名)",
+            "type UI_TextInputBox/InputField Play", "click UI_TextInputBox/Confirm", "click 字符串/Confirm", "click ObjectAttributesEditor/Save", "click 取消选择" }
+            .Concat(SaveAsTest).Concat(new[] { "click Top/Test", "step 30", "key down RightArrow", "step 30", "key up RightArrow", "show",
+            "key down E", "key up E", "step 60", "show" }).ToArray());
+        string[] screens = output.Split("scene: ");
+        Assert.Contains("GameLoader/Sprite [sprite]: window at 1.28, 0", screens[^2]);// unlocked: it has a game name
+        Assert.Contains("按下 [E] 键进入关卡", screens[^2]);
+        Assert.Contains("[sprite]: Exit at 5.12, 1.28", screens[^1]);
+        Assert.DoesNotContain("GameLoader", screens[^1]);
     }
 }

@@ -61,8 +61,9 @@ public class UI_AttributePanel : MonoBehaviour
             sp.Add(ATTRIBUTE, oae.gameObject);
             sp.Add(SKILL, sa.gameObject);
             sp.E_OnSelect += OnSelectType;
-            sa.SetVarType(typeof(SkillData[]));
+            sa.SetVarType(typeof(SkillAssociationData[]));
             sa.Callback = OnSetSkillEnd;
+            oae.E_OnAttributesSaveEnd += OnSetAttributeEnd;
         }
 
         void OnSelectType(UI_SelectFrame sf)
@@ -77,7 +78,12 @@ public class UI_AttributePanel : MonoBehaviour
         }
 
         /// <summary>
-        /// 按当前选中的摆放单位刷新
+        /// 属性页编辑的单位属性（摆放单位的对象属性数组中不属于技能的部分）
+        /// </summary>
+        ObjectAttributesDataArray unitOada;
+
+        /// <summary>
+        /// 按当前选中的摆放单位刷新：技能页为它的技能关联数据（每个技能带着它自己的技能属性值），属性页为它自己的属性值
         /// </summary>
         public void Set()
         {
@@ -86,8 +92,23 @@ public class UI_AttributePanel : MonoBehaviour
                 return;
             }
             PlaceUnitData pud = PlaceUnitList[0].pud;
-            sa.SetVarInitValue(pud.GetAllSkill());
-            oae.Set(pud.GetUnitData(), pud.Oada);
+            List<SkillAssociationData> sads = new List<SkillAssociationData>();
+            foreach (string id in pud.Skill)
+            {
+                SkillAssociationData sad = SkillAssociationData.Create(id);
+                if (sad != null && sad.SD != null)
+                {
+                    ObjectAttributesData[] own = System.Array.FindAll(pud.Oada.oadArray, a => a.objectName == sad.SD.type);
+                    if (own.Length > 0)
+                    {
+                        sad.oada = new ObjectAttributesDataArray(own);
+                    }
+                    sads.Add(sad);
+                }
+            }
+            sa.SetVarInitValue(sads.ToArray());
+            unitOada = new ObjectAttributesDataArray(System.Array.FindAll(pud.Oada.oadArray, a => !IsSkillAttribute(a)));
+            oae.SetAndAssignment(pud.GetUnitData(), unitOada);
             oae.autoSave = true;
             if (sp.GetCurrentSelectFrame() == null)
             {
@@ -95,16 +116,61 @@ public class UI_AttributePanel : MonoBehaviour
             }
         }
 
-        //技能组修改后写入所有选中的摆放单位
+        static bool IsSkillAttribute(ObjectAttributesData oad)
+        {
+            System.Type t = oad.objectName == null ? null : System.Type.GetType(oad.objectName);
+            return t != null && typeof(Skill).IsAssignableFrom(t);
+        }
+
+        //属性页修改后写入选中的摆放单位（保留它的技能属性值）
+        void OnSetAttributeEnd(ObjectAttributesData oad)
+        {
+            if (PlaceUnitList.Count <= 0 || unitOada == null)
+            {
+                return;
+            }
+            PlaceUnit pu = PlaceUnitList[0];
+            List<ObjectAttributesData> list = new List<ObjectAttributesData>(unitOada.oadArray);
+            list.AddRange(System.Array.FindAll(pu.pud.Oada.oadArray, IsSkillAttribute));
+            pu.pud.oada.oadArray = list.ToArray();
+            UpdateUnitData(pu);
+        }
+
+        //技能组修改后写入所有选中的摆放单位：技能和每个技能自己的属性值
         void OnSetSkillEnd(object value, bool confirm)
         {
-            string str = value as string;
-            string[] skill = string.IsNullOrEmpty(str) ? new string[0] : str.Split(',');
+            SkillAssociationData[] sads = value as SkillAssociationData[];
+            if (sads == null)
+            {
+                return;
+            }
+            string[] skill = new string[sads.Length];
+            List<ObjectAttributesData> skillOads = new List<ObjectAttributesData>();
+            for (int i = 0; i < sads.Length; i++)
+            {
+                skill[i] = sads[i].id;
+                if (sads[i].oada != null)
+                {
+                    skillOads.AddRange(System.Array.FindAll(sads[i].oada.oadArray, IsSkillAttribute));
+                }
+            }
             for (int i = 0; i < PlaceUnitList.Count; i++)
             {
-                PlaceUnitList[i].pud.Skill = skill;
-                PlaceUnitList[i].UpdatePlaceUnit();
+                PlaceUnitData pud = PlaceUnitList[i].pud;
+                pud.Skill = skill;
+                List<ObjectAttributesData> list = new List<ObjectAttributesData>(System.Array.FindAll(pud.Oada.oadArray, a => !IsSkillAttribute(a)));
+                list.AddRange(skillOads);
+                pud.oada.oadArray = list.ToArray();
+                UpdateUnitData(PlaceUnitList[i]);
             }
+        }
+
+        //摆放单位使用自己的属性值显示（同PlaceUnit.Start）
+        static void UpdateUnitData(PlaceUnit pu)
+        {
+            pu.UD_ = (UnitData)Tool.CopyOjbect(pu.UD);
+            pu.pud.oada.SetObjectAttributes(pu.UD_);
+            pu.UpdatePlaceUnit();
         }
     }
 
