@@ -303,4 +303,43 @@ public class EditorTests
         Assert.Contains("[sprite]: Exit at 5.12, 1.28", screens[^1]);
         Assert.DoesNotContain("GameLoader", screens[^1]);
     }
+
+    // A placed sign's own text (its SK_DialogBox 内容) and width, saved and loaded back: reselected, it shows its own values
+    // (not the type's), and at play its text floats over it.
+    [Fact]
+    public void Sign_KeepsItsOwnTextAndWidth_ThroughSaveAndReload_AndShowsTheTextAtPlay()
+    {
+        string[] select = { "pointer 690 400", "key down Mouse0", "pointer 770 330", "key up Mouse0" };
+        string output = InProcess(HostProcess.NewDataFolder(), new[] { "click 游戏编辑器", "step 30", "click 取消", "click 告示牌", "pointer 732 360", "key down Mouse0", "key up Mouse0",
+            "click 取消选择" }.Concat(select).Concat(new[] { "click Tabs/Grid/技能", "click Skills/List/Grid/对话框", "click Skills/List/Grid/对话框",
+            "click ObjectAttributesEditor/内容", "click ObjectAttributesEditor/内容", "type UI_TextInputBox/InputField 小心前面", "click UI_TextInputBox/Confirm",
+            "click 字符串/Confirm", "click ObjectAttributesEditor/Save", "click Tabs/Grid/属性", "click PlaceUnitAttribute/Attributes/宽度", "click PlaceUnitAttribute/Attributes/宽度",
+            "type UI_TextInputBox/InputField 96", "click UI_TextInputBox/Confirm", "click 实数/Confirm", "click 取消选择" }).Concat(SaveAsTest).Concat(new[] {
+            "click Top/Create", "step 10", "click Top/Load", "step 10", "click test", "click Right/Confirm", "step 20" }).Concat(select).Concat(new[] {
+            "show", "click Tabs/Grid/技能", "click Skills/List/Grid/对话框", "click Skills/List/Grid/对话框", "show", "click ObjectAttributesEditor/Close", "click 取消选择",
+            "click Top/Test", "step 30", "key down RightArrow", "step 30", "key up RightArrow", "show" }).ToArray());
+        string[] screens = output.Split("scene: ");
+        string[] lines = screens[^3].Split('\n');
+        Assert.EndsWith("ValueText: 96", lines[Array.FindIndex(lines, l => l.EndsWith("Text: 宽度")) + 1]);
+        lines = screens[^2].Split('\n');
+        Assert.EndsWith("ValueText: 小心前面", lines[Array.FindIndex(lines, l => l.EndsWith("Text: 内容")) + 1]);
+        Assert.Contains("UI_FloatingText(Clone)/Text: 小心前面", screens[^1]);
+    }
+
+    // F11's game attributes: 最大死亡次数 1 set and saved (保存) after a placed unit's skill was opened in the same editor,
+    // kept through the game's save and reload, and at play the first death ends in the game-over view.
+    [Fact]
+    public void F11_MaxDeaths_SavedAndLoadedBack_EndsThePlayAtTheFirstDeath()
+    {
+        string output = InProcess(HostProcess.NewDataFolder(), new[] { "click 游戏编辑器", "step 30", "click 取消", "click 尖刺", "pointer 732 360", "key down Mouse0", "key up Mouse0",
+            "click 取消选择", "pointer 732 360", "key down Mouse0", "key up Mouse0", "click Tabs/Grid/技能", "click Skills/List/Grid/碰撞伤害", "click Skills/List/Grid/碰撞伤害",
+            "click ObjectAttributesEditor/Save", "click 取消选择", "key down F11", "key up F11", "click ObjectAttributesEditor/最大死亡次数", "click ObjectAttributesEditor/最大死亡次数",
+            "type UI_TextInputBox/InputField 1", "click UI_TextInputBox/Confirm", "click 实数/Confirm", "click ObjectAttributesEditor/Save" }.Concat(SaveAsTest).Concat(new[] {
+            "click Top/Create", "step 10", "click Top/Load", "step 10", "click test", "click Right/Confirm", "step 20", "key down F11", "key up F11", "show",
+            "click ObjectAttributesEditor/Close", "click Top/Test", "step 30", "key down RightArrow", "step 30", "key up RightArrow", "step 60", "show" }).ToArray());
+        string[] screens = output.Split("scene: ");
+        string[] lines = screens[^2].Split('\n');
+        Assert.EndsWith("ValueText: 1", lines[Array.FindIndex(lines, l => l.EndsWith("Text: 最大死亡次数")) + 1]);
+        Assert.Contains("UI_Over(Clone)/Label: 游戏失败", screens[^1]);
+    }
 }

@@ -384,9 +384,7 @@ public class UI_ObjectAttributesEditor : MonoBehaviour
 
 		this.oadArray = oadArray;
 
-		if (oadArray != null) {
-			valueSave = false;
-		}
+		valueSave = oadArray == null;
 
 		for (int i = 0; i < oadArray2.Length; i++) {
 			if (IsAvailableAttributesType (oadArray2 [i])) {

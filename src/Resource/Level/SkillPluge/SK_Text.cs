@@ -2,6 +2,7 @@ using UnityEngine;
 
 public class SK_Text : Skill
 {
+	[Info(Name = "文本")]
 	public string text;  // 文本
 	public string labelText;  // 标题文本
 	UI_Describe describe;
