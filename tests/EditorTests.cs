@@ -342,4 +342,25 @@ public class EditorTests
         Assert.EndsWith("ValueText: 1", lines[Array.FindIndex(lines, l => l.EndsWith("Text: 最大死亡次数")) + 1]);
         Assert.Contains("UI_Over(Clone)/Label: 游戏失败", screens[^1]);
     }
+
+    // F11's 默认背景 (背景2) and 默认音乐 (Music1), saved and loaded back: the editor shows that background's sprites, and
+    // so does the play, where that clip plays.
+    [Fact]
+    public void F11_DefaultBackgroundAndMusic_ShowInTheEditorAndAtPlay()
+    {
+        string output = InProcess(HostProcess.NewDataFolder(), new[] { "click 游戏编辑器", "step 30", "click 取消", "key down F11", "key up F11",
+            "click ObjectAttributesEditor/默认背景", "click ObjectAttributesEditor/默认背景", "click 背景2", "click 对象/Confirm",
+            "click ObjectAttributesEditor/默认音乐", "click ObjectAttributesEditor/默认音乐", "click 音乐/ShrinkButton", "click Music1", "click 对象/Confirm",
+            "click ObjectAttributesEditor/Save" }.Concat(SaveAsTest).Concat(new[] { "click Top/Create", "step 10", "show",
+            "click Top/Load", "step 10", "click test", "click Right/Confirm", "step 20", "show", "click Top/Test", "step 30", "show" }).ToArray());
+        string[] screens = output.Split("scene: ");
+        Assert.Contains("GameBackground/BG [sprite]: BG at", screens[^3]);// a new game: the default background
+        Assert.Contains("GameBackground/BG [sprite]: BG2 at", screens[^2]);
+        Assert.Contains("GameBackground/Bottom [sprite]: Bottom2 at", screens[^2]);
+        Assert.StartsWith("Game\n", screens[^1]);
+        Assert.Contains("GameBackground/BG [sprite]: BG2 at", screens[^1]);
+        Assert.Contains("GameBackground/FO [sprite]: FO2 at", screens[^1]);
+        Assert.Equal("Music1", MusicManager.GetCurrentBGMusic().clip.name);
+        Assert.True(MusicManager.GetCurrentBGMusic().isPlaying);
+    }
 }

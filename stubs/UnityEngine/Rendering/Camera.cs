@@ -14,6 +14,7 @@ namespace UnityEngine
         public float aspect => (float)Screen.width / Screen.height;
         public int cullingMask { get; set; } = -1;
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 
         // Screen pixels → world: the screen's height spans 2 * orthographicSize units around the camera.
         float UnitsPerPixel => 2f * orthographicSize / Screen.height;

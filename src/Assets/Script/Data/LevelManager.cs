@@ -150,6 +150,7 @@ public class LevelManager : MonoBehaviour
         }
         level.SetActive(true);
         lm.SetWall(level);
+        GameBackground.Set(level);
         if (last != level)
         {
             PlayLevelMusic(level);
@@ -249,15 +250,17 @@ public class LevelManager : MonoBehaviour
     }
 
     /// <summary>
-    /// 游戏中播放关卡的背景音乐
+    /// 游戏中播放关卡的背景音乐，关卡没有设置时为游戏的默认音乐
     /// </summary>
     private static void PlayLevelMusic(Level level)
     {
-        if (!Scene.IsGameScene || string.IsNullOrEmpty(level.ld.adID) || GameData.GetInstance() == null || GameData.GetInstance().auda == null)
+        GameData gd = GameData.GetInstance();
+        if (!Scene.IsGameScene || gd == null || gd.auda == null)
         {
             return;
         }
-        AudioData ad = GameData.GetInstance().auda.GetData<AudioData>(level.ld.adID);
+        string id = string.IsNullOrEmpty(level.ld.adID) ? gd.Gatd.defBGM : level.ld.adID;
+        AudioData ad = string.IsNullOrEmpty(id) ? null : gd.auda.GetData<AudioData>(id);
         if (ad != null)
         {
             MusicManager.AddBGMusic(ad.GetAudioClip(), true);
