@@ -81,7 +81,7 @@ public static class Host
         }
     }
 
-    // One command: step [n] | click <path or label> | rclick <path or label> | drag <from> <to> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> (screen pixels) | show | quit
+    // One command: step [n] | click <path or label> (a part that is pressed, not clicked, is pressed where the pointer is) | rclick <path or label> | drag <from> <to> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> (screen pixels) | show | quit
     public static string Run(string line)
     {
         string[] w = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
@@ -95,8 +95,15 @@ public static class Host
             case "click":
                 PointerEventData click = new PointerEventData(EventSystem.current);
                 IPointerClickHandler b = (IPointerClickHandler)Find<Button>(rest) ?? Find<Toggle>(rest) ?? (IPointerClickHandler)Find<Dropdown>(rest) ?? FindLink(rest, click);
-                if (b == null) return "no button: " + rest + "\n";
-                b.OnPointerClick(click);
+                RectTransform pressed = b == null ? Find<RectTransform>(rest) : null;// else a part pressed where the pointer is (the minimap)
+                if (b == null && (pressed == null || pressed.GetComponent<IPointerDownHandler>() == null)) return "no button: " + rest + "\n";
+                if (b != null) b.OnPointerClick(click);
+                else
+                {
+                    click.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
+                    foreach (IPointerDownHandler h in pressed.GetComponents<IPointerDownHandler>()) h.OnPointerDown(click);
+                    foreach (IPointerUpHandler h in pressed.GetComponents<IPointerUpHandler>()) h.OnPointerUp(click);
+                }
                 Frames(10);
                 return "";
             case "rclick":// the right mouse button (pointer id -2) pressed and released on an object

@@ -19,6 +19,7 @@ public static partial class Scenes
         ge.miniMapCamera = new GameObject("MiniMapCamera", typeof(Camera)).GetComponent<Camera>();
         ge.miniMapCamera.transform.SetParent(root.transform, false);
         ge.miniMapRT = new RenderTexture(256, 256, 24);
+        ge.miniMapCamera.gameObject.AddComponent<CameraLockLevel>();// the minimap's camera frames the whole level
         ge.pua = Child(root.transform, "PlaceUnitArray").AddComponent<PlaceUnitArray>();
         ge.pua.pue = Child(root.transform, "PlaceUnitEditor").AddComponent<PlaceUnitEditor>();
         ge.rmt = Child(root.transform, "RectangularMarqueeTool").AddComponent<RectangularMarqueeTool>();
@@ -109,6 +110,28 @@ public static partial class Scenes
         ui.ec = cam.gameObject.AddComponent<EditorControl>();
         ui.ec.pu = ui.pu;
         ui.ec.spu = ui.spu;
+        GameObject grid = Child(root.transform, "Grid");// the level's grid (a textured quad over the level)
+        grid.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Transparent"));
+        ui.ec.grid = grid.transform;
+
+        // The editor attribute bar: grid size (G), background or grid, depth + / - / reset, the cursor's position.
+        UI_EditorAttributePanel eap = Add<UI_EditorAttributePanel>(u, "EditorAttributePanel");
+        eap.posTransform = ge.puc.transform;
+        eap.posText = Label(eap.transform, "Pos", "坐标：");
+        eap.depthText = Label(eap.transform, "Depth", "深度：");
+        eap.depthAButton = Btn(eap.transform, "DepthA", "+");
+        eap.depthSButton = Btn(eap.transform, "DepthS", "-");
+        eap.depthRButton = Btn(eap.transform, "DepthR", "重置");
+        eap.gridButton = Btn(eap.transform, "Grid", "网格");
+        eap.sceneModeButton = Btn(eap.transform, "SceneMode", "使用背景");
+
+        // The minimap in the bottom right corner: a press or drag on it moves the editor camera there.
+        ge.mm = Add<UI_MiniMap>(u, "MiniMap");
+        ge.mm.transform.position = new Vector3(1140, 100, 0);
+        ((RectTransform)ge.mm.transform).sizeDelta = new Vector2(240, 160);
+        ge.mm.WorldCamera = cam;
+        ge.mm.LevelCamera = ge.miniMapCamera;
+        ge.mm.displayRangeImage = Add<Image>(ge.mm.transform, "DisplayRange");
 
         // Saving, the level list and settings, the object library, the tool panel (game info) and the rest.
         ui.sgp = Add<UI_SaveGamePanel>(u, "SaveGamePanel");

@@ -363,4 +363,29 @@ public class EditorTests
         Assert.Equal("Music1", MusicManager.GetCurrentBGMusic().clip.name);
         Assert.True(MusicManager.GetCurrentBGMusic().isPlaying);
     }
+
+    // The editor attribute bar: G halves the grid, + + raises the depth to 2, 重置 brings it back, the scene mode shows the
+    // grid instead of the background. A click on the minimap's top right corner takes the camera to the level's top right
+    // (the cursor's position, read under the same pointer, moves with it).
+    [Fact]
+    public void EditorBar_GridDepthAndSceneMode_AndTheMinimapMovesTheCamera()
+    {
+        string output = InProcess(HostProcess.NewDataFolder(), "click 游戏编辑器", "step 30", "click 取消", "show", "key down G", "key up G",
+            "click EditorAttributePanel/DepthA", "click EditorAttributePanel/DepthA", "click EditorAttributePanel/SceneMode", "show",
+            "click EditorAttributePanel/DepthR", "pointer 1260 180", "show", "click MiniMap", "show");
+        string[] screens = output.Split("scene: ");
+        Assert.Contains("EditorAttributePanel/Grid/Text: 网格：0.64", screens[1]);
+        Assert.Contains("EditorAttributePanel/Depth: 深度：0", screens[1]);
+        Assert.Contains("GameBackground/BG [sprite]", screens[1]);
+        Assert.Contains("EditorAttributePanel/Grid/Text: 网格：0.32", screens[2]);
+        Assert.Contains("EditorAttributePanel/Depth: 深度：2", screens[2]);
+        Assert.Contains("EditorAttributePanel/SceneMode/Text: 使用网格", screens[2]);
+        Assert.DoesNotContain("GameBackground", screens[2]);
+        Assert.Contains("EditorAttributePanel/Depth: 深度：0", screens[3]);
+        Assert.Contains("EditorAttributePanel/Pos: 坐标：8.61 , -2.50", screens[3]);
+        Level level = LevelManager.CurrentLevel;
+        UnityEngine.Vector2 corner = level.GetCenter() + level.GetSize() * 0.5f;
+        Assert.Equal(corner, (UnityEngine.Vector2)UnityEngine.Camera.main.transform.position);
+        Assert.Contains("EditorAttributePanel/Pos: 坐标：" + (corner.x + 8.61f).ToString("f2") + " , " + (corner.y - 2.5f).ToString("f2"), screens[4]);
+    }
 }
