@@ -57,11 +57,41 @@ public class TriggerEditorTests
             "click Top/Test", "step 60", "key down E", "key up E", "step 60", "show", "key down F12", "key up F12", "show" }));
         string[] s = output.Split("scene: ");
         Assert.StartsWith("GameEditor_\n", s[1]);
-        Assert.Contains("UI_Aikesi/Bubble/Text: <CreateUnit_Run>", s[1]);
-        Assert.Contains("UI_Aikesi/Bubble/Text: <CreateUnit_SelectObject>", s[2]);
-        Assert.Contains("UI_Aikesi/Bubble/Text: <CreateUnit_PlaceStart>", s[3]);
+        Assert.Contains("UI_Aikesi/Bubble/Text: 来放置一个单位吧！（点击继续）", s[1]);
+        Assert.Contains("UI_Aikesi/Bubble/Text: 在放置面板中选择一个单位", s[2]);
+        Assert.Contains("UI_Aikesi/Bubble/Text: 在场景中点击，放置选中的单位", s[3]);
         Assert.Contains("按下 [F12] 查看教程", s[4]);
-        Assert.Contains("UI_Aikesi/Bubble/Text: <CreateUnit_Run>", s[5]);
+        Assert.Contains("UI_Aikesi/Bubble/Text: 来放置一个单位吧！（点击继续）", s[5]);
+    }
+
+    // A door (SK_ToEditor) given its own tutorial (Move) as a placed unit's skill value, in an editor level with none: through
+    // it the editor opens at the game's view (the camera's place and size when E was pressed) and runs that tutorial in
+    // plain words.
+    [Fact]
+    public void DoorToTheEditor_OpensAtTheGamesView_AndRunsTheDoorsOwnTutorial()
+    {
+        string data = HostProcess.NewDataFolder();
+        PlayTests.MakeGame(data, gd =>
+        {
+            gd.gatd.ead.isEditorLevel = true;
+            UnitData door = new UnitData { name = "编辑器入口", unitType = "Unit", iconPath = "GameLoader", width = 64, height = 64, skill = new[] { "SK_ToEditor" } };
+            gd.uda.AddData(door);
+            PlaceUnitData pud = PlayTests.Pud(door.id, 2.56f, 1.28f);
+            pud.Oada.Add(typeof(SK_ToEditor), "tutorial", "Move");
+            LevelData ld = gd.lda.GetAllDataArray<LevelData>()[0];
+            ld.puda.pudArray = ld.puda.pudArray.Append(pud).ToArray();
+        });
+        UnityEngine.EngineLoop.Reset();
+        HostProcess.StartInProcess(data);
+        foreach (string c in PlayTests.ChooseGame.Concat(new[] { "key down RightArrow", "step 20", "key up RightArrow", "step 10" })) Host.Run(c);
+        UnityEngine.Vector3 view = UnityEngine.Camera.main.transform.position;
+        Assert.True(view.x > 1, "the game's camera follows the player: " + view);
+        string[] s = string.Concat(new[] { "key down E", "key up E", "step 60", "show", "click UI_InfoBox(Clone)/OK", "show" }.Select(Host.Run)).Split("scene: ");
+        Assert.StartsWith("GameEditor_\n", s[1]);
+        UnityEngine.Vector3 at = UnityEngine.Camera.main.transform.position;
+        Assert.True(UnityEngine.Vector2.Distance(view, at) < 0.1f, "the editor's camera at " + at + ", the game's at " + view);// (still easing in)
+        Assert.Contains("UI_InfoBox(Clone)/SR/Content: 这个教程教你移动和缩放编辑器的视图", s[1]);
+        Assert.Contains("UI_Aikesi/Bubble/Text: 按住鼠标右键拖动，移动视图", s[2]);
     }
 
     // Starts the editor in this process, saves a new game, puts two frames and a 2x1 sheet into its Sprite/ folder and

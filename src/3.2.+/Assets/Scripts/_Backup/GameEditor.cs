@@ -504,11 +504,11 @@ public class GameEditor: MonoBehaviour
         {
             return;
         }
-        EditorAttributeData ead                     = GameData.GetInstance().Gatd.ead;
-        if (ead.editorTutorial != null)
+        string editorTutorial                       = string.IsNullOrEmpty(ed.editorTutorial) ? GameData.GetInstance().Gatd.ead.editorTutorial : ed.editorTutorial;
+        if (editorTutorial != null)
         {
             UI_Aikesi.Instance.Clear();
-            EditorTutorial.Run(ead.editorTutorial);
+            EditorTutorial.Run(editorTutorial);
             isRunEditorTutorial                     = true;
             //保存状态
             if (etd != null)
@@ -578,9 +578,15 @@ public class GameEditor: MonoBehaviour
                     Camera.main.transform.position  = new Vector3(usePos.x, usePos.y, Camera.main.transform.position.z);
                     usePos                          = Data.NullVector2;
                 }
+                if (ed.cameraOrthographicSize > 0)//编辑器入口的视图
+                {
+                    Camera.main.orthographicSize    = ed.cameraOrthographicSize;
+                    Camera.main.transform.position  = new Vector3(ed.cameraPos.x, ed.cameraPos.y, Camera.main.transform.position.z);
+                    ed.Clear();
+                }
                 //教程
                 EditorAttributeData ead             = GameData.GetInstance().Gatd.ead;
-                if (ead.editorTutorial != null && ead.editorTutorial != string.Empty)
+                if (!string.IsNullOrEmpty(ed.editorTutorial) || (ead.editorTutorial != null && ead.editorTutorial != string.Empty))
                 {
                     etd                             = InternalData.Load<EditorTutorial.EditorTutorialData>("[EditorTutorialData]");
                     if (etd == null)
