@@ -81,7 +81,7 @@ public static class Host
         }
     }
 
-    // One command: step [n] | click <path or label> (a part that is pressed, not clicked, is pressed where the pointer is) | rclick <path or label> | drag <from> <to> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> (screen pixels) | show | quit
+    // One command: step [n] | click <path or label> | rclick <path or label> | drag <from> <to> | key down|up <KeyCode> | type <path> <text> | pointer <x> <y> (screen pixels) | show | quit
     public static string Run(string line)
     {
         string[] w = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
