@@ -18,6 +18,15 @@ public class EditorTests
 
     static readonly string[] SaveAsTest = { "click Top/Save", "type SaveGamePanel/Name test", "click 保存游戏", "step 20" };
 
+    // The program started in this process (its start-up connection stopped, so no failure box pauses play), then the
+    // commands; what they printed.
+    static string InProcess(string data, params string[] commands)
+    {
+        UnityEngine.EngineLoop.Reset();
+        HostProcess.StartInProcess(data);
+        return string.Concat(commands.Select(Host.Run));
+    }
+
     static int Count(string output, string what) => Regex.Matches(output, Regex.Escape(what)).Count;
 
     [Fact]
@@ -307,5 +316,111 @@ public class EditorTests
         Assert.Contains("游戏信息/GameDescribe [input]: 无描述信息", screens[^2]);
         Assert.Contains("游戏信息/GameDescribe [input]: 一个测试", screens[^1]);
         Assert.Contains("游戏信息/MaxPlayerNumber [input]: 4", screens[^1]);
+    }
+
+    // A placed unit's own skill value: 游戏入口's 游戏名字 set from its 技能 tab (both units one click places are selected)
+    // opens at play and leads into that game (AG_Play: its spikes and exit).
+    [Fact]
+    public void GameLoader_GivenAGameNameInItsSkillTab_LeadsIntoThatGameAtPlay()
+    {
+        string data = HostProcess.NewDataFolder();
+        PlayTests.MakeGame(data);
+        string output = InProcess(data, new[] { "click 游戏编辑器", "step 30", "click 取消", "click 游戏入口", "pointer 732 360", "key down Mouse0", "key up Mouse0",
+            "click 取消选择", "pointer 690 400", "key down Mouse0", "pointer 770 330", "key up Mouse0",
+            "click Tabs/Grid/技能", "click Skills/List/Grid/SK_LoadGame", "click Skills/List/Grid/SK_LoadGame",
+            "click ObjectAttributesEditor/游戏名字(文件名)", "click ObjectAttributesEditor/游戏名字(文件名)",
+            "type UI_TextInputBox/InputField Play", "click UI_TextInputBox/Confirm", "click 字符串/Confirm", "click ObjectAttributesEditor/Save", "click 取消选择" }
+            .Concat(SaveAsTest).Concat(new[] { "click Top/Test", "step 30", "key down RightArrow", "step 30", "key up RightArrow", "show",
+            "key down E", "key up E", "step 60", "show" }).ToArray());
+        string[] screens = output.Split("scene: ");
+        Assert.Contains("GameLoader/Sprite [sprite]: window at 1.28, 0", screens[^2]);// unlocked: it has a game name
+        Assert.Contains("按下 [E] 键进入关卡", screens[^2]);
+        Assert.Contains("[sprite]: Exit at 5.12, 1.28", screens[^1]);
+        Assert.DoesNotContain("GameLoader", screens[^1]);
+    }
+
+    // A placed sign's own text (its SK_DialogBox 内容) and width, saved and loaded back: reselected, it shows its own values
+    // (not the type's), and at play its text floats over it.
+    [Fact]
+    public void Sign_KeepsItsOwnTextAndWidth_ThroughSaveAndReload_AndShowsTheTextAtPlay()
+    {
+        string[] select = { "pointer 690 400", "key down Mouse0", "pointer 770 330", "key up Mouse0" };
+        string output = InProcess(HostProcess.NewDataFolder(), new[] { "click 游戏编辑器", "step 30", "click 取消", "click 告示牌", "pointer 732 360", "key down Mouse0", "key up Mouse0",
+            "click 取消选择" }.Concat(select).Concat(new[] { "click Tabs/Grid/技能", "click Skills/List/Grid/对话框", "click Skills/List/Grid/对话框",
+            "click ObjectAttributesEditor/内容", "click ObjectAttributesEditor/内容", "type UI_TextInputBox/InputField 小心前面", "click UI_TextInputBox/Confirm",
+            "click 字符串/Confirm", "click ObjectAttributesEditor/Save", "click Tabs/Grid/属性", "click PlaceUnitAttribute/Attributes/宽度", "click PlaceUnitAttribute/Attributes/宽度",
+            "type UI_TextInputBox/InputField 96", "click UI_TextInputBox/Confirm", "click 实数/Confirm", "click 取消选择" }).Concat(SaveAsTest).Concat(new[] {
+            "click Top/Create", "step 10", "click Top/Load", "step 10", "click test", "click Right/Confirm", "step 20" }).Concat(select).Concat(new[] {
+            "show", "click Tabs/Grid/技能", "click Skills/List/Grid/对话框", "click Skills/List/Grid/对话框", "show", "click ObjectAttributesEditor/Close", "click 取消选择",
+            "click Top/Test", "step 30", "key down RightArrow", "step 30", "key up RightArrow", "show" }).ToArray());
+        string[] screens = output.Split("scene: ");
+        string[] lines = screens[^3].Split('\n');
+        Assert.EndsWith("ValueText: 96", lines[Array.FindIndex(lines, l => l.EndsWith("Text: 宽度")) + 1]);
+        lines = screens[^2].Split('\n');
+        Assert.EndsWith("ValueText: 小心前面", lines[Array.FindIndex(lines, l => l.EndsWith("Text: 内容")) + 1]);
+        Assert.Contains("UI_FloatingText(Clone)/Text: 小心前面", screens[^1]);
+    }
+
+    // F11's game attributes: 最大死亡次数 1 set and saved (保存) after a placed unit's skill was opened in the same editor,
+    // kept through the game's save and reload, and at play the first death ends in the game-over view.
+    [Fact]
+    public void F11_MaxDeaths_SavedAndLoadedBack_EndsThePlayAtTheFirstDeath()
+    {
+        string output = InProcess(HostProcess.NewDataFolder(), new[] { "click 游戏编辑器", "step 30", "click 取消", "click 尖刺", "pointer 732 360", "key down Mouse0", "key up Mouse0",
+            "click 取消选择", "pointer 732 360", "key down Mouse0", "key up Mouse0", "click Tabs/Grid/技能", "click Skills/List/Grid/碰撞伤害", "click Skills/List/Grid/碰撞伤害",
+            "click ObjectAttributesEditor/Save", "click 取消选择", "key down F11", "key up F11", "click ObjectAttributesEditor/最大死亡次数", "click ObjectAttributesEditor/最大死亡次数",
+            "type UI_TextInputBox/InputField 1", "click UI_TextInputBox/Confirm", "click 实数/Confirm", "click ObjectAttributesEditor/Save" }.Concat(SaveAsTest).Concat(new[] {
+            "click Top/Create", "step 10", "click Top/Load", "step 10", "click test", "click Right/Confirm", "step 20", "key down F11", "key up F11", "show",
+            "click ObjectAttributesEditor/Close", "click Top/Test", "step 30", "key down RightArrow", "step 30", "key up RightArrow", "step 60", "show" }).ToArray());
+        string[] screens = output.Split("scene: ");
+        string[] lines = screens[^2].Split('\n');
+        Assert.EndsWith("ValueText: 1", lines[Array.FindIndex(lines, l => l.EndsWith("Text: 最大死亡次数")) + 1]);
+        Assert.Contains("UI_Over(Clone)/Label: 游戏失败", screens[^1]);
+    }
+
+    // F11's 默认背景 (背景2) and 默认音乐 (Music1), saved and loaded back: the editor shows that background's sprites, and
+    // so does the play, where that clip plays.
+    [Fact]
+    public void F11_DefaultBackgroundAndMusic_ShowInTheEditorAndAtPlay()
+    {
+        string output = InProcess(HostProcess.NewDataFolder(), new[] { "click 游戏编辑器", "step 30", "click 取消", "key down F11", "key up F11",
+            "click ObjectAttributesEditor/默认背景", "click ObjectAttributesEditor/默认背景", "click 背景2", "click 对象/Confirm",
+            "click ObjectAttributesEditor/默认音乐", "click ObjectAttributesEditor/默认音乐", "click 音乐/ShrinkButton", "click Music1", "click 对象/Confirm",
+            "click ObjectAttributesEditor/Save" }.Concat(SaveAsTest).Concat(new[] { "click Top/Create", "step 10", "show",
+            "click Top/Load", "step 10", "click test", "click Right/Confirm", "step 20", "show", "click Top/Test", "step 30", "show" }).ToArray());
+        string[] screens = output.Split("scene: ");
+        Assert.Contains("GameBackground/BG [sprite]: BG at", screens[^3]);// a new game: the default background
+        Assert.Contains("GameBackground/BG [sprite]: BG2 at", screens[^2]);
+        Assert.Contains("GameBackground/Bottom [sprite]: Bottom2 at", screens[^2]);
+        Assert.StartsWith("Game\n", screens[^1]);
+        Assert.Contains("GameBackground/BG [sprite]: BG2 at", screens[^1]);
+        Assert.Contains("GameBackground/FO [sprite]: FO2 at", screens[^1]);
+        Assert.Equal("Music1", MusicManager.GetCurrentBGMusic().clip.name);
+        Assert.True(MusicManager.GetCurrentBGMusic().isPlaying);
+    }
+
+    // The editor attribute bar: G halves the grid, + + raises the depth to 2, 重置 brings it back, the scene mode shows the
+    // grid instead of the background. A click on the minimap's top right corner takes the camera to the level's top right
+    // (the cursor's position, read under the same pointer, moves with it).
+    [Fact]
+    public void EditorBar_GridDepthAndSceneMode_AndTheMinimapMovesTheCamera()
+    {
+        string output = InProcess(HostProcess.NewDataFolder(), "click 游戏编辑器", "step 30", "click 取消", "show", "key down G", "key up G",
+            "click EditorAttributePanel/DepthA", "click EditorAttributePanel/DepthA", "click EditorAttributePanel/SceneMode", "show",
+            "click EditorAttributePanel/DepthR", "pointer 1260 180", "show", "click MiniMap", "show");
+        string[] screens = output.Split("scene: ");
+        Assert.Contains("EditorAttributePanel/Grid/Text: 网格：0.64", screens[1]);
+        Assert.Contains("EditorAttributePanel/Depth: 深度：0", screens[1]);
+        Assert.Contains("GameBackground/BG [sprite]", screens[1]);
+        Assert.Contains("EditorAttributePanel/Grid/Text: 网格：0.32", screens[2]);
+        Assert.Contains("EditorAttributePanel/Depth: 深度：2", screens[2]);
+        Assert.Contains("EditorAttributePanel/SceneMode/Text: 使用网格", screens[2]);
+        Assert.DoesNotContain("GameBackground", screens[2]);
+        Assert.Contains("EditorAttributePanel/Depth: 深度：0", screens[3]);
+        Assert.Contains("EditorAttributePanel/Pos: 坐标：8.61 , -2.50", screens[3]);
+        Level level = LevelManager.CurrentLevel;
+        UnityEngine.Vector2 corner = level.GetCenter() + level.GetSize() * 0.5f;
+        Assert.Equal(corner, (UnityEngine.Vector2)UnityEngine.Camera.main.transform.position);
+        Assert.Contains("EditorAttributePanel/Pos: 坐标：" + (corner.x + 8.61f).ToString("f2") + " , " + (corner.y - 2.5f).ToString("f2"), screens[4]);
     }
 }
