@@ -100,14 +100,14 @@ public static class Host
             case "click":
                 PointerEventData click = new PointerEventData(EventSystem.current);
                 IPointerClickHandler b = (IPointerClickHandler)Find<Button>(rest) ?? Find<Toggle>(rest) ?? (IPointerClickHandler)Find<Dropdown>(rest) ?? FindLink(rest, click);
-                RectTransform pressed = b == null ? Find<RectTransform>(rest) : null;// else a part pressed where the pointer is (the minimap)
-                if (b == null && (pressed == null || pressed.GetComponent<IPointerDownHandler>() == null)) return "no button: " + rest + "\n";
+                Component part = b == null ? FindPressable(rest) : null;// else a part pressed where the pointer is (the minimap)
+                if (b == null && part == null) return "no button: " + rest + "\n";
                 if (b != null) b.OnPointerClick(click);
                 else
                 {
                     click.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
-                    foreach (IPointerDownHandler h in pressed.GetComponents<IPointerDownHandler>()) h.OnPointerDown(click);
-                    foreach (IPointerUpHandler h in pressed.GetComponents<IPointerUpHandler>()) h.OnPointerUp(click);
+                    foreach (IPointerDownHandler h in part.GetComponents<IPointerDownHandler>()) h.OnPointerDown(click);
+                    foreach (IPointerUpHandler h in part.GetComponents<IPointerUpHandler>()) h.OnPointerUp(click);
                 }
                 Frames(10);
                 return "";
