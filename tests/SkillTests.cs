@@ -71,6 +71,29 @@ public class SkillTests
 
     const ColliderData.CollisionMode Solid = ColliderData.CollisionMode.Entity, Trigger = ColliderData.CollisionMode.Trigger;
 
+    // An empty level: the player stands on the level's bottom wall and jumps from it; held against the left wall it
+    // jumps and jumps again in the air (the walls are units: the jump asks each touched unit for its skills).
+    [Fact]
+    public void LevelWalls_ThePlayerJumpsFromTheFloor_AndTwiceAgainstTheSide()
+    {
+        GameData gd = NewGame(1, 1);
+        AddLevel(gd);
+        Unit player = Start(gd);
+        Run(0.5f);
+        float floor = player.GetPos().y;
+        Assert.Contains(Level.GetLevelWall_D(), player.uc.GetAllCollisionUnit());
+        Run(0.2f, KeyCode.Space);
+        Assert.True(player.GetPos().y > floor + 0.5f, "rose: " + player.GetPos().y);
+        Input.SetKey(KeyCode.LeftArrow, true);
+        Run(1.5f);
+        Assert.Contains(Level.GetLevelWall_L(), player.uc.GetAllCollisionUnit());
+        Run(0.2f, KeyCode.Space);
+        float first = player.GetPos().y;
+        Run(0.1f, KeyCode.Space);
+        Input.SetKey(KeyCode.LeftArrow, false);
+        Assert.True(first > floor + 0.5f && player.GetPos().y > first + 0.3f, first + " then " + player.GetPos().y);
+    }
+
     [Fact]
     public void Hazards_DamageLowersHpAndKillsAtZero_MonsterIsStomped()
     {

@@ -53,7 +53,9 @@ namespace UnityEngine
         // Drops every object and all pending work (for tests).
         public static void Reset()
         {
-            foreach (var go in GameObject.all.ToArray()) if (go.transform.parentT == null) Life.DestroyNow(go);
+            // a pass again for what the destroyed made (a singleton fetched in OnDestroy, e.g. UnitManager from a Unit's)
+            for (int pass = 0; pass < 3 && GameObject.all.Count > 0; pass++)
+                foreach (var go in GameObject.all.ToArray()) if (go.transform.parentT == null) Life.DestroyNow(go);
             GameObject.all.Clear();
             pendingStart.Clear();
             pendingDestroy.Clear();

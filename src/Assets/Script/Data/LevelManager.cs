@@ -33,6 +33,11 @@ public class LevelManager : MonoBehaviour
             obj.tag = Data.TT_WALL;
             obj.transform.SetParent(transform);
             wall[i] = obj.AddComponent<BoxCollider2D>();
+            //边界墙是单位(与关卡中的其他障碍一样)：图片、碰撞器与Unit在同一物体上，透明
+            obj.AddComponent<UnitSprite>();
+            UnitCollider uc = obj.AddComponent<UnitCollider>();
+            uc.unit = obj.AddComponent<Unit>();
+            uc.unit.SetUnitData(new UnitData() { id = names[i], name = names[i], targetType = Data.TT_OBSTACLE + "," + Data.TT_WALL, colorData = new ColorData(255, 255, 255, 0) });
         }
     }
 
@@ -281,6 +286,6 @@ public class LevelManager : MonoBehaviour
     private void SetWall(BoxCollider2D bc, Vector2 pos, Vector2 size)
     {
         bc.transform.position = new Vector3(pos.x, pos.y, bc.transform.position.z);
-        bc.size = size;
+        bc.GetComponent<UnitSprite>().SetSpriteWorldSize(size);//碰撞器跟随图片大小
     }
 }
