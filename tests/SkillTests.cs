@@ -140,12 +140,12 @@ public class SkillTests
     }
 
     [Fact]
-    public void PlatformsAndMotion_PlatformFallsUnderThePlayer_BeltCarries_SpringThrowsUp()
+    public void PlatformsAndMotion_DangerBrickFallsUnderThePlayer_BeltCarries_SpringThrowsUp()
     {
         GameData gd = NewGame(2, 3);
-        AddLevel(gd, Place(Custom(gd, "Fall", "MU", Solid, "SK_CollisionFall").id, 2, 2f));
+        AddLevel(gd, Place("Brick_Danger", 2, 2f));
         Unit player = Start(gd);
-        Unit fall = Find("Fall");
+        Unit fall = Find("危险砖块");
         Run(0.5f);
         Assert.True(fall.GetPos().y < 1.5f);
 
@@ -164,12 +164,26 @@ public class SkillTests
     public void Visibility_HiddenBrickShowsWhenTouched()
     {
         GameData gd = NewGame();
-        AddLevel(gd, Place(Custom(gd, "Hidden", "Unit", Solid, "SK_CollisionShow").id, 3, 0.32f));
+        AddLevel(gd, Place("Brick_Hide", 3, 0.32f));
         Start(gd);
-        Unit brick = Find("Hidden");
+        Unit brick = Find("隐藏砖块");
         Assert.Equal(0f, brick.GetAlpha());
         Run(1f, KeyCode.RightArrow);
         Assert.Equal(1f, brick.GetAlpha());
+    }
+
+    // SK_Laser shoots its beam (the built-in 激光) to the left along the floor; once charged (0.5 s) it kills the player in it.
+    [Fact]
+    public void Laser_BeamKillsThePlayerStandingInIt()
+    {
+        GameData gd = NewGame();
+        AddLevel(gd, Place(Custom(gd, "Laser", "Unit", Solid, "SK_Laser").id, 4, 0.32f, A<SK_Laser>("cd", 1f), A<SK_Laser>("laserDamageTime", 0.5f)));
+        Unit player = Start(gd);
+        Run(1.2f);
+        Assert.NotNull(Find("激光"));
+        Assert.False(player.IsDeath());
+        Run(0.6f);
+        Assert.True(player.IsDeath());
     }
 
     [Fact]

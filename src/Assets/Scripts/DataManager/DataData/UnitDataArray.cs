@@ -45,10 +45,10 @@ public class UnitDataArray : DataArray
         ud = Create("Brick", "砖块", "地形", "Unit", "Brick", null, 64, 64, Data.TT_OBSTACLE);
         AddInternalData(ud);
 
-        ud = Create("Brick_Danger", "危险砖块", "地形", "Unit", string.Empty, "Brick_Danger", 64, 64, Data.TT_OBSTACLE, "SK_CollisionFall");
+        ud = Create("Brick_Danger", "危险砖块", "地形", "MU", string.Empty, "Brick_Danger", 64, 64, Data.TT_OBSTACLE, "SK_CollisionFall");
         AddInternalData(ud);
 
-        ud = Create("Brick_Hide", "隐藏砖块", "地形", "Unit", "Brick", null, 64, 64, Data.TT_OBSTACLE, "SK_InitialHiding", "SK_CollisionShow");
+        ud = Create("Brick_Hide", "隐藏砖块", "地形", "Unit", "Brick", null, 64, 64, Data.TT_OBSTACLE, "SK_CollisionShow");
         AddInternalData(ud);
 
         ud = Create("Spikes", "尖刺", "陷阱", "Unit", "Spikes", null, 64, 64, Data.TT_OBSTACLE, "SK_CollisionDamage");
@@ -75,7 +75,7 @@ public class UnitDataArray : DataArray
         ud.colliderData.collisionMode = ColliderData.CollisionMode.Trigger;
         AddInternalData(ud);
 
-        ud = Create("Laser_", "激光", "陷阱", "Unit", "White", null, 64, 16, Data.TT_SPECIAL, "SK_CollisionDeath");
+        ud = Create("Laser_", "激光", "陷阱", "Unit", "White", null, 64, 16, Data.TT_SPECIAL, "SK_CollisionDamage");
         ud.colliderData.collisionMode = ColliderData.CollisionMode.Trigger;
         ud.hide = true;
         AddInternalData(ud);
