@@ -186,6 +186,21 @@ public class SkillTests
         Assert.True(player.IsDeath());
     }
 
+    // The built-in items given to the player and chosen in turn: each icon is found (no "游戏文件缺失"), the pistol shoots.
+    [Fact]
+    public void BuiltInItems_GivenAndChosen_PlayOn_ThePistolShoots()
+    {
+        GameData gd = NewGame();
+        AddLevel(gd);
+        SK_ItemControl items = (SK_ItemControl)Start(gd).GetSkill(typeof(SK_ItemControl));
+        foreach (string id in new[] { "SaveBanner", "Detector", "SkipSavepoint", "Gold_Flash", "LevelPortal", "Pistol" })
+            items.Select(items.Add(gd.ida.GetItemData(id)));
+        Press(KeyCode.F);
+        Run(0.2f);
+        Assert.NotNull(Find("玩家子弹"));
+        Assert.DoesNotContain("游戏文件缺失", Host.Show());
+    }
+
     [Fact]
     public void Pickups_CoinAddsGoldAndGoes()
     {

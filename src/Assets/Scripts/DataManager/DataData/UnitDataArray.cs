@@ -79,6 +79,18 @@ public class UnitDataArray : DataArray
         ud.colliderData.collisionMode = ColliderData.CollisionMode.Trigger;
         ud.hide = true;
         AddInternalData(ud);
+
+        //技能默认使用的单位(SK_Button触发后替换类型、SK_BulletLaunch与SK_LaunchUnit发射的子弹)
+        ud = Create("Button_Destroy_P", "按下的按钮", "机关", "Unit", "White", null, 64, 64, Data.TT_OBSTACLE);
+        AddInternalData(ud);
+
+        ud = Create("PlayerBullet", "玩家子弹", "陷阱", "Unit", "White", null, 16, 16, null);
+        ud.colliderData.collisionMode = ColliderData.CollisionMode.Trigger;
+        AddInternalData(ud);
+
+        ud = Create("Bullet", "子弹", "陷阱", "Unit", "White", null, 16, 16, null);
+        ud.colliderData.collisionMode = ColliderData.CollisionMode.Trigger;
+        AddInternalData(ud);
     }
 
     public UnitData GetUnitData(string id)
