@@ -71,6 +71,29 @@ public class SkillTests
 
     const ColliderData.CollisionMode Solid = ColliderData.CollisionMode.Entity, Trigger = ColliderData.CollisionMode.Trigger;
 
+    // An empty level: the player stands on the level's bottom wall and jumps from it; held against the left wall it
+    // jumps and jumps again in the air (the walls are units: the jump asks each touched unit for its skills).
+    [Fact]
+    public void LevelWalls_ThePlayerJumpsFromTheFloor_AndTwiceAgainstTheSide()
+    {
+        GameData gd = NewGame(1, 1);
+        AddLevel(gd);
+        Unit player = Start(gd);
+        Run(0.5f);
+        float floor = player.GetPos().y;
+        Assert.Contains(Level.GetLevelWall_D(), player.uc.GetAllCollisionUnit());
+        Run(0.2f, KeyCode.Space);
+        Assert.True(player.GetPos().y > floor + 0.5f, "rose: " + player.GetPos().y);
+        Input.SetKey(KeyCode.LeftArrow, true);
+        Run(1.5f);
+        Assert.Contains(Level.GetLevelWall_L(), player.uc.GetAllCollisionUnit());
+        Run(0.2f, KeyCode.Space);
+        float first = player.GetPos().y;
+        Run(0.1f, KeyCode.Space);
+        Input.SetKey(KeyCode.LeftArrow, false);
+        Assert.True(first > floor + 0.5f && player.GetPos().y > first + 0.3f, first + " then " + player.GetPos().y);
+    }
+
     [Fact]
     public void Hazards_DamageLowersHpAndKillsAtZero_MonsterIsStomped()
     {
@@ -117,12 +140,12 @@ public class SkillTests
     }
 
     [Fact]
-    public void PlatformsAndMotion_PlatformFallsUnderThePlayer_BeltCarries_SpringThrowsUp()
+    public void PlatformsAndMotion_DangerBrickFallsUnderThePlayer_BeltCarries_SpringThrowsUp()
     {
         GameData gd = NewGame(2, 3);
-        AddLevel(gd, Place(Custom(gd, "Fall", "MU", Solid, "SK_CollisionFall").id, 2, 2f));
+        AddLevel(gd, Place("Brick_Danger", 2, 2f));
         Unit player = Start(gd);
-        Unit fall = Find("Fall");
+        Unit fall = Find("危险砖块");
         Run(0.5f);
         Assert.True(fall.GetPos().y < 1.5f);
 
@@ -141,12 +164,41 @@ public class SkillTests
     public void Visibility_HiddenBrickShowsWhenTouched()
     {
         GameData gd = NewGame();
-        AddLevel(gd, Place(Custom(gd, "Hidden", "Unit", Solid, "SK_CollisionShow").id, 3, 0.32f));
+        AddLevel(gd, Place("Brick_Hide", 3, 0.32f));
         Start(gd);
-        Unit brick = Find("Hidden");
+        Unit brick = Find("隐藏砖块");
         Assert.Equal(0f, brick.GetAlpha());
         Run(1f, KeyCode.RightArrow);
         Assert.Equal(1f, brick.GetAlpha());
+    }
+
+    // SK_Laser shoots its beam (the built-in 激光) to the left along the floor; once charged (0.5 s) it kills the player in it.
+    [Fact]
+    public void Laser_BeamKillsThePlayerStandingInIt()
+    {
+        GameData gd = NewGame();
+        AddLevel(gd, Place(Custom(gd, "Laser", "Unit", Solid, "SK_Laser").id, 4, 0.32f, A<SK_Laser>("cd", 1f), A<SK_Laser>("laserDamageTime", 0.5f)));
+        Unit player = Start(gd);
+        Run(1.2f);
+        Assert.NotNull(Find("激光"));
+        Assert.False(player.IsDeath());
+        Run(0.6f);
+        Assert.True(player.IsDeath());
+    }
+
+    // The built-in items given to the player and chosen in turn: each icon is found (no "游戏文件缺失"), the pistol shoots.
+    [Fact]
+    public void BuiltInItems_GivenAndChosen_PlayOn_ThePistolShoots()
+    {
+        GameData gd = NewGame();
+        AddLevel(gd);
+        SK_ItemControl items = (SK_ItemControl)Start(gd).GetSkill(typeof(SK_ItemControl));
+        foreach (string id in new[] { "SaveBanner", "Detector", "SkipSavepoint", "Gold_Flash", "LevelPortal", "Pistol" })
+            items.Select(items.Add(gd.ida.GetItemData(id)));
+        Press(KeyCode.F);
+        Run(0.2f);
+        Assert.NotNull(Find("玩家子弹"));
+        Assert.DoesNotContain("游戏文件缺失", Host.Show());
     }
 
     [Fact]

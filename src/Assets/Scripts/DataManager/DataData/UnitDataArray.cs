@@ -45,10 +45,10 @@ public class UnitDataArray : DataArray
         ud = Create("Brick", "砖块", "地形", "Unit", "Brick", null, 64, 64, Data.TT_OBSTACLE);
         AddInternalData(ud);
 
-        ud = Create("Brick_Danger", "危险砖块", "地形", "Unit", string.Empty, "Brick_Danger", 64, 64, Data.TT_OBSTACLE, "SK_CollisionFall");
+        ud = Create("Brick_Danger", "危险砖块", "地形", "MU", string.Empty, "Brick_Danger", 64, 64, Data.TT_OBSTACLE, "SK_CollisionFall");
         AddInternalData(ud);
 
-        ud = Create("Brick_Hide", "隐藏砖块", "地形", "Unit", "Brick", null, 64, 64, Data.TT_OBSTACLE, "SK_InitialHiding", "SK_CollisionShow");
+        ud = Create("Brick_Hide", "隐藏砖块", "地形", "Unit", "Brick", null, 64, 64, Data.TT_OBSTACLE, "SK_CollisionShow");
         AddInternalData(ud);
 
         ud = Create("Spikes", "尖刺", "陷阱", "Unit", "Spikes", null, 64, 64, Data.TT_OBSTACLE, "SK_CollisionDamage");
@@ -75,9 +75,21 @@ public class UnitDataArray : DataArray
         ud.colliderData.collisionMode = ColliderData.CollisionMode.Trigger;
         AddInternalData(ud);
 
-        ud = Create("Laser_", "激光", "陷阱", "Unit", "White", null, 64, 16, Data.TT_SPECIAL, "SK_CollisionDeath");
+        ud = Create("Laser_", "激光", "陷阱", "Unit", "White", null, 64, 16, Data.TT_SPECIAL, "SK_CollisionDamage");
         ud.colliderData.collisionMode = ColliderData.CollisionMode.Trigger;
         ud.hide = true;
+        AddInternalData(ud);
+
+        //技能默认使用的单位(SK_Button触发后替换类型、SK_BulletLaunch与SK_LaunchUnit发射的子弹)
+        ud = Create("Button_Destroy_P", "按下的按钮", "机关", "Unit", "White", null, 64, 64, Data.TT_OBSTACLE);
+        AddInternalData(ud);
+
+        ud = Create("PlayerBullet", "玩家子弹", "陷阱", "Unit", "White", null, 16, 16, null);
+        ud.colliderData.collisionMode = ColliderData.CollisionMode.Trigger;
+        AddInternalData(ud);
+
+        ud = Create("Bullet", "子弹", "陷阱", "Unit", "White", null, 16, 16, null);
+        ud.colliderData.collisionMode = ColliderData.CollisionMode.Trigger;
         AddInternalData(ud);
     }
 
