@@ -350,42 +350,39 @@ public class OnlineTests
         server.Stop();
     }
 
-    // 自定义挑战: a hall game with a unit of SK_CustomPassing; the stand-in holds three 简单 games (one challenge). The
-    // player asks for the list of challenge types, picks 简单 and 第1期, the three games stand as entrances; the first
-    // one is downloaded and played to its win.
+    // 自定义挑战: the official hall (its SK_CustomPassing unit, two loaders and the 通行检测 gate); the stand-in holds three
+    // 简单 games (one challenge). The player asks for the list of challenge types, picks 简单 and 第1期, the three games
+    // stand as entrances, each led by the one before; each is downloaded and played to its win, and then the gate, which
+    // the hall hands the last entrance, lets the player through.
     [Fact]
-    public void CustomChallenge_IsMadeOfStoredGames_AndItsGamePlays()
+    public void CustomChallenge_IsMadeOfStoredGames_ItsGamesPlay_AndTheGateOpensAfterTheLast()
     {
         GameServer server = StartServer();
         foreach (string name in new[] { "第一关", "第二关", "第三关" }) UploadGame(server, name, null, "Easy");
+        var play = new List<string> { "step 180", "click 取消", "click 自定义挑战", "step 60",
+            "key down RightArrow", "step 22", "key up RightArrow", "key down E", "key up E", "step 60", "show",
+            "click 简单", "step 60", "show", "click 第1期", "step 60", "show" };
+        for (int i = 0; i < 3; i++)// to the next entrance (3 cells on), in, over the spikes to the exit, won, back
+            play.AddRange(new[] { "key down RightArrow", "step 36", "key up RightArrow", "step 10", "key down E", "key up E", "step 200", "show",
+                "key down RightArrow", "step 80", "key up RightArrow", "key down E", "key up E", "step 10", "show", "click 返回", "step 200" });
+        play.AddRange(new[] { "click 确定", "step 10", "key down RightArrow", "step 60", "key up RightArrow", "step 10", "show", "quit" });
         string data = HostProcess.NewDataFolder();
-        HostProcess.Run(data, "click 自定义挑战", "step 60", "quit");
-        string hall = Path.Combine(data, "GameFile", "自定义挑战", "AG_CP");
-        Directory.Delete(hall, true);
-        Directory.Move(PlayTests.MakeGame(data, gd =>
-        {
-            UnitData cp = new UnitData { name = "挑战", unitType = "Unit", iconPath = "Sign", width = 64, height = 64, skill = new[] { "SK_CustomPassing" } };
-            gd.uda.AddData(cp);
-            var puds = new List<PlaceUnitData> { PlayTests.Pud("Origin", 1.28f, 1.28f), PlayTests.Pud(cp.id, 1.92f, 1.28f) };
-            for (int i = 0; i < 20; i++) puds.Add(PlayTests.Pud("Brick", i * 0.64f, 0.64f));
-            gd.lda.GetAllDataArray<LevelData>()[0].puda.pudArray = puds.ToArray();
-        }), hall);
-        var (_, output) = HostProcess.RunOnline(data, "127.0.0.1:" + server.Port, "step 180", "click 取消", "click 自定义挑战", "step 60", "show",
-            "key down RightArrow", "step 8", "key up RightArrow", "key down E", "key up E", "step 60", "show",
-            "click 简单", "step 60", "show", "click 第1期", "step 60", "show",
-            "key down RightArrow", "step 40", "key up RightArrow", "step 10", "key down E", "key up E", "step 200", "show",
-            "key down RightArrow", "step 80", "key up RightArrow", "key down E", "key up E", "step 10", "show", "quit");
+        var (_, output) = HostProcess.RunOnline(data, "127.0.0.1:" + server.Port, play.ToArray());
         string[] s = output.Split("scene: ");
-        Assert.Contains("UI_SelectBoxPanel(Clone)/Label: 你想玩什么\nCanvas/UI_SelectBoxPanel(Clone)/Grid/UI_SelectBox(Clone)/Text: 简单\n", s[2]);
-        Assert.Contains("UI_SelectBoxPanel(Clone)/Grid/UI_SelectBox(Clone)/Text: 第1期", s[3]);
-        Assert.Contains("UI_FloatingText(Clone)/Text: 第一关 / 作者 - 甲", s[4]);
-        Assert.Contains("UI_FloatingText(Clone)/Text: [ 简单 ] / 第1期", s[4]);
-        Assert.Contains("GameLoader/Sprite [sprite]: window at 3.84, 1.28", s[4]);
-        Assert.Equal(2, s[4].Split("GameLoader/Sprite [sprite]: window_close").Length - 1);// led by the first, not yet won
-        Assert.Contains("名字：第一关", s[5]);
-        Assert.Contains("Level - 1/Exit/Sprite", s[5]);
-        Assert.Contains("UI_WinPanel(Clone)/Label: 胜利！", s[6]);
-        Assert.Single(Directory.GetDirectories(Path.Combine(data, "GameFile", "自定义挑战", "简单", "第1期"), "AG_*"));
+        Assert.Contains("UI_SelectBoxPanel(Clone)/Label: 你想玩什么\nCanvas/UI_SelectBoxPanel(Clone)/Grid/UI_SelectBox(Clone)/Text: 简单\n", s[1]);
+        Assert.Contains("UI_SelectBoxPanel(Clone)/Grid/UI_SelectBox(Clone)/Text: 第1期", s[2]);
+        Assert.Contains("UI_FloatingText(Clone)/Text: 第一关 / 作者 - 甲", s[3]);
+        Assert.Contains("UI_FloatingText(Clone)/Text: [ 简单 ] / 第1期", s[3]);
+        Assert.Contains("GameLoader/Sprite [sprite]: window at 4.48, 1.28", s[3]);
+        Assert.Equal(2, s[3].Split("GameLoader/Sprite [sprite]: window_close").Length - 1);// led by the first, not yet won
+        Assert.Contains("名字：第一关", s[4]);
+        Assert.Contains("Level - 1/Exit/Sprite", s[4]);
+        Assert.Contains("UI_WinPanel(Clone)/Label: 胜利！", s[5]);
+        Assert.Contains("名字：第三关", s[8]);
+        Assert.Contains("UI_FloatingText(Clone)/Text: 第三关 / 作者 - 甲 /  / [ S ]", s[10]);
+        Assert.Contains("[sprite]: Brick at 10.24, 1.28 alpha 0.25", s[10]);// the gate, passable
+        Assert.True(float.Parse(s[10].Split("Player/Sprite [sprite]: ")[1].Split(' ')[2].TrimEnd(',')) > 10.24f, "the player did not pass the gate");
+        Assert.Equal(3, Directory.GetDirectories(Path.Combine(data, "GameFile", "自定义挑战", "简单", "第1期"), "AG_*").Length);
 
         // [CP_C]: three more 简单 games make a newer challenge, which "N" asks for
         Assert.Equal("N", (string)Ask(server, new { type = "[CP_C]", content = "简单", label = "第1期", count = 1 })["content"]);

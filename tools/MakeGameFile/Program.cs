@@ -93,7 +93,8 @@ public static class MakeGameFile
         gate.skill = new[] { "SK_PassInspection" };
         uda.AddData(hall);
         uda.AddData(gate);
-        PlaceUnit a = Place("GameLoader", 3.84f, 1.28f), b = Place("GameLoader", 5.76f, 1.28f), g = Place(gate.id, 8.32f, 1.28f);
+        for (int i = 15; i < 19; i++) Place("Brick", i * 0.64f, 0.64f);// the gate stands past the third loader SK_CustomPassing makes (x 8.32)
+        PlaceUnit a = Place("GameLoader", 3.84f, 1.28f), b = Place("GameLoader", 5.76f, 1.28f), g = Place(gate.id, 10.24f, 1.28f);
         PlaceUnit h = Place(hall.id, 2.56f, 1.28f);
         h.pud.Oada.Add(typeof(SK_CustomPassing), "lgs_u", new[] { a.pud.ID, b.pud.ID });
         h.pud.Oada.Add(typeof(SK_CustomPassing), "piUnit", g.pud.ID);

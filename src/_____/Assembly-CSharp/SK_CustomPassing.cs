@@ -356,6 +356,7 @@ public class SK_CustomPassing : InteractiveSkill {
 
 
 		if (lgs != null && cpd != null && cpd.gids != null) {
+			piSK = piUnit != null ? (SK_PassInspection)piUnit.GetSkill (typeof(SK_PassInspection)) : null;
 			int loopCount;
 			if (cpd.gids.Length > lgs.Length)
 				loopCount = lgs.Length;
