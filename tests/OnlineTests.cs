@@ -306,7 +306,8 @@ public class OnlineTests
     }
 
     // An administrator (admInfo in the store) shares a level and moves it into a category added by <AD>: the hall shows
-    // the category with that game alone; the sharer's follower sees the level in their 关注 list.
+    // the category with that game alone; the sharer's follower sees the level in their 关注 list; then the administrator
+    // deletes the game (管理 → 删除) from the stand-in.
     [Fact]
     public void SharedLevel_ReachesTheFollower_AndACategoryHoldsTheGameInTheHall()
     {
@@ -324,6 +325,8 @@ public class OnlineTests
             "click Types/Grid/精选", "step 60", "show", "quit");
         var (_, follower) = HostProcess.RunOnline(DataFolderWithKey("device-F"), at, "step 180", "click 取消",
             "click Canvas/MainMenu/User/UserButton", "step 60", "click LikeList", "step 60", "show", "quit");
+        var (_, delete) = HostProcess.RunOnline(DataFolderWithKey("device-Adm"), at, "step 180", "click 取消", "click 在线大厅", "step 60", "click SR/Grid/AG_" + g1, "step 30",
+            "click Right/GameInfo/AO", "click 删除", "type UI_TextInputBox(Clone)/InputField 违规", "click UI_TextInputBox(Clone)/Confirm", "step 60", "show", "quit");
         server.Stop();
         string[] screens = admin.Split("scene: ");
         Assert.Contains("UI_InfoBox(Clone)/SR/Content: 分享关卡成功", screens[1]);
@@ -331,6 +334,8 @@ public class OnlineTests
         Assert.Contains("Left/Types/Grid/精选/Text: 精选", screens[3]);
         Assert.Contains("SR/Grid/AG_" + g1 + "/GameName: 跳跳乐", screens[3]);
         Assert.DoesNotContain("AG_" + g2, screens[3]);
+        Assert.Contains("UI_InfoBox(Clone)/SR/Content: 删除游戏成功！", delete);// 管理 → 删除, with its reason
+        Assert.False(Directory.Exists(Path.Combine(store, "Games", "AG_" + g1)));
         Assert.Contains("UI_InfoListPanel(Clone)/List/Grid/管理员 - [跳跳乐]/Text", follower);
     }
 

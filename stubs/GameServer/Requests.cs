@@ -263,9 +263,9 @@ public class Requests
                 }
                 break;
             case "<Delete>":
-            case "<AO_Delete>":
+            case "<AO_Delete>":// the game's server path in url, the reason in content
                 {
-                    Store.Game g = store.GetGame(IdOfPath(content));
+                    Store.Game g = store.GetGame(IdOfPath((string)q["url"]));
                     if (g == null) { r["error"] = "游戏不存在"; break; }
                     store.games.Remove(g.id);
                     Directory.Delete(Path.Combine(store.GamesFolder, "AG_" + g.id), true);
