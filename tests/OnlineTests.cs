@@ -188,6 +188,8 @@ public class OnlineTests
         Assert.Equal("N", (string)Ask(server, new { type = "[GFT_DATA]", content = "none" })["content"]);
         Upload(server, "g3", a, "x");
         Assert.Equal("不能覆盖其他用户的游戏", (string)Upload(server, "g3", LogIn(server, "device-B"), "y")["error"]);
+        Assert.False(Ask(server, new { type = "<Delete>", content = "Games/AG_g3", userID = a }).ContainsKey("error"));// its author's delete
+        Assert.Equal("游戏不存在", (string)Ask(server, new { type = "<Delete>", content = "Games/AG_g3", userID = a })["error"]);
 
         Assert.False(Ask(server, new { type = "<SAVE>", userID = a, ssd = new { key = "k", json = "{\"time\":700}" } }).ContainsKey("error"));
         JObject save = Ask(server, new { type = "[SAVE]", userID = a });

@@ -263,9 +263,9 @@ public class Requests
                 }
                 break;
             case "<Delete>":
-            case "<AO_Delete>":// the game's server path in url, the reason in content
+            case "<AO_Delete>":// the game's server path: <Delete> (its author) in content, <AO_Delete> (管理) in url with the reason in content
                 {
-                    Store.Game g = store.GetGame(IdOfPath((string)q["url"]));
+                    Store.Game g = store.GetGame(IdOfPath(type == "<AO_Delete>" ? (string)q["url"] : content));
                     if (g == null) { r["error"] = "游戏不存在"; break; }
                     store.games.Remove(g.id);
                     Directory.Delete(Path.Combine(store.GamesFolder, "AG_" + g.id), true);
