@@ -130,10 +130,7 @@ public class UI_AttributePanel : MonoBehaviour
                 return;
             }
             PlaceUnit pu = PlaceUnitList[0];
-            List<ObjectAttributesData> list = new List<ObjectAttributesData>(unitOada.oadArray);
-            list.AddRange(System.Array.FindAll(pu.pud.Oada.oadArray, IsSkillAttribute));
-            pu.pud.oada.oadArray = list.ToArray();
-            UpdateUnitData(pu);
+            SetOada(pu, unitOada.oadArray, System.Array.FindAll(pu.pud.Oada.oadArray, IsSkillAttribute));
         }
 
         //技能组修改后写入所有选中的摆放单位：技能和每个技能自己的属性值
@@ -158,16 +155,16 @@ public class UI_AttributePanel : MonoBehaviour
             {
                 PlaceUnitData pud = PlaceUnitList[i].pud;
                 pud.Skill = skill;
-                List<ObjectAttributesData> list = new List<ObjectAttributesData>(System.Array.FindAll(pud.Oada.oadArray, a => !IsSkillAttribute(a)));
-                list.AddRange(skillOads);
-                pud.oada.oadArray = list.ToArray();
-                UpdateUnitData(PlaceUnitList[i]);
+                SetOada(PlaceUnitList[i], System.Array.FindAll(pud.Oada.oadArray, a => !IsSkillAttribute(a)), skillOads.ToArray());
             }
         }
 
-        //摆放单位使用自己的属性值显示（同PlaceUnit.Start）
-        static void UpdateUnitData(PlaceUnit pu)
+        //写入摆放单位的对象属性（单位属性和技能属性），摆放单位使用自己的属性值显示（同PlaceUnit.Start）
+        static void SetOada(PlaceUnit pu, ObjectAttributesData[] unitPart, ObjectAttributesData[] skillPart)
         {
+            List<ObjectAttributesData> list = new List<ObjectAttributesData>(unitPart);
+            list.AddRange(skillPart);
+            pu.pud.Oada.oadArray = list.ToArray();
             pu.UD_ = (UnitData)Tool.CopyOjbect(pu.UD);
             pu.pud.oada.SetObjectAttributes(pu.UD_);
             pu.UpdatePlaceUnit();
