@@ -378,11 +378,14 @@ public class EditorTests
         Assert.Contains("UI_Over(Clone)/Label: 游戏失败", screens[^1]);
     }
 
-    // F11's 默认背景 (背景2) and 默认音乐 (Music1), saved and loaded back: the editor shows that background's sprites, and
-    // so does the play, where that clip plays.
+    // A new game's level plays the default 默认音乐 (GameWorld). F11's 默认背景 (背景2) and 默认音乐 (Music1), saved and loaded
+    // back: the editor shows that background's sprites, and so does the play, where that clip plays.
     [Fact]
     public void F11_DefaultBackgroundAndMusic_ShowInTheEditorAndAtPlay()
     {
+        InProcess(HostProcess.NewDataFolder(), new[] { "click 游戏编辑器", "step 30", "click 取消" }.Concat(SaveAsTest).Concat(new[] { "click Top/Test", "step 30" }).ToArray());
+        Assert.Equal("GameWorld", MusicManager.GetCurrentBGMusic().clip.name);
+        Assert.True(MusicManager.GetCurrentBGMusic().isPlaying);
         string output = InProcess(HostProcess.NewDataFolder(), new[] { "click 游戏编辑器", "step 30", "click 取消", "key down F11", "key up F11",
             "click ObjectAttributesEditor/默认背景", "click ObjectAttributesEditor/默认背景", "click 背景2", "click 对象/Confirm",
             "click ObjectAttributesEditor/默认音乐", "click ObjectAttributesEditor/默认音乐", "click 音乐/ShrinkButton", "click Music1", "click 对象/Confirm",
