@@ -66,7 +66,8 @@ public class TriggerEditorTests
 
     // A door (SK_ToEditor) given its own tutorial (Move) as a placed unit's skill value, in an editor level with none: through
     // it the editor opens at the game's view (the camera's place and size when E was pressed) and runs that tutorial in
-    // plain words.
+    // plain words. Test play from the door, won at the exit, 返回 opens the editor again: at the game's own view and without
+    // the door's tutorial, which belonged to the door's opening (the game has none), on F12 too.
     [Fact]
     public void DoorToTheEditor_OpensAtTheGamesView_AndRunsTheDoorsOwnTutorial()
     {
@@ -92,6 +93,13 @@ public class TriggerEditorTests
         Assert.True(UnityEngine.Vector2.Distance(view, at) < 0.1f, "the editor's camera at " + at + ", the game's at " + view);// (still easing in)
         Assert.Contains("UI_InfoBox(Clone)/SR/Content: 这个教程教你移动和缩放编辑器的视图", s[1]);
         Assert.Contains("UI_Aikesi/Bubble/Text: 按住鼠标右键拖动，移动视图", s[2]);
+        foreach (string c in new[] { "click Top/Test", "step 60", "key down RightArrow", "step 60", "key up RightArrow", "key down E", "key up E", "step 30" }) Host.Run(c);
+        view = UnityEngine.Camera.main.transform.position;
+        s = string.Concat(new[] { "click 返回", "step 60", "show", "key down F12", "key up F12", "step 5", "show" }.Select(Host.Run)).Split("scene: ");
+        Assert.StartsWith("GameEditor_\n", s[1]);
+        Assert.Equal((UnityEngine.Vector2)view, (UnityEngine.Vector2)UnityEngine.Camera.main.transform.position);
+        Assert.DoesNotContain("UI_InfoBox", s[1] + s[2]);
+        Assert.DoesNotContain("查看教程", s[1] + s[2]);
     }
 
     // The 指针 tutorial adds its help to the editor's help panel. Its first run, as the editor wakes, comes before the panel's

@@ -58,6 +58,7 @@ public class GameEditor: MonoBehaviour
     static string saveLayer                     = null;//GameSaveSetLayerTemp
     private bool isRunEditorTutorial            = false;
     private EditorTutorial.EditorTutorialData etd = null;
+    private EditorData entryData                = null;//编辑器入口（SK_ToEditor）的数据，只用于这次打开
 
     static string XID                           = null;
     static Data.D_Void bu                       = null;
@@ -504,7 +505,7 @@ public class GameEditor: MonoBehaviour
         {
             return;
         }
-        string editorTutorial                       = string.IsNullOrEmpty(ed.editorTutorial) ? GameData.GetInstance().Gatd.ead.editorTutorial : ed.editorTutorial;
+        string editorTutorial                       = string.IsNullOrEmpty(entryData.editorTutorial) ? GameData.GetInstance().Gatd.ead.editorTutorial : entryData.editorTutorial;
         if (editorTutorial != null)
         {
             UI_Aikesi.Instance.Clear();
@@ -547,6 +548,8 @@ public class GameEditor: MonoBehaviour
         Data.SetResolution(rData);
 
         EventManager.OpenDataEvent();
+        entryData                                   = ed;
+        ed                                          = new EditorData();
 
         if (loadFilePath != null)
         {
@@ -578,15 +581,14 @@ public class GameEditor: MonoBehaviour
                     Camera.main.transform.position  = new Vector3(usePos.x, usePos.y, Camera.main.transform.position.z);
                     usePos                          = Data.NullVector2;
                 }
-                if (ed.cameraOrthographicSize > 0)//编辑器入口的视图
+                if (entryData.cameraOrthographicSize > 0)//编辑器入口的视图
                 {
-                    Camera.main.orthographicSize    = ed.cameraOrthographicSize;
-                    Camera.main.transform.position  = new Vector3(ed.cameraPos.x, ed.cameraPos.y, Camera.main.transform.position.z);
-                    ed.Clear();
+                    Camera.main.orthographicSize    = entryData.cameraOrthographicSize;
+                    Camera.main.transform.position  = new Vector3(entryData.cameraPos.x, entryData.cameraPos.y, Camera.main.transform.position.z);
                 }
                 //教程
                 EditorAttributeData ead             = GameData.GetInstance().Gatd.ead;
-                if (!string.IsNullOrEmpty(ed.editorTutorial) || (ead.editorTutorial != null && ead.editorTutorial != string.Empty))
+                if (!string.IsNullOrEmpty(entryData.editorTutorial) || (ead.editorTutorial != null && ead.editorTutorial != string.Empty))
                 {
                     etd                             = InternalData.Load<EditorTutorial.EditorTutorialData>("[EditorTutorialData]");
                     if (etd == null)
