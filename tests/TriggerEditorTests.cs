@@ -42,15 +42,7 @@ public class TriggerEditorTests
     public void EditorTutorial_FromAnEditorLevelsDoor_ShowsFirstStep_AdvancesWhenItsActionIsDone_AndF12RunsItAgain()
     {
         string data = HostProcess.NewDataFolder();
-        PlayTests.MakeGame(data, gd =>
-        {
-            gd.gatd.ead.isEditorLevel = true;
-            gd.gatd.ead.editorTutorial = "CreateUnit";
-            UnitData door = new UnitData { name = "编辑器入口", unitType = "Unit", iconPath = "GameLoader", width = 64, height = 64, skill = new[] { "SK_ToEditor" } };
-            gd.uda.AddData(door);
-            LevelData ld = gd.lda.GetAllDataArray<LevelData>()[0];
-            ld.puda.pudArray = ld.puda.pudArray.Append(PlayTests.Pud(door.id, 2.56f, 1.28f)).ToArray();
-        });
+        MakeDoorGame(data, "CreateUnit", null, 2.56f);
         var (_, output) = HostProcess.Run(data, PlayTests.Screens(PlayTests.ChooseGame, new[] {
             "key down RightArrow", "step 20", "key up RightArrow", "step 10", "key down E", "key up E", "step 60", "show",
             "click 取消", "click UI_Aikesi/Bubble", "show", "click 砖块", "show",
@@ -72,16 +64,7 @@ public class TriggerEditorTests
     public void DoorToTheEditor_OpensAtTheGamesView_AndRunsTheDoorsOwnTutorial()
     {
         string data = HostProcess.NewDataFolder();
-        PlayTests.MakeGame(data, gd =>
-        {
-            gd.gatd.ead.isEditorLevel = true;
-            UnitData door = new UnitData { name = "编辑器入口", unitType = "Unit", iconPath = "GameLoader", width = 64, height = 64, skill = new[] { "SK_ToEditor" } };
-            gd.uda.AddData(door);
-            PlaceUnitData pud = PlayTests.Pud(door.id, 2.56f, 1.28f);
-            pud.Oada.Add(typeof(SK_ToEditor), "tutorial", "Move");
-            LevelData ld = gd.lda.GetAllDataArray<LevelData>()[0];
-            ld.puda.pudArray = ld.puda.pudArray.Append(pud).ToArray();
-        });
+        MakeDoorGame(data, null, "Move", 2.56f);
         UnityEngine.EngineLoop.Reset();
         HostProcess.StartInProcess(data);
         foreach (string c in PlayTests.ChooseGame.Concat(new[] { "key down RightArrow", "step 20", "key up RightArrow", "step 10" })) Host.Run(c);
@@ -108,15 +91,7 @@ public class TriggerEditorTests
     public void EditorTutorial_Help_ShowsInTheHelpPanel_AndItsLabelFoldsTheContent()
     {
         string data = HostProcess.NewDataFolder();
-        PlayTests.MakeGame(data, gd =>
-        {
-            gd.gatd.ead.isEditorLevel = true;
-            gd.gatd.ead.editorTutorial = "Pointer";
-            UnitData door = new UnitData { name = "编辑器入口", unitType = "Unit", iconPath = "GameLoader", width = 64, height = 64, skill = new[] { "SK_ToEditor" } };
-            gd.uda.AddData(door);
-            LevelData ld = gd.lda.GetAllDataArray<LevelData>()[0];
-            ld.puda.pudArray = ld.puda.pudArray.Append(PlayTests.Pud(door.id, 1.28f, 1.28f)).ToArray();
-        });
+        MakeDoorGame(data, "Pointer", null, 1.28f);
         const string Frame = "HelpInfoPanel/Scroll/Grid/UI_HelpInfoFrame(Clone)";
         var (_, output) = HostProcess.Run(data, PlayTests.Screens(PlayTests.ChooseGame, new[] {
             "key down E", "key up E", "step 60", "click 取消", "click UI_InfoBox(Clone)/OK", "click Top/Test", "step 60", "key down E", "key up E", "step 60",
@@ -126,6 +101,23 @@ public class TriggerEditorTests
         Assert.Contains(Frame + "/Content: ", s[1]);
         Assert.Contains(Frame + "/Label/Text:", s[2]);
         Assert.DoesNotContain(Frame + "/Content", s[2]);
+    }
+
+    // An editor level whose editor attributes name gameTutorial, with a door (SK_ToEditor) at (x, 1.28) whose placed unit
+    // names doorTutorial as its own (each may be null).
+    static void MakeDoorGame(string data, string gameTutorial, string doorTutorial, float x)
+    {
+        PlayTests.MakeGame(data, gd =>
+        {
+            gd.gatd.ead.isEditorLevel = true;
+            gd.gatd.ead.editorTutorial = gameTutorial;
+            UnitData door = new UnitData { name = "编辑器入口", unitType = "Unit", iconPath = "GameLoader", width = 64, height = 64, skill = new[] { "SK_ToEditor" } };
+            gd.uda.AddData(door);
+            PlaceUnitData pud = PlayTests.Pud(door.id, x, 1.28f);
+            if (doorTutorial != null) pud.Oada.Add(typeof(SK_ToEditor), "tutorial", doorTutorial);
+            LevelData ld = gd.lda.GetAllDataArray<LevelData>()[0];
+            ld.puda.pudArray = ld.puda.pudArray.Append(pud).ToArray();
+        });
     }
 
     // Starts the editor in this process, saves a new game, puts two frames and a 2x1 sheet into its Sprite/ folder and
