@@ -180,6 +180,7 @@ public class AchievementSystem : MonoBehaviour {
 		ai = aia.ais[2] = new AchievementInfo();
 		ai.id = "Z";
 		ai.name = "隐藏评分";
+		ai.maxValue = 1;
 		ai.cText = "在 [世界关卡] 中获得一个 [Z] 评分";
 		ai = aia.ais[3] = new AchievementInfo();
 		ai.id = "Money";
