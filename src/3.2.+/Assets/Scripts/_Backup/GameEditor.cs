@@ -671,27 +671,29 @@ public class GameEditor: MonoBehaviour
         DirectoryInfo[] bDirs                       = bdir.GetDirectories();
         int minDigit                                = 0;
         int maxDigit                                = 0;
+        bool hasDigitDir                            = false;
         for (int i = 0; i < bDirs.Length; i++)
         {
             try
             {
                 int dig                             = int.Parse(bDirs[i].Name);
-                if (dig < minDigit || i == 0)//第一个数是最小值
+                if (dig < minDigit || !hasDigitDir)//第一个数是最小值
                 {
                     minDigit                        = dig;
                     bdir                            = bDirs[i];
                 }
-                if (dig > maxDigit || i == 0)
+                if (dig > maxDigit || !hasDigitDir)
                 {
                     maxDigit                        = dig;
                 }
+                hasDigitDir                         = true;
             }
             catch
             {
             }
         }
 
-        if (bdir != null && bDirs.Length >= 30)//最大能存储30个存档
+        if (hasDigitDir && bdir != null && bDirs.Length >= 30)//最大能存储30个存档
         {
             bdir.Delete(true);//移除最小值
         }
