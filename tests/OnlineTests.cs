@@ -227,7 +227,7 @@ public class OnlineTests
         s.play = Run(s.b, "step 180", "click 取消", "click 在线大厅", "step 60",
             "type Top/UI_EditFrame(Clone)/EditNode/InputField 跳跳", "click 查找", "step 60", "show",
             "click Right/Download", "step 120", "click Right/Confirm", "step 30", "click GameHall/GameInfo/StartGame", "step 60",
-            "key down Return", "key up Return", "type InfoInputBox/InputField ly 好玩，加油", "key down Return", "key up Return", "step 30",
+            "key down Return", "key up Return", "type InfoInputBox/InputField ly 好玩 加油", "key down Return", "key up Return", "step 30",
             "key down RightArrow", "step 50", "key up RightArrow", "key down E", "key up E", "step 60", "show",
             "step 300", "click 确定", "click UI_RankingList(Clone)/Close", "click 评价", "click 赞", "step 30");
         s.seen = Run(s.a, "step 180", "click 取消", "click 在线大厅", "step 60", "show",
@@ -276,7 +276,7 @@ public class OnlineTests
         Assert.Contains("GameInfo/Like/Count: 1", screens[1]);
         Assert.Contains("GameInfo/Info/WR: 玩家2", screens[1]);
         Assert.StartsWith("Game\n", screens[2]);
-        Assert.Contains("[玩家留言] / 好玩，加油", screens[2]);
+        Assert.Contains("[玩家留言] / 好玩 加油", screens[2]);// the whole message after the command's space
     }
 
     // [AIA]: a user with a game on the server has one achievement unlocked, 成就等级 1: the Lv 1 skin opens, Lv 2 stays locked.

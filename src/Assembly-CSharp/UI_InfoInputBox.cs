@@ -348,7 +348,7 @@ public class UI_InfoInputBox : MonoBehaviour
                     else
                     {
                         UI_InfoPanel.ClearInfo();
-                        AddPM(inputField.text.Split(' ')[1]);
+                        AddPM(inputField.text.Substring(inputField.text.IndexOf(' ') + 1));
                         IsAddPM = true;
                     }
                 }
