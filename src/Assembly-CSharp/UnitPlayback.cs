@@ -95,6 +95,10 @@ public class UnitPlayback : MonoBehaviour
 			Array.Copy(this.uraArray, this.playbackIndex, array, 0, num);
 		}
 		uras.CopyTo(array, num);
+		for (int i = 0; i < uras.Length; i++)
+		{
+			uras[i].waitTime_ = uras[i].waitTime;
+		}
 		this.uraArray = array;
 		this.playbackIndex = 0;
 	}
