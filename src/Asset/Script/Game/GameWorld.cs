@@ -97,6 +97,8 @@ public class GameWorld : MonoBehaviour
         gameWorldPath = path;
         gameWorldName = name;
         GameWorld.gld = gld;
+        if (path != null && name != null)
+            gameWorldData = null;
 
         ToGameWorld();
 
