@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Newtonsoft.Json;
 
@@ -554,7 +555,7 @@ public class VarData
                 }
                 string[] ss = Value.Split(',');
                 valueText = "(x:" + ss[0] + ", y:" + ss[1] + ")";
-                return new Vector2(float.Parse(ss[0]), float.Parse(ss[1]));
+                return new Vector2(float.Parse(ss[0], CultureInfo.InvariantCulture), float.Parse(ss[1], CultureInfo.InvariantCulture));
             }
             else if (type == typeof(Vector3).ToString())
             {
@@ -565,7 +566,7 @@ public class VarData
                 }
                 string[] ss = Value.Split(',');
                 valueText = "(x:" + ss[0] + ", y:" + ss[1] + ", z:" + ss[2] + ")";
-                return new Vector3(float.Parse(ss[0]), float.Parse(ss[1]), float.Parse(ss[2]));
+                return new Vector3(float.Parse(ss[0], CultureInfo.InvariantCulture), float.Parse(ss[1], CultureInfo.InvariantCulture), float.Parse(ss[2], CultureInfo.InvariantCulture));
             }
             else if (type == typeof(VectorData).ToString())
             {
@@ -578,12 +579,12 @@ public class VarData
                 if(ss.Length >2)
                 {
                     valueText = "(x:" + ss[0] + ", y:" + ss[1] + ", z:" + ss[2] + ")";
-                    return new VectorData(float.Parse(ss[0]), float.Parse(ss[1]), float.Parse(ss[2]));
+                    return new VectorData(float.Parse(ss[0], CultureInfo.InvariantCulture), float.Parse(ss[1], CultureInfo.InvariantCulture), float.Parse(ss[2], CultureInfo.InvariantCulture));
                 }
                 else
                 {
                     valueText = "(x:" + ss[0] + ", y:" + ss[1] + ")";
-                    return new VectorData(float.Parse(ss[0]), float.Parse(ss[1]));
+                    return new VectorData(float.Parse(ss[0], CultureInfo.InvariantCulture), float.Parse(ss[1], CultureInfo.InvariantCulture));
                 }
             }
             else if (type == typeof(Sprite).ToString())
@@ -1232,7 +1233,7 @@ public class VarData
             {
                 v3 = ((VectorData)value).ToVector3();
             }
-            Value = v3.x + "," + v3.y + "," + v3.z;
+            Value = v3.x.ToString(CultureInfo.InvariantCulture) + "," + v3.y.ToString(CultureInfo.InvariantCulture) + "," + v3.z.ToString(CultureInfo.InvariantCulture);
         }
         else if (value is PlaceUnit)
         {
@@ -1300,7 +1301,7 @@ public class VarData
         }
         else if (type == typeof(FunctionData).ToString())
         {
-            UI_FunctionEditor.Create(OnSetFunctionEnd, (FunctionData)Get(false));
+            UI_FunctionEditor.Create(OnSetFunctionEnd, GetFunctionData());
         }
         else
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -78,15 +79,15 @@ public class UI_VarSetExpandedPanel_Vector : UI_VarSetExpandedPanel
 
     private void SetPos(Vector2 v)
     {
-        xIF.text = v.x.ToString();
-        yIF.text = v.y.ToString();
+        xIF.text = v.x.ToString(CultureInfo.InvariantCulture);
+        yIF.text = v.y.ToString(CultureInfo.InvariantCulture);
     }
 
     private void SetPos(Vector3 v)
     {
-        xIF.text = v.x.ToString();
-        yIF.text = v.y.ToString();
-        zIF.text = v.z.ToString();
+        xIF.text = v.x.ToString(CultureInfo.InvariantCulture);
+        yIF.text = v.y.ToString(CultureInfo.InvariantCulture);
+        zIF.text = v.z.ToString(CultureInfo.InvariantCulture);
     }
 
     private void OnValueChanged(string value)
