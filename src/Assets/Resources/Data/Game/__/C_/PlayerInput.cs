@@ -361,7 +361,7 @@ public class PlayerInput
         }
         if (!isAxisInput_IC)
         {
-            axis = Vector2.zero;
+            axis_IC = Vector2.zero;
         }
         for (int i = 0; i < keyListenersList.Count; i++)
         {
