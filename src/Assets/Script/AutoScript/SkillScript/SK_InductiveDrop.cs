@@ -111,6 +111,7 @@ public class SK_InductiveDrop : InductiveSkill
         if (isDrop && TargetDetection(targetUnit, collisionTarget))
         {
             base.OnEnter_Unit(targetUnit);
+            dropDis = 0;
             isCollision = true;
             isDrop = false;
         }
