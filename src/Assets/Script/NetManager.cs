@@ -244,15 +244,17 @@ public class NetManager : MonoBehaviour
 			string strRemoteEP = connection.RemoteEndPoint.ToString(); //输出客户端节点  
 			Debug.Log("成功与" + strRemoteEP + "客户端建立连接！\t\n");
 
-			AddClientConnection(connection);
+			Socket client = connection;
+			AddClientConnection(client);
 
-			Thread receiveThread = new Thread(Read);
+			Thread receiveThread = new Thread(() => Read(client));
 			receiveThread.Start();
 		}
 	}
 
 	private SocketInfo GetSocketInfo(Socket sk)
     {
+        lock (skiDic)
         if (skiDic.ContainsKey(sk))
         {
             return skiDic[sk];
@@ -316,9 +318,11 @@ public class NetManager : MonoBehaviour
 	string errorInfo;
 	private void Read()
 	{
+		Read(connection);
+	}
+	private void Read(Socket tsk)
+	{
 		Debug.Log("读取数据开始");
-
-		Socket tsk = connection;
 
 		if (tsk == null)
 			return;
@@ -422,6 +426,7 @@ public class NetManager : MonoBehaviour
 	/// <param name="shield"></param>
 	public void SendAll(NetMessage nm, Socket shield = null)
 	{
+		lock (skList)
 		for (int i = 0; i < skList.Count; i++)
 		{
 			if (shield == null || shield != skList[i])
@@ -433,7 +438,7 @@ public class NetManager : MonoBehaviour
 
 	private void AddClientConnection(Socket sk)
 	{
-		skList.Add(sk);
+		lock (skList) skList.Add(sk);
 		NetCallbackInfo nci = new NetCallbackInfo();
 		nci.sk = sk;
 		nci.callback = De_ClientConnection;
@@ -451,7 +456,7 @@ public class NetManager : MonoBehaviour
 			AddCallback(nci);
 			return;
 		}
-		skList.Remove(sk);
+		lock (skList) skList.Remove(sk);
 		AddCallback(nci);
 	}
 	public void Close()
@@ -460,6 +465,7 @@ public class NetManager : MonoBehaviour
 		isClose = true;
 		if (sk != null)
 			sk.Close();
+		lock (skList)
 		for (int i = 0; i < skList.Count; i++)
 		{
 			skList[i].Close();
