@@ -123,6 +123,7 @@ public class ItemData : ObjectData
     {
         sprite = sp;
         spritePath = SpriteManager.GetPath(sp);
+        iconPath = spritePath;
     }
 
     [FunctionInfo(Name = "图标", Text = "·的图标", Type = "R")]
