@@ -258,7 +258,8 @@ public class UI_ButtonNodeArray : MonoBehaviour
                     end = node.GetIndex();
                 for (int i = start; i <= end; i++)
                 {
-                    AddSelectedNode(lastSelectedNode.parentNode.list[i]);
+                    if (!selectedNodeList.Contains(lastSelectedNode.parentNode.list[i]))
+                        AddSelectedNode(lastSelectedNode.parentNode.list[i]);
                 }
             }
         }
