@@ -116,7 +116,9 @@ public class PlaceUnitSprite : UnitSprite
 
 				useCollision = ud.usePlaceCollision;
 
-				initSortingOrder = sr.sortingOrder;
+				if (!isSetSortingOrder) {
+						initSortingOrder = sr.sortingOrder;
+				}
 
 				SetSpriteSize (GetSpriteSize ());
 		}
