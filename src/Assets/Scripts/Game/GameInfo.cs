@@ -69,7 +69,10 @@ public class GameInfo
         GameInfo gi = new GameInfo();
         gi.SetPathInfo(gamePath);
         gi.gid = GameEditor.GameFileToData<GameInfoData>(gamePath);
-        gi.gid.SetFileFullPath_New(gamePath);
+        if (gi.gid != null)
+        {
+            gi.gid.SetFileFullPath_New(gamePath);
+        }
         gi.egid = GameEditor.GameFileToData<ExtendedGameInfoData>(gamePath);
         gi.gad = GameEditor.GameFileToData<GameAttributeData>(gamePath);
         if (gi.egid != null)
