@@ -32,8 +32,10 @@ public class SK_SaveSpawnPoint : InteractiveSkill, IPointing
 
         if (CSTT != null && TargetDetection(targetUnit, CSTT))
         {
+            interactionTarget = targetUnit;
             SetSaveUnit(targetUnit);
             OnRun();
+            interactionTarget = null;
         }
     }
 
