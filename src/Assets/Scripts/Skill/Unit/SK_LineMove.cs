@@ -17,7 +17,7 @@ public class SK_LineMove : Skill
     {
         if (r2d)
         {
-            r2d.velocity = new Vector2(r2d.velocity.x, speed);
+            r2d.velocity = (Vector2)(unit.transform.up * speed);
         }
         else
         {
