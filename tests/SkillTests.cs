@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -199,6 +200,14 @@ public class SkillTests
         Run(0.2f);
         Assert.NotNull(Find("玩家子弹"));
         Assert.DoesNotContain("游戏文件缺失", Host.Show());
+
+        // A game that forbids getting items (禁止获得道具) still gives the player the items its archive holds.
+        gd = NewGame();
+        AddLevel(gd);
+        gd.Gatd.unGetItem = true;
+        gd.Gad.ids = new[] { gd.ida.GetItemData("Pistol") };
+        items = (SK_ItemControl)Start(gd).GetSkill(typeof(SK_ItemControl));
+        Assert.Equal(new[] { "Pistol" }, items.list.Select(i => i.id));
     }
 
     [Fact]

@@ -176,7 +176,7 @@ public class SK_ItemControl : Skill
     [FunctionInfo(Name = "添加物品", Text = "为·添加·")]
     public ItemData Add(ItemData id)
     {
-        if (GameData.GetInstance().Gatd.unGetItem)
+        if (GameData.GetInstance().Gatd.unGetItem && !this.isLoadItemDataArchive)
             return null;
 
         if (id == null)
