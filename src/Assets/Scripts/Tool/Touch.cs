@@ -357,7 +357,7 @@ public class XTouch : MonoBehaviour
                         E_TouchStart(ti);
                     }
                 }
-                else if (t.phase == TouchPhase.Ended)
+                else if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled)
                 {
                     if (!ti.TouchUI || ti.isSendTouchStartEvent)
                     {
