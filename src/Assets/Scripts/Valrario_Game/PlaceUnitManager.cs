@@ -225,8 +225,12 @@ public class PlaceUnitManager : MonoBehaviour
         {
             if (GetInstance().placeUnitList[i].UD == ud)
             {
+                int count = GetInstance().placeUnitList.Count;
                 DeletePlaceUnit(GetInstance().placeUnitList[i]);
-                i--;
+                if (GetInstance().placeUnitList.Count < count)
+                {
+                    i--;
+                }
             }
         }
     }
@@ -459,6 +463,16 @@ public class PlaceUnitManager : MonoBehaviour
         GetInstance().placeUnitList.Add(pu);
         GetInstance().aFrameCreatePlaceUnitList.Add(pu);
 
+        if (!GetInstance().placeUnitCountDic.ContainsKey(pu.pud.type))
+        {
+            GetInstance().placeUnitCountDic.Add(pu.pud.type, 1);
+        }
+        else
+        {
+            GetInstance().placeUnitCountDic[pu.pud.type]++;
+        }
+        pu.JudgePlaceUnitCount = GetInstance().JudgePlaceUnitCount;
+
         if (E_OnCreatePlaceUnit != null)
         {
             E_OnCreatePlaceUnit(pu);
@@ -522,6 +536,11 @@ public class PlaceUnitManager : MonoBehaviour
                 {
                     fo.puList[i].gameObject.SetActive(false);
 
+                    if (placeUnitList.Remove(fo.puList[i]) && fo.puList[i].JudgePlaceUnitCount && placeUnitCountDic.ContainsKey(fo.puList[i].pud.type))
+                    {
+                        placeUnitCountDic[fo.puList[i].pud.type]--;
+                    }
+
                     if (E_OnDeletePlaceUnit != null)
                     {
                         E_OnDeletePlaceUnit(fo.puList[i]);
@@ -530,6 +549,22 @@ public class PlaceUnitManager : MonoBehaviour
                 else if (fo.mode == FrameOperation.Mode.Delete)
                 {
                     fo.puList[i].gameObject.SetActive(true);
+
+                    if (!placeUnitList.Contains(fo.puList[i]))
+                    {
+                        placeUnitList.Add(fo.puList[i]);
+                        if (fo.puList[i].JudgePlaceUnitCount)
+                        {
+                            if (!placeUnitCountDic.ContainsKey(fo.puList[i].pud.type))
+                            {
+                                placeUnitCountDic.Add(fo.puList[i].pud.type, 1);
+                            }
+                            else
+                            {
+                                placeUnitCountDic[fo.puList[i].pud.type]++;
+                            }
+                        }
+                    }
 
                     if (E_OnCreatePlaceUnit != null)
                     {
