@@ -457,6 +457,10 @@ public class UnitCollider : MonoBehaviour
             {
                 Capsule.direction = CapsuleDirection2D.Horizontal;
             }
+            else
+            {
+                Capsule.direction = CapsuleDirection2D.Vertical;
+            }
         }
         else if (Circle)
         {
