@@ -391,6 +391,7 @@ public class FunctionData
                     //浮点数转换为整数
                     if (pia[i].ParameterType == typeof(int) && parameterArray[i].GetType() == typeof(float))
                     {
+                        parameterArray[i] = (int)(float)parameterArray[i];
                         continue;
                     }
 
