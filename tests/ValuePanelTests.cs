@@ -66,6 +66,13 @@ public class ValuePanelTests
         string slime = UnityEngine.Object.FindObjectsOfType<PlaceUnit>().Single(p => p.pud.GetUnitData().id == "Slime").pud.ID;
         Assert.Equal(slime, Set(typeof(Unit), null, pick.Append(Confirm).ToArray()));
         Assert.Equal("0,-1.28,", Set(typeof(Vector2), new Vector2(1, 2), pick.Append(Confirm).ToArray()));
+        // A unit selected before the pick stays while it is picked: the editor's 删除 then deletes nothing, and returns.
+        foreach (string c in new[] { "pointer 640 256", "key down Mouse0", "key up Mouse0" }) Host.Run(c);
+        UI_VarSetPanel.Create(v => { }, typeof(Unit), null);
+        foreach (string c in new[] { "step 2", "click 常量", "click 场景中选择" }) Host.Run(c);
+        Assert.True(GameEditor.GetInstance().pua.lockPlaceUnit);
+        Assert.True(System.Threading.Tasks.Task.Run(() => Host.Run("click PlaceUnitArrayControl/Delete")).Wait(10000));
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<PlaceUnit>(), p => p.pud.GetUnitData().id == "Slime");
     }
 
     // Picks that confirm the panel themselves: a sprite from the sprite panel gives its id, a double click on a unit of

@@ -280,22 +280,6 @@ public class PlaceUnitArray : MonoBehaviour
         {
             return;
         }
-        if (!pu.CanMove || pu.IsLock)
-        {
-            CanMove = false;
-        }
-        if (!pu.CanRotate || pu.IsLock)
-        {
-            CanRotate = false;
-        }
-        if (!pu.CanScale || pu.IsLock)
-        {
-            CanScale = false;
-        }
-        if (!pu.CanDelete || pu.IsLock)
-        {
-            CanDelete = false;
-        }
         if (lockPlaceUnit)
         {
             E_OnAddPlaceUnit?.Invoke(pu);
@@ -322,6 +306,22 @@ public class PlaceUnitArray : MonoBehaviour
         if (pu.CanEditor == false)
         {
             return;
+        }
+        if (!pu.CanMove || pu.IsLock)
+        {
+            CanMove = false;
+        }
+        if (!pu.CanRotate || pu.IsLock)
+        {
+            CanRotate = false;
+        }
+        if (!pu.CanScale || pu.IsLock)
+        {
+            CanScale = false;
+        }
+        if (!pu.CanDelete || pu.IsLock)
+        {
+            CanDelete = false;
         }
 
         pu.SetColor(new Color(1, 1, 1, .5f));
@@ -688,6 +688,10 @@ public class PlaceUnitArray : MonoBehaviour
         if (isMove)
         {
             MovePlaceUnitEnd(true);
+        }
+        if (lockPlaceUnit)
+        {
+            return;
         }
         for (int i = 0; i < puList.Count; i--, i++)
         {
