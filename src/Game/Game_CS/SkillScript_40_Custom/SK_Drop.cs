@@ -109,7 +109,7 @@ public class SK_Drop : Skill
         // 当掉落状态
         if (isDrop)
         {
-            transform.Translate(0f, dropSpeed * Time.fixedDeltaTime, 0f);
+            transform.Translate(0f, -dropSpeed * Time.fixedDeltaTime, 0f);
         }
 
         if (isCollision)
