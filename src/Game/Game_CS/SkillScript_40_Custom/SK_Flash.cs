@@ -111,6 +111,7 @@ public class SK_Flash : Skill
     {
 		if (delay > 0) {
 			delay -= Time.deltaTime;
+			return;
 		}
 		if (isFade) {
 			fadeTime_ += Time.deltaTime / fadeTime;
