@@ -82,12 +82,12 @@ public class UI_NodeManager : MonoBehaviour
 
     private void Start()
     {
-        SetCurrentNode(currentNode);
-
         if(currentNode == null)
         {
             currentNode = GetComponentInChildren<UI_Node>();
         }
+
+        SetCurrentNode(currentNode);
     }
 
     public void UpdateEventSystem()
@@ -224,6 +224,8 @@ public class UI_NodeManager : MonoBehaviour
         {
             for (int i = 0; i < pis.Length; i++)
             {
+                pis[i].E_InputAxis_IC -= lastNM.Control_Move;
+                pis[i].E_Input_IC -= lastNM.Control;
                 pis[i].E_InputAxis_IC += lastNM.Control_Move;
                 pis[i].E_Input_IC += lastNM.Control;
             }
