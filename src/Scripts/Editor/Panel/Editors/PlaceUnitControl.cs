@@ -627,6 +627,10 @@ public class PlaceUnitControl : MonoBehaviour
         if (!UI_GameEditor.GetInstance().pop.UnitDataCanPlace(ud))
         {
             UI_Aikesi.Instance.AddTextContent("超出可放置最大数量！", 1f, false);
+            if (pus != placeUnitSprite)
+            {
+                Destroy(pus.gameObject);
+            }
             return;
         }
 
