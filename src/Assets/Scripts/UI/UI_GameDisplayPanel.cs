@@ -525,7 +525,7 @@ public class UI_GameDisplayPanel : MonoBehaviour
         {
             string fullPath = Data.ServerDownloadPath + "/AG_" + gid.id;
             string catchPath = Data.ServerDownloadPath + "/缓存游戏/" + "AG_" + "缓存游戏";
-            bool exists = IO.DirectoryExists(fullPath);
+            bool exists = UI_GameFielSelectPanel.IsInsideFolder(Data.ServerDownloadPath, fullPath) && IO.DirectoryExists(fullPath);
             GameInfoData tgid = null;
             if (!exists)
             {

@@ -1176,7 +1176,7 @@ public class UI_GameFielSelectPanel : MonoBehaviour {
         {
             string pcfp = Data.ServerDownloadPath + "/AG_" + gid.id;
             string tg = Data.ServerDownloadPath + "/缓存游戏/AG_缓存游戏";
-            bool isDirectoryExists = IO.DirectoryExists(pcfp);
+            bool isDirectoryExists = IsInsideFolder(Data.ServerDownloadPath, pcfp) && IO.DirectoryExists(pcfp);
 
             GameInfoData tgid = null;
             if (isDirectoryExists == false && IO.DirectoryExists(tg))
@@ -2706,7 +2706,7 @@ public class UI_GameFielSelectPanel : MonoBehaviour {
     {
         GetServerGameInfo();
     }
-    private static bool IsInsideFolder(string baseFolder, string file)
+    public static bool IsInsideFolder(string baseFolder, string file)
     {
         string root = Path.GetFullPath(string.IsNullOrEmpty(baseFolder) ? "." : baseFolder)
             .TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
