@@ -263,6 +263,12 @@ public class PlayerMessage : MonoBehaviour
     }
 
     private static void DeletePM(JsonTI jti) {
+        if (jti.IsError()) {
+            if (dPM && dPM.pmInfo != null && User.GetUserInfo() != null && User.GetUserInfo().id == dPM.pmInfo.userID)
+                playerPMCount += 1;
+            UI_InfoPanel.ClearAndAddInfo("删除玩家留言失败！");
+            return;
+        }
         UI_InfoPanel.ClearAndAddInfo("<color=green>删除留言成功！</color>");
         if (dPM) {
             dPM.unit.Delete();
