@@ -342,7 +342,7 @@ public class UI_VarSetExpandedPanel_SkillArray:UI_VarSetExpandedPanel
 
     void OnReviseSkillEnd(SkillData sd)
     {
-        sp.GetCurrentSelectFrame().Set(sd.name, SkillAssociationData.Create(sd));
+        sp.GetCurrentSelectFrame().Set(sd.name, sp.GetCurrentSelectFrame().obj is SkillData ? (object)sd : SkillAssociationData.Create(sd));
         
         Save ();
     }
