@@ -45,7 +45,7 @@ public class CustomSkill_Timer : Skill {
 	{
 		base.OnUpdate ();
 
-		if (runCD_ > 0 && runCD_ <= runCD) {
+		if (runCD_ > 0) {
 
 			runCD_ -= Time.deltaTime;
 
