@@ -233,6 +233,8 @@ public class SK_CustomPassing : InteractiveSkill {
 
 	UI_InfoBox ib;
 
+	bool isErrorReStart;
+
 	void ServerLoadEnd (JsonTI jti)
 	{
 		if (ib != null)
@@ -240,9 +242,16 @@ public class SK_CustomPassing : InteractiveSkill {
 
 		
 		if (jti.IsError ()) {
-			ReStart ();
+			if (!isErrorReStart) {
+				isErrorReStart = true;
+				ReStart ();
+			} else {
+				isErrorReStart = false;
+			}
 			return;
 		}
+
+		isErrorReStart = false;
 
 		if (jti.contents != null) {
 			UI_SelectBoxPanel usbp = UI_SelectBoxPanel.Create ("你想玩什么挑战");
