@@ -419,6 +419,10 @@ public class SK_PlayerControl : BehaviorSkill
             return;
         }
         moveValue_.y = 0;   //防止移动时向上移动
+        if (moveValue_.x == 0)
+        {
+            return;
+        }
        
         if (isSlid && r2d.velocity.y == 0)
         {

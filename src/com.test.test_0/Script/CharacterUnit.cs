@@ -147,16 +147,17 @@ public class CharacterUnit : PhysicsUnit
         }
         else
         {
-            if (moveValue.x == 0)
+            if (moveValue.x == 0 && moveValue.y == 0)
             {
                 if (this.GetState(UnitStateType.Move) != null)
                 {
                     this.RemoveState(UnitStateType.Move);
                 }
-                if (this.ua != null && this.ua.currentAnimation != null && this.ua.currentAnimation.tag == "Move")
-                {
-                    this.ua.EndPlayTag("Move");
-                }
+            }
+            if (moveValue.x == 0 && this.ua != null && this.ua.currentAnimation != null && this.ua.currentAnimation.tag == "Move"
+                && (moveValue.y == 0 || (this.ua.currentAnimation.name != "MoveUp" && this.ua.currentAnimation.name != "MoveDown")))
+            {
+                this.ua.EndPlayTag("Move");
             }
         }
     }
