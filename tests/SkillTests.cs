@@ -141,7 +141,7 @@ public class SkillTests
     }
 
     [Fact]
-    public void PlatformsAndMotion_DangerBrickFallsUnderThePlayer_BeltCarries_SpringThrowsUp()
+    public void PlatformsAndMotion_DangerBrickFallsUnderThePlayer_DropFalls_LadderClimbs_BeltCarries_SpringThrowsUp()
     {
         GameData gd = NewGame(2, 3);
         AddLevel(gd, Place("Brick_Danger", 2, 2f));
@@ -149,6 +149,18 @@ public class SkillTests
         Unit fall = Find("危险砖块");
         Run(0.5f);
         Assert.True(fall.GetPos().y < 1.5f);
+
+        // 下落 (SK_Drop) falls once its start time is up; 可攀爬 (SK_CanClimb2), taken with E, lets the player climb while Up is held.
+        gd = NewGame(2, 1);
+        AddLevel(gd, Place(Custom(gd, "Drop", "Unit", Solid, "SK_Drop").id, 6, 4f, A<SK_Drop>("dropStartTime", 0.1f)),
+            Place(Custom(gd, "Ladder", "Unit", Trigger, "SK_CanClimb2").id, 2, 0.32f));
+        player = Start(gd);
+        Run(0.3f);
+        Press(KeyCode.E);
+        float y = player.GetPos().y;
+        Run(0.5f, KeyCode.UpArrow);
+        Assert.True(Find("Drop").GetPos().y < 4f);
+        Assert.True(player.GetPos().y > y + 0.5f);
 
         gd = NewGame(2, 1);
         AddLevel(gd, Place(Custom(gd, "Belt", "Unit", Solid, "SK_ConveyerBelt").id, 2, 0.32f, A<SK_ConveyerBelt>("moveSpeed", 3f)),
