@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// The editor's sound library (issue 10): a wav put into the saved game's Audio/ folder is imported and plays in the preview.
+// The editor's sound library: a wav put into the saved game's Audio/ folder is imported and plays in the preview.
 public class AudioEditorTests
 {
     // A mono 16-bit PCM wav of the given seconds at 8000 Hz (a quiet sawtooth).

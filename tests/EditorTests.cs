@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// The editor (issue 9), driven from the program's start: main menu → 游戏编辑器 → place, save, load, test play.
+// The editor, driven from the program's start: main menu → 游戏编辑器 → place, save, load, test play.
 public class EditorTests
 {
     // Opens the editor, paints a row of four bricks (one grid = 0.64 units = 46 px) and places a slime above them.

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 13: settings (key bindings, extended settings), skins, achievements and replays.
+// Settings (key bindings, extended settings), skins, achievements and replays.
 public class SettingsTests
 {
     static string Screen(string output, int i) { return output.Split("scene: ")[i]; }

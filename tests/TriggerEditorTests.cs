@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// The editor's trigger editor, animation, audio, sprites and tutorial (issue 10), driven from the program's start.
+// The editor's trigger editor, animation, audio, sprites and tutorial, driven from the program's start.
 public class TriggerEditorTests
 {
     internal static readonly string[] OpenTriggers = { "click 游戏编辑器", "step 30", "click 取消", "click 对象库", "click 触发器" };

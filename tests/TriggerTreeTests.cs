@@ -4,7 +4,7 @@ using System.Linq;
 using Xunit;
 
 // The trigger tree's right-click menu (modify, copy, paste, delete, 关闭/开启) and the function editor's refusal of a
-// Null parameter (issue 10), from the program's start; the first two begin with the trigger "game start → add 10 Gold".
+// Null parameter, from the program's start; the first two begin with the trigger "game start → add 10 Gold".
 public class TriggerTreeTests
 {
     const string AddTen = "rclick <color=green>[游戏资源]</color> - 为<color=#0000FF> Gold </color>资源添加<color=#0000FF> 10 </color>数量";

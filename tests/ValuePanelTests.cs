@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The editor's value panels (UI_VarSetPanel and its expanded panels, issue 10): each opened for its type as VarData.Set
+// The editor's value panels (UI_VarSetPanel and its expanded panels): each opened for its type as VarData.Set
 // opens it, used through its view as a player would, confirmed; the callback gets the value.
 public class ValuePanelTests
 {
