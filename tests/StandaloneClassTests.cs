@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Xunit;
 
-// Jobs of the first slice: what compiles outside the game's big cycle of classes.
-public class SliceTests
+// Classes tested on their own, without the host: encryption, the socket frame, user rights, operators and search rules.
+public class StandaloneClassTests
 {
     [Fact]
     public void Encryption_DecryptsWhatItEncrypted()
