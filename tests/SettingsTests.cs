@@ -32,26 +32,26 @@ public class SettingsTests
         Application.SetDataFolder(HostProcess.NewDataFolder());
         new GameObject("Canvas", typeof(RectTransform));
         UI_SetMenu.Create();
-        EngineLoop.Step(1 / 60f);
+        EngineLoop.Step(Host.FrameTime);
         Object.FindObjectsOfType<Button>().First(b => b.name == "Jump").onClick.Invoke();
-        EngineLoop.Step(1 / 60f);
+        EngineLoop.Step(Host.FrameTime);
         Input.SetKey(KeyCode.X, true);
-        EngineLoop.Step(1 / 60f);
+        EngineLoop.Step(Host.FrameTime);
         Input.SetKey(KeyCode.X, false);
         Object.FindObjectOfType<UI_KeyMapping>().confirmButton.onClick.Invoke();
-        EngineLoop.Step(1 / 60f);
+        EngineLoop.Step(Host.FrameTime);
         Object.FindObjectOfType<UI_SetMenu>().closeButton.onClick.Invoke();
-        EngineLoop.Step(1 / 60f);
+        EngineLoop.Step(Host.FrameTime);
 
         var got = new List<ControlKey>();
         PlayerInput pi = PlayerInput.Create(0);
         pi.E_Input += (ck, state) => { if (state == 0) got.Add(ck); };
         Input.SetKey(KeyCode.Space, true);
-        EngineLoop.Step(1 / 60f);
+        EngineLoop.Step(Host.FrameTime);
         pi.Update();
         Assert.Empty(got);
         Input.SetKey(KeyCode.X, true);
-        EngineLoop.Step(1 / 60f);
+        EngineLoop.Step(Host.FrameTime);
         pi.Update();
         Assert.Equal(new[] { ControlKey.Jump }, got);
         Assert.Equal("X", PlayerPrefs.GetString("[Key]Player1").Split('&')[(int)ControlKey.Jump]);
@@ -127,20 +127,20 @@ public class SettingsTests
         AchievementSystem asys = AchievementSystem.GetInstance();
         asys.SetValue("Money", 9999);
         asys.SetValue("Money", 5);
-        EngineLoop.Step(1 / 60f);
+        EngineLoop.Step(Host.FrameTime);
         Assert.Null(Object.FindObjectOfType<UI_UnlockFrame_New>());
         AchievementSystem.AchievementInfo ai = asys.GetLocalAchievement().GetAchievementInfo("Money");
         Assert.Equal(9999, ai.value);
         asys.AddValue("Money", 1);
-        EngineLoop.Step(1 / 60f);
+        EngineLoop.Step(Host.FrameTime);
         Assert.Equal("有钱人", Object.FindObjectOfType<UI_UnlockFrame_New>().text.text);
 
         asys.AddExhibit(ai);
-        EngineLoop.Step(1 / 60f);
+        EngineLoop.Step(Host.FrameTime);
         Assert.Equal("Money", Object.FindObjectOfType<UI_Widget>().name);
         Assert.True(ai.IsExhibit);
         asys.RemoveExhibit(ai);
-        EngineLoop.Step(1 / 60f);
+        EngineLoop.Step(Host.FrameTime);
         Assert.Null(Object.FindObjectOfType<UI_Widget>());
         Assert.DoesNotContain("Money", InternalData.Load<GlobalArchive.AchievementData>("[AchievementData]").eaiList);
     }
