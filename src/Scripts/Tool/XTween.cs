@@ -209,10 +209,10 @@ public class XTween : MonoBehaviour
 
     public static XTween CreateUIScale_End(GameObject obj,float time = 0.5f) { 
         XTween xt = Create(obj);
-        float dliz = obj.transform.localScale.x;
+        float scaleX = obj.transform.localScale.x;
         xt.AddAnimationCurve("Scale",time,
-            new TV(0f, dliz),
-            new TV(0.2f, dliz + 0.1f),
+            new TV(0f, scaleX),
+            new TV(0.2f, scaleX + 0.1f),
             new TV(1f, 0f));
         xt.isUnscaled = true;
         return xt;

@@ -2647,8 +2647,8 @@ public class UI_GameFielSelectPanel : MonoBehaviour {
                     }
                 }
 
-                ClientControl.SendInfo gh = ClientControl.Send("[GFT_DATA]", null, Download);
-                gh.sc.callback_SRI = ReadContentSchedule;
+                ClientControl.SendInfo si = ClientControl.Send("[GFT_DATA]", null, Download);
+                si.sc.callback_SRI = ReadContentSchedule;
             }
             catch (Exception ex)
             {

@@ -313,8 +313,7 @@ public class PlaceUnitControl : MonoBehaviour
         {
             clickPos1.y -= size.y * 0.5f;
         }
-        Vector2 startThang = new Vector2(x, y);
-        SetPlaceUnitSprite(startThang);
+        SetPlaceUnitSprite(new Vector2(x, y));
     }
 
     public void UpdateX(Vector3 touchPos)
