@@ -340,7 +340,7 @@ public class SK_CustomPassing : InteractiveSkill {
 
 			for (int i = 0; i < cpd.gids.Length; i++) {
 				levelSize_new = new Vector2 ((i + 1) * 3, 0);
-				Unit u = Unit.Create ("GameLoader", (Vector2)unit.GetPos (0) + new Vector2 (levelSize_new.x * GridData.InitGridSize.x, levelSize_new.y * GridData.InitGridSize.y), null);
+				Unit u = Unit.Create ("GameLoader", unit.GetPos (0) + new Vector2 (levelSize_new.x * GridData.InitGridSize.x, levelSize_new.y * GridData.InitGridSize.y), null);
 				lgs_u [i] = u;
 				lgs [i] = (SK_LoadGame)u.GetSkill (typeof(SK_LoadGame));
 			}

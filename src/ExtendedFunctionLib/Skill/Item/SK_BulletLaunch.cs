@@ -46,7 +46,7 @@ public class SK_BulletLaunch : Skill {
                 bullet.SetAssUnit(unit);
                 bullet.SetDepth(unit.GetDepth() + 0.01f);
                 bullet.SetRotate((unit.GetRotate() + launchAngleOffset + unitAngleOffset) * unit.GetDirection().x);
-                bullet.LastsMove_SpeedDir(unitMoveSpeed, pos + (Vector2)unit.GetDirection());
+                bullet.LastsMove_SpeedDir(unitMoveSpeed, pos + unit.GetDirection());
 
                 if(unitET > 0)
                 {
