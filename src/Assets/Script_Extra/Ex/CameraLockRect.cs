@@ -80,7 +80,7 @@ public class CameraLockRect : MonoBehaviour
 
         if (Screen.fullScreen == true)
         {
-            Vector2 writeSize = Tool.CameraOrthographicSizeToWorldSize(camera) - (Vector2)rect.size;
+            Vector2 writeSize = Tool.CameraOrthographicSizeToWorldSize(camera) - rect.size;
 
             transform.position -= (Vector3)new Vector2(writeSize.x * center.x, writeSize.y * center.y) * 0.5f;
         }

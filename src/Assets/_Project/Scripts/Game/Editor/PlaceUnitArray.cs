@@ -93,7 +93,7 @@ public class PlaceUnitArray : MonoBehaviour
         if (Input.GetKey(KeyCode.RightControl) && XInput.IsPressKey(KeyCode.CapsLock, 0))
         {
             //批量反转可否编辑
-            if ((int)EditorManager.GetEditorMode() == 0)
+            if (EditorManager.GetEditorMode() == EditorManager.EditorMode.Common)
             {
                 foreach (var i in puList)
                 {
@@ -106,7 +106,7 @@ public class PlaceUnitArray : MonoBehaviour
         if (Input.GetKey(KeyCode.LeftControl) && XInput.IsPressKey(KeyCode.CapsLock, 0))
         {
             //批量反转锁定
-            if ((int)EditorManager.GetEditorMode() == 0)
+            if (EditorManager.GetEditorMode() == EditorManager.EditorMode.Common)
             {
                 foreach (var i in puList)
                 {
@@ -119,7 +119,7 @@ public class PlaceUnitArray : MonoBehaviour
         if (Input.GetKey(KeyCode.CapsLock) && XInput.IsPressKey(KeyCode.Keypad1, 0))
         {
             //批量反转可否移动
-            if ((int)EditorManager.GetEditorMode() == 0)
+            if (EditorManager.GetEditorMode() == EditorManager.EditorMode.Common)
             {
                 foreach (var i in puList)
                 {
@@ -132,7 +132,7 @@ public class PlaceUnitArray : MonoBehaviour
         if (Input.GetKey(KeyCode.CapsLock) && XInput.IsPressKey(KeyCode.Keypad2, 0))
         {
             //批量反转可否删除
-            if ((int)EditorManager.GetEditorMode() == 0)
+            if (EditorManager.GetEditorMode() == EditorManager.EditorMode.Common)
             {
                 foreach (var i in puList)
                 {
@@ -145,7 +145,7 @@ public class PlaceUnitArray : MonoBehaviour
         if (Input.GetKey(KeyCode.CapsLock) && XInput.IsPressKey(KeyCode.Keypad3, 0))
         {
             //批量反转可否旋转
-            if ((int)EditorManager.GetEditorMode() == 0)
+            if (EditorManager.GetEditorMode() == EditorManager.EditorMode.Common)
             {
                 foreach (var i in puList)
                 {
