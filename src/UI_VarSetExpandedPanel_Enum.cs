@@ -103,8 +103,7 @@ public class UI_VarSetExpandedPanel_Enum:UI_VarSetExpandedPanel
             
             for (int i = 0; i < ev.valueArray.Length; i++)
             {
-                Dropdown.OptionData o = new Dropdown.OptionData(ev.valueArray[i]);
-                dd.options.Add(o);
+                dd.options.Add(new Dropdown.OptionData(ev.valueArray[i]));
             }
             
             if (dd.options.Count > 0)

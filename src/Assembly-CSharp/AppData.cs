@@ -298,8 +298,7 @@ public class Data
     {
         try
         {
-            float v = float.Parse(Application.version, CultureInfo.InvariantCulture);
-            return v;
+            return float.Parse(Application.version, CultureInfo.InvariantCulture);
         }
         catch (Exception)
         {

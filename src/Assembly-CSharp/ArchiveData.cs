@@ -365,8 +365,7 @@ public class GameArchiveData
         }
         if (autoCreate)
         {
-            GameResourceData gad = new GameResourceData();
-            return gad;
+            return new GameResourceData();
         }
         return null;
     }

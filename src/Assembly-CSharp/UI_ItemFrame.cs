@@ -22,8 +22,6 @@ public class UI_ItemFrame : MonoBehaviour
 
     public static UI_ItemFrame Create(Transform parent)
     {
-        UI_ItemFrame bb = OBJ.CreateUI("UI/Game/UI_ItemFrame", parent).GetComponent<UI_ItemFrame>();
-
-        return bb;
+        return OBJ.CreateUI("UI/Game/UI_ItemFrame", parent).GetComponent<UI_ItemFrame>();
     }
 }

@@ -64,8 +64,7 @@ public class UI_ObjectSelectPanel_SpriteData : UI_ObjectSelectPanel_Root
 
     private void OnSlice()
     {
-        UI_SpriteEditor se = UI_GameEditor.GetInstance().oe.se;
-        se.OpenSpriteSplit();
+        UI_GameEditor.GetInstance().oe.se.OpenSpriteSplit();
     }
 
     private bool SliceCondition()

@@ -130,10 +130,7 @@ public class UI_RankingListInfo : MonoBehaviour
     public static UI_RankingListInfo Create(Transform parent)
     {
 
-        UI_RankingListInfo gsm = OBJ.CreateUI("UI/Game/UI_RankingListInfo", parent).GetComponent<UI_RankingListInfo>();
-
-
-        return gsm;
+        return OBJ.CreateUI("UI/Game/UI_RankingListInfo", parent).GetComponent<UI_RankingListInfo>();
     }
 
     public void Set(UI_RankingList rl)

@@ -45,8 +45,7 @@ public class GlobalArchive
         }
         public void ServerSave()
         {
-            string json = Save();
-            GameArchive.ServerSave("[AchievementData]", json);
+            GameArchive.ServerSave("[AchievementData]", Save());
         }
         private static void Load()
         {

@@ -401,8 +401,7 @@ public class GameEditor: MonoBehaviour
             RenderTexture.active                    = mmrt;
             Texture2D t                             = new Texture2D(mmrt.width, mmrt.height, TextureFormat.RGBA32, false);
             t.ReadPixels(new Rect(0, 0, mmrt.width, mmrt.height), 0, 0);
-            byte[] bytes                            = t.EncodeToPNG();
-            gd.egid.miniMapData                     = bytes;
+            gd.egid.miniMapData                     = t.EncodeToPNG();
             UnityEngine.Object.Destroy(t);
             t                                       = null;
             RenderTexture.active                    = ort;

@@ -8,8 +8,7 @@ public class SkillObjectManager : MonoBehaviour {
 	{
 		if(instance == null)
 		{
-			GameObject obj = new GameObject("SkillObjectManager");
-			instance = obj.AddComponent<SkillObjectManager>();
+			instance = new GameObject("SkillObjectManager").AddComponent<SkillObjectManager>();
 		}
 		return instance;
 	}

@@ -62,8 +62,7 @@ public class XTween : MonoBehaviour
     }
 
     public void AddAnimationCurve(string type,float time,params TV[]tv) { 
-        XTAC xac = new XTAC(type,time,tv);
-        list.Add(xac);
+        list.Add(new XTAC(type,time,tv));
     }
 
     public void MoveTo(Vector3 pos, float time)

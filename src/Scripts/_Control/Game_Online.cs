@@ -486,8 +486,7 @@ public class Game_Online : MonoBehaviour
     {
         if (nci.type.Equals("[S]"))
         {
-            UnitRECInfo uri = nci.GetData<UnitRECInfo>();
-            OnSyncInfoEnd(uri);
+            OnSyncInfoEnd(nci.GetData<UnitRECInfo>());
         }
         else if (nci.type.Equals("[SE]"))
         {

@@ -1276,8 +1276,7 @@ public class UI_GameFielSelectPanel : MonoBehaviour {
         }
 
         serverPath = null;
-        ConnectionServerInfo csi = new ConnectionServerInfo();
-        serverSF = AddDirectorySF("服务器(测试阶段)", csi);
+        serverSF = AddDirectorySF("服务器(测试阶段)", new ConnectionServerInfo());
         //服务器未连接之前禁止进入
         serverSF.button.interactable = false;
         serverSF.SetTextColor(Color.gray);
@@ -2710,8 +2709,7 @@ public class UI_GameFielSelectPanel : MonoBehaviour {
     {
         string root = Path.GetFullPath(string.IsNullOrEmpty(baseFolder) ? "." : baseFolder)
             .TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
-        string full = Path.GetFullPath(file);
-        return full.StartsWith(root, StringComparison.Ordinal);
+        return Path.GetFullPath(file).StartsWith(root, StringComparison.Ordinal);
     }
     void OnDownEnd(UI_ServerDownPanel sdp)
     {

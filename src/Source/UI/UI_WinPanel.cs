@@ -89,8 +89,7 @@ public class UI_WinPanel : MonoBehaviour
 
     public static UI_WinPanel Create()
     {
-        UI_WinPanel wp = OBJ.CreateUI("UI/Game/UI_WinPanel").GetComponent<UI_WinPanel>();
-        return wp;
+        return OBJ.CreateUI("UI/Game/UI_WinPanel").GetComponent<UI_WinPanel>();
     }
 
     private void SetEvaluateButton()

@@ -123,8 +123,7 @@ public class UI_ObjectSelectPanel : MonoBehaviour
     {
         if (obj is UnitData)
         {
-            UnitData ud = (UnitData)obj;          
-                return ud.classify;                     
+                return ((UnitData)obj).classify;                     
         }
         return "ALL";
     }

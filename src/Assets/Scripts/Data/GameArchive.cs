@@ -86,15 +86,13 @@ public class GameArchive
         if (gd == null || gd.IsNullData()) { return null; }
 
         Debug.Log("载入存档 - " + gd.gid.name + "-" + GameArchive.GetKey(gd));
-        GameArchiveData gad = InternalData.Load<GameArchiveData>(GetKey(gd));
-        return gad;
+        return InternalData.Load<GameArchiveData>(GetKey(gd));
     }
     public static GameArchiveData Load(GameLoadInfo.GameLoadMode glm, ExtendedGameInfoData egid)
     {
         if (egid == null) { return null; }
 
-        GameArchiveData gad = InternalData.Load<GameArchiveData>(GetKey(glm, egid));
-        return gad;
+        return InternalData.Load<GameArchiveData>(GetKey(glm, egid));
     }
     public static bool ArchiveIsExists(string key)
     {

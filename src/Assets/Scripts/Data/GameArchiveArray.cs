@@ -6,8 +6,7 @@ public class GameArchiveArray
     {
         if (gd == null || gd.IsNullData()) { return null; }
 
-        GameArchiveArrayData gaad = InternalData.Load<GameArchiveArrayData>(GetKey(gd.egid.id));
-        return gaad;
+        return InternalData.Load<GameArchiveArrayData>(GetKey(gd.egid.id));
     }
 
     public static void Save(GameData gd, GameArchiveArrayData gaad)

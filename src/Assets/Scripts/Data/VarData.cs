@@ -1027,8 +1027,7 @@ public class VarData
 
                 if (value is Unit && typeof(Skill).IsAssignableFrom(GetType()))
                 {
-                    Unit u = (Unit)value;
-                    return u.GetSkill(GetType());
+                    return ((Unit)value).GetSkill(GetType());
                 }
                 else
                 {

@@ -285,8 +285,7 @@ public class SK_ItemControl : Skill
         if (id == null)
             return;
 
-        ItemData id_ = this.Add(id);
-        this.OnUseItem(id_);
+        this.OnUseItem(this.Add(id));
     }
 
 

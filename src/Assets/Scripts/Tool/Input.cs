@@ -688,13 +688,11 @@ public class XJson
 	{
 		if (obj is Newtonsoft.Json.Linq.JObject)
 		{
-			Newtonsoft.Json.Linq.JObject o = ((Newtonsoft.Json.Linq.JObject)obj);
-            return o.ToObject<T>();
+            return ((Newtonsoft.Json.Linq.JObject)obj).ToObject<T>();
 		}
 		else if (obj is Newtonsoft.Json.Linq.JArray)
 		{
-			Newtonsoft.Json.Linq.JArray o = ((Newtonsoft.Json.Linq.JArray)obj);
-            return o.ToObject<T>();
+            return ((Newtonsoft.Json.Linq.JArray)obj).ToObject<T>();
 		}
 		return default(T);
 	}

@@ -379,8 +379,7 @@ public class DataArray
         {
             if (Scene.IsEditorScene)
             {
-                object obj = Tool.CopyOjbect(data);
-                initInternalDataList.Add(obj);
+                initInternalDataList.Add(Tool.CopyOjbect(data));
             }
 
             //从属性表中读取物体的属性

@@ -210,14 +210,11 @@ public class Tool : MonoBehaviour {
         }
 
 
-        Rect rect = new Rect(startPos, size);
-
-        return rect;
+        return new Rect(startPos, size);
     }
 
     public static InfoAttribute GetInfoAttribute(object obj, string name) {
-        Type type = obj.GetType();
-        return GetInfoAttribute(type, name);
+        return GetInfoAttribute(obj.GetType(), name);
     }
 
     public static InfoAttribute GetInfoAttribute(Type type, string name) {
@@ -238,11 +235,7 @@ public class Tool : MonoBehaviour {
 
 
     public static float VectorToAngle(Vector2 v1, Vector2 v2) {
-        float angle = 0;
-
-        angle = Mathf.Atan2(v2.y - v1.y, v2.x - v1.x) * Mathf.Rad2Deg - 90;
-
-        return angle;
+        return Mathf.Atan2(v2.y - v1.y, v2.x - v1.x) * Mathf.Rad2Deg - 90;
 
     }
 
@@ -258,8 +251,7 @@ public class Tool : MonoBehaviour {
         }
         float x = Mathf.Sin(Mathf.Deg2Rad * angle);
         float y = x / Mathf.Tan(Mathf.Deg2Rad * angle);
-        Vector2 v2 = new Vector2(x, y);
-        return v2;
+        return new Vector2(x, y);
     }
 
     public static Vector2 ScreenPosToGridWorldPos_New(Vector2 pos) {

@@ -164,8 +164,7 @@ public class UI_AttributeReviseFrame : MonoBehaviour
             AttributeDropDown.value = 0;
             return;
         }
-        System.Type tmpType = currentSkillObj.GetType();
-        FieldInfo[] fia = tmpType.GetFields();
+        FieldInfo[] fia = currentSkillObj.GetType().GetFields();
 
         for (int i = 0; i < fia.Length; i++)
         {

@@ -49,7 +49,6 @@ public class PathNode : MonoBehaviour
 
 	public static PathNode Create(Vector2 pos)
 	{
-		PathNode pn = OBJ.Create("Tool/PathNode").GetComponent<PathNode>();
-		return pn;
+		return OBJ.Create("Tool/PathNode").GetComponent<PathNode>();
 	}
 }

@@ -17,15 +17,11 @@ public class UnitEditor : MonoBehaviour
 
 		public static UnitData JsonToUnitData (string json)
 	{
-				UnitData ud = XJson.ToObject<UnitData> (json);
-
-				return ud;
+				return XJson.ToObject<UnitData> (json);
 		}
 
 		public static string UnitDataToJson (UnitData ud)
 	{
-				string json = XJson.ToJson (ud,false);
-				
-				return json;
+				return XJson.ToJson (ud,false);
 		}
 }

@@ -14,8 +14,7 @@ public class UnitFunction : FunctionRoot_Action
     {
         if (unitData == null)
             return null;
-        Unit unit = Unit.Create(unitData, pos);
-        return unit;
+        return Unit.Create(unitData, pos);
     }
     [FunctionInfo(Name = "创建单位并且移动", Text = "创建一个·在·，并且移动到·，完成所需·秒，开始时面向目标点·结束后删除·", Explain = "你可以用这个函数来创建弹幕玩_(:3」∠)_")]
     [VarDataDefaultValue(Index = 3, Value = 0)]

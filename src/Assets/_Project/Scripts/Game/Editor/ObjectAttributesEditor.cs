@@ -59,8 +59,7 @@ public class ObjectAttributesEditor : MonoBehaviour
                 oads[i].helpText = ias[0].Explain;
             }
 
-            var val2 = lia[i].GetValue(obj);
-            oads[i].vd.Set(val2);
+            oads[i].vd.Set(lia[i].GetValue(obj));
             oads[i].initValue = new ObjectAttributesData();
 
             if (initObj != null && initObj.GetType() == obj.GetType())
