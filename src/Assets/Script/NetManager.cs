@@ -348,7 +348,7 @@ public class NetManager : MonoBehaviour
 				{
 					byte[] bytes = new byte[len];
 					Buffer.BlockCopy(si.readByteArray, 0, bytes, 0, bytes.Length);
-					sr.Add(tsk, bytes);
+					lock (sr) sr.Add(tsk, bytes);
 				}
 				catch (Exception e)
 				{
