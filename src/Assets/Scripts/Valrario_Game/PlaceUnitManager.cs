@@ -336,6 +336,17 @@ public class PlaceUnitManager : MonoBehaviour
         }
         return GetInstance().placeUnitCountDic[type];
     }
+    void AddPlaceUnitCount(string type)
+    {
+        if (!placeUnitCountDic.ContainsKey(type))
+        {
+            placeUnitCountDic.Add(type, 1);
+        }
+        else
+        {
+            placeUnitCountDic[type]++;
+        }
+    }
     public static int GetPlaceUnitCount(UnitData ud)
     {
         return GetPlaceUnitCount(ud.type);
@@ -425,14 +436,7 @@ public class PlaceUnitManager : MonoBehaviour
 		pu.pus.SetCollisionDetection(false);
 
 
-		if (!GetInstance().placeUnitCountDic.ContainsKey(pu.pud.type))
-		{
-			GetInstance().placeUnitCountDic.Add(pu.pud.type, 1);
-		}
-		else
-		{
-			GetInstance().placeUnitCountDic[pu.pud.type]++;
-		}
+		GetInstance().AddPlaceUnitCount(pu.pud.type);
 
         pu.JudgePlaceUnitCount = GetInstance().JudgePlaceUnitCount;
         pu.Init();
@@ -463,14 +467,7 @@ public class PlaceUnitManager : MonoBehaviour
         GetInstance().placeUnitList.Add(pu);
         GetInstance().aFrameCreatePlaceUnitList.Add(pu);
 
-        if (!GetInstance().placeUnitCountDic.ContainsKey(pu.pud.type))
-        {
-            GetInstance().placeUnitCountDic.Add(pu.pud.type, 1);
-        }
-        else
-        {
-            GetInstance().placeUnitCountDic[pu.pud.type]++;
-        }
+        GetInstance().AddPlaceUnitCount(pu.pud.type);
         pu.JudgePlaceUnitCount = GetInstance().JudgePlaceUnitCount;
 
         if (E_OnCreatePlaceUnit != null)
@@ -555,14 +552,7 @@ public class PlaceUnitManager : MonoBehaviour
                         placeUnitList.Add(fo.puList[i]);
                         if (fo.puList[i].JudgePlaceUnitCount)
                         {
-                            if (!placeUnitCountDic.ContainsKey(fo.puList[i].pud.type))
-                            {
-                                placeUnitCountDic.Add(fo.puList[i].pud.type, 1);
-                            }
-                            else
-                            {
-                                placeUnitCountDic[fo.puList[i].pud.type]++;
-                            }
+                            AddPlaceUnitCount(fo.puList[i].pud.type);
                         }
                     }
 
