@@ -263,7 +263,7 @@ public class SkillTests
     // A treasure box (E) shows what it gives in the unlock panel, adds its gold and items; OK closes the panel; Q opens
     // the item panel, which shows the items and selects the first, and → chooses the next.
     [Fact]
-    public void TreasureBox_GivesGoldAndItems_ThenQOpensTheItemPanel_AndAnItemIsChosen()
+    public void TreasureBox_GivesGoldAndItems_ThenQOpensTheItemPanel_AndAnItemIsChosen_TouchOpensIt()
     {
         GameData gd = NewGame();
         ItemData key = new ItemData { name = "钥匙", text = "开门用" }, potion = new ItemData { name = "药水", text = "回复生命" };
@@ -288,6 +288,15 @@ public class SkillTests
         Press(KeyCode.RightArrow);
         Assert.Contains("[药水]</color> / 回复生命", Host.Show());
         Assert.Equal("药水", ((SK_ItemControl)player.GetSkill(typeof(SK_ItemControl))).GetCurrentItem().name);
+
+        // 碰撞交互 (once) on a box opens it as the player walks in, also when a slime fell into it first.
+        gd = NewGame();
+        AddLevel(gd, Place(Custom(gd, "AutoBox", "Unit", Trigger, "SK_CollisionInteraction", "SK_TreasureBox").id, 4, 0.32f,
+            A<SK_TreasureBox>("rName", new[] { "Gold" }), A<SK_TreasureBox>("rCount", new[] { 5 })), Place("Slime", 4.3f, 2f));
+        Start(gd);
+        Run(0.5f);
+        Run(0.6f, KeyCode.RightArrow);
+        Assert.Equal(5f, GameResourceManager.GetResourceData("Gold").value);
     }
 
     // A level portal (E) darkens the screen (the filter panel) and, half way, moves the player to its level and place.

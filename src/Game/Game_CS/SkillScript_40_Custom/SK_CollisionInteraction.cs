@@ -30,10 +30,10 @@ public class SK_CollisionInteraction : Skill
 		if (count > 0 && count_ >= count) {
 			return;
 		}
-		count_++;
 		if (!TargetDetection (targetUnit)) {
 			return;
 		}
+		count_++;
 		base.OnEnter_Unit (targetUnit);
 		interactionUnit = targetUnit;
 		Timer.Create_DelayFrame (RunInteraction, 0);
