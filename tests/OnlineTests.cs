@@ -201,10 +201,11 @@ public class OnlineTests
     // The showcase through the program's own menus, two data folders and one stand-in: A makes a game in the editor
     // (a row of bricks, the exit two grids to the right), fills its info, saves and uploads it (which first wins a test
     // play); B finds it by name in the online hall, downloads it, leaves a message, wins it, sees the ranking and likes
-    // it; A opens the hall and the game again. Run once, shared by the three tests below.
+    // it; A opens the hall and the game again, then uploads it again from the editor (after another winning test play)
+    // and clears B's record. Run once, shared by the three tests below.
     class Showcase
     {
-        public string store = HostProcess.NewDataFolder(), a = HostProcess.NewDataFolder(), b = HostProcess.NewDataFolder(), upload, play, seen;
+        public string store = HostProcess.NewDataFolder(), a = HostProcess.NewDataFolder(), b = HostProcess.NewDataFolder(), upload, play, seen, again;
         public JObject found;
     }
 
@@ -232,6 +233,10 @@ public class OnlineTests
             "step 300", "click 确定", "click UI_RankingList(Clone)/Close", "click 评价", "click 赞", "step 30");
         s.seen = Run(s.a, "step 180", "click 取消", "click 在线大厅", "step 60", "show",
             "click Right/Download", "step 120", "click Right/Confirm", "step 30", "click GameHall/GameInfo/StartGame", "step 60", "show");
+        s.again = Run(s.a, "step 180", "click 取消", "click 游戏编辑器", "step 30", "click Top/Load", "step 10", "click 跳跳乐", "click Right/Confirm", "step 20",
+            "click Top/Upload", "click 确定", "step 60",
+            "key down RightArrow", "step 50", "key up RightArrow", "key down E", "key up E", "step 20",
+            "click 返回", "step 120", "click UI_Confirmed(Clone)/OK", "step 60", "show");
         server.Stop();
         return s;
     });
@@ -269,7 +274,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void Author_SeesTheOtherUsersLike_Record_AndMessage()
+    public void Author_SeesTheOtherUsersLike_Record_AndMessage_AndClearsTheRecordOnUploadingAgain()
     {
         Showcase s = showcase.Value;
         string[] screens = s.seen.Split("scene: ");
@@ -277,6 +282,7 @@ public class OnlineTests
         Assert.Contains("GameInfo/Info/WR: 玩家2", screens[1]);
         Assert.StartsWith("Game\n", screens[2]);
         Assert.Contains("[玩家留言] / 好玩 加油", screens[2]);// the whole message after the command's space
+        Assert.Contains("UI_InfoBox(Clone)/Label: 清除完成！", s.again);// 是否清除纪录 (the ranking holds B's win) → 确定
     }
 
     // [AIA]: a user with a game on the server has one achievement unlocked, 成就等级 1: the Lv 1 skin opens, Lv 2 stays locked.

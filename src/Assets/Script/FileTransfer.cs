@@ -38,6 +38,7 @@ public class FileTransfer
     public int currentCount;
     public float schedule;
     private UI_InfoBox ib;
+    public ClientControl.D_Callback_JTI De_OnSendEnd;
     public static FileTransfer Create(string path)
     {
         Debug.Log(path + "---------");
@@ -134,6 +135,10 @@ public class FileTransfer
             ib.SetContent("<color=green>上传成功！</color>");
             UI_GameEditor.uploadGameVer = 0;
             UI_GameEditor.uploadGameID = null;
+            if (De_OnSendEnd != null)
+            {
+                De_OnSendEnd(jti);
+            }
         }
         Debug.Log("传输结束");
     }

@@ -147,6 +147,10 @@ public class UI_GameEditor : MonoBehaviour
     {
         Debug.Log(GameData.GetInstance().gid.GetFileFullPath());
         FileTransfer ft = FileTransfer.Create(GameData.GetInstance().gid.GetFileFullPath());
+        if (ft != null)
+        {
+            ft.De_OnSendEnd = UploadGameEnd;
+        }
     }
 
     private void UploadGameEnd(JsonTI jti)
