@@ -97,10 +97,10 @@ public class UI_GameDisplayPanel : MonoBehaviour
                 typeSP.AutoSelect();
             }
             UI_GameDisplayPanel.gsis = gsis;
-            if (ib != null)
-            {
-                ib.Close();
-            }
+        }
+        if (ib != null)
+        {
+            ib.Close();
         }
 
     }
